@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+
+using UnityEngine;
+using System.Linq;
+using UnityEngine.EventSystems;
+
+namespace LansaNo.App.Action.Event
+{
+    public class EventComponentActivate : MonoBehaviour, IReceiveMessage
+    {
+        [SerializeField]
+        private List<GameObject> _GameObjects;
+        [SerializeField]
+        private string _ClassName = string.Empty;
+        [SerializeField]
+        private bool _Value;
+
+        void IReceiveMessage.OnReceive()
+        {
+            _GameObjects.ForEach(x =>
+            {
+                // Looks up the component by name on the object itself first and toggles only that
+                // one.
+                if (x.GetComponent(_ClassName) is Behaviour b1 && b1 != null)
+                {
+                    b1.enabled = _Value;
+                }
+                else
+                {
+                    // Otherwise resolves the name as a UnityEngine type, then as a Gimmick type,
+                    // and toggles every match in the children.
+                    System.Type t = System.Type.GetType($"UnityEngine.{_ClassName}, UnityEngine.dll") ?? System.Type.GetType($"LansaNo.App.Action.Gimmick.{_ClassName}");
+                    x.GetComponentsInChildren(t)
+                        .ToList()
+                        .ForEach(y =>
+                        {
+                            // Components that are not Behaviours cannot be enabled and are
+                            // skipped.
+                            if (y is Behaviour b2 && b2 != null)
+                            {
+                                b2.enabled = _Value;
+                            }
+                        });
+                }
+            });
+        }
+    }
+}

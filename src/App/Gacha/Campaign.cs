@@ -1,0 +1,49 @@
+using System;
+using UniRx;
+using UnityEngine;
+using LansaNo.App.Network;
+using LansaNo.Core;
+
+namespace LansaNo.App.Gacha
+{
+    /// <summary>
+    /// キャンペーンデータ
+    /// </summary>
+    public class Campaign : MonoBehaviour
+    {
+        /// <summary>
+        /// Created lazily by whichever of SetData or OnStream runs first, so subscribers may attach
+        /// before data arrives and first see null.
+        /// </summary>
+        ReactiveProperty<CampaignData> _Stream;
+        
+        public void SetData(LansaNo.App.Network.Api.CampaignData data)
+        {
+            if (_Stream == null)
+            {
+                _Stream = new ReactiveProperty<CampaignData>();
+            }
+            var dt = Singleton<TimeManager>.Instance.NowDateTime;
+            // DayOfWeek is 0 on Sunday, so Sunday adds 7 and lands on the next Sunday; a Wednesday
+            // (3) adds 4.
+            dt = dt.AddDays(7 - (int) dt.DayOfWeek);   // 次の日曜日を加算
+            // Keeps the date but moves the time to 23:59:59 so the deadline covers the whole
+            // Sunday.
+            dt = new DateTime(dt.Year, dt.Month, dt.Day, 23, 59, 59);
+            _Stream.Value = new CampaignData()
+            {
+                Campaign = data,
+                LimitDate = dt
+            };
+        }
+
+        public IObservable<CampaignData> OnStream()
+        {
+            if (_Stream == null)
+            {
+                _Stream = new ReactiveProperty<CampaignData>();
+            }
+            return _Stream;
+        }
+    }
+}

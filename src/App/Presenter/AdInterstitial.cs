@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UniRx;
+using LansaNo.Utility;
+using LansaNo.Core;
+using LansaNo.Core.UI;
+using Cysharp.Threading.Tasks;
+using FuzzPhyte.Tween;
+using LansaNo.Data;
+using UnityEngine.EventSystems;
+using LansaNo.App.Battle;
+using DG.Tweening;
+using LansaNo.App.Manager;
+using UnityEngine.Events;
+
+namespace LansaNo.App.Presenter
+{
+    /// <summary>
+    /// ゲームオーバー時のインタースティシャル広告
+    /// </summary>
+    public class AdInterstitial : MonoBehaviour
+	{
+		/// <summary>
+		/// データ領域
+		/// </summary>
+		[SerializeField]
+		private DataSystem _DataSystem;
+
+		/// <summary>
+		/// 初期化
+		/// </summary>
+		void Start()
+		{
+			// ゲームオーバーの場合
+			GameController.Instance.StreamStatus.Where(x => x == GameStatus.GameOver).Subscribe(_ =>
+			{
+				var s = SaveManager.Instance;
+
+				s.Ad.InterstitialCount++;
+
+				if ((s.Ad.PopupCount != 0) && (s.Ad.InterstitialCount >= _DataSystem.AdInterstitialInterval))
+				{
+					s.Ad.InterstitialCount = 0;
+
+					// 保存
+					s.Save();
+
+					// インタースティシャル広告
+					Ad.AdInterstitial.Show();
+				}
+			});
+		}
+	}
+}

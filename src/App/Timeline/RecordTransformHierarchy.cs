@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace LansaNo.App.Timeline
+{
+    public class RecordTransformHierarchy : MonoBehaviour
+    {
+        private void Start()
+        {
+        }
+    }
+}
