@@ -1,4 +1,4 @@
-using LansaNo.App.Scene.Stage;
+using static LansaNo.App.Scene.Stage;
 
 namespace LansaNo.Data{
 	using UnityEngine;

@@ -4,7 +4,7 @@ namespace LansaNo.App.Collection
     using UnityEngine;
     using UnityEngine.UI;
     using LansaNo.App.Manager;
-    using LansaNo.App.Network.Api;
+    using static LansaNo.App.Network.Api;
     using UnityEngine.AddressableAssets;
     using System;
     using LansaNo.Core.UI;

@@ -6,7 +6,7 @@ namespace LansaNo.App.Collection
     using UnityEngine;
     using UnityEngine.UI;
     using LansaNo.App.Manager;
-    using LansaNo.App.Network.Api;
+    using static LansaNo.App.Network.Api;
     using LansaNo.Core.UI;
     using LansaNo.Utility;
 

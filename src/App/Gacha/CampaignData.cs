@@ -1,5 +1,5 @@
 using System;
-using LansaNo.App.Network.Api;
+using static LansaNo.App.Network.Api;
 
 namespace LansaNo.App.Gacha
 {

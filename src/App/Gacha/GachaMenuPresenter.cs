@@ -3,7 +3,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using LansaNo.App.Manager;
-using LansaNo.App.Presentation.TutorialSpotlight;
 using LansaNo.Core.UI;
 using LansaNo.Utility;
 using UnityEngine.SceneManagement;

@@ -11,7 +11,7 @@ using UniRx.Triggers;
 using LansaNo.App.Collection;
 using LansaNo.App.Manager;
 using LansaNo.App.Network;
-using LansaNo.App.Network.Api;
+using static LansaNo.App.Network.Api;
 using LansaNo.Core;
 using LansaNo.Core.UI;
 using LansaNo.Utility;
@@ -289,11 +289,11 @@ namespace LansaNo.App.Gacha
             // 出現するカプセルのプレハブへ情報を咲いておく
             for (var i = 0; i < capsules.Count; i++)
             {
-                var rare = Define.GetRare(capsules[i]);
+                var capsuleRare = Define.GetRare(capsules[i]);
                 // Only the sprite of the last capsule remains set here; the ten result slots show
                 // their own images.
                 this._ImageGoods.sprite = this.GetGoodsSprite(capsules[i]);
-                PrefabSprite capsuleSprite = Resources.Load<GameObject>($"Gacha/Capsule{rare}").GetComponent<PrefabSprite>();
+                PrefabSprite capsuleSprite = Resources.Load<GameObject>($"Gacha/Capsule{capsuleRare}").GetComponent<PrefabSprite>();
                 this._StreamCapsule?.OnNext(new CapsuleGacha.DataCapsule(i, capsuleSprite));
             }
 

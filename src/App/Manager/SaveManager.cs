@@ -8,10 +8,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UniRx;
 using LansaNo.App.Network;
-using LansaNo.App.UI;
 using LansaNo.App.Scene;
-using Protector;
-using Protector.Cryptography;
 
 namespace LansaNo.App.Manager {
 	[DisallowMultipleComponent]

@@ -5,7 +5,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.Events;
 using UniRx;
-using LansaNo.Core.Http;
 using LansaNo.App.Gacha;
 using LansaNo.App.Manager;
 using LansaNo.Core.UI;

@@ -3,8 +3,6 @@ using KoganeUnityLib;
 using LansaNo.Utility;
 using LansaNo.App.Manager;
 using LitJson;
-using Protector;
-using Protector.Cryptography;
 using UnityEngine.Events;
 
 namespace LansaNo.App.Network {

@@ -1,4 +1,3 @@
-using Protector;
 using UnityEngine;
 using UnityEngine.Events;
 using LansaNo.App.Manager;

@@ -6,8 +6,6 @@ using UniRx;
 using LansaNo.Utility;
 using LansaNo.Core;
 using LansaNo.Core.UI;
-using Cysharp.Threading.Tasks;
-using FuzzPhyte.Tween;
 using LansaNo.Data;
 using UnityEngine.EventSystems;
 

@@ -5,13 +5,11 @@ using LansaNo.Core;
 using LansaNo.Core.UI;
 using LansaNo.App.Scene;
 using LansaNo.App.Manager;
-using LansaNo.App.Galleria;
 using LansaNo.App.Gacha;
 using LansaNo.App.Network;
 using LansaNo.Utility;
 using UniRx;
 using UnityEngine.Events;
-using LansaNo.Core.Debugging;
 
 namespace LansaNo.App.Presenter
 {

@@ -5,14 +5,12 @@ using LansaNo.Core;
 using LansaNo.Core.UI;
 using LansaNo.Utility;
 using LansaNo.App.Manager;
-using LansaNo.App.Galleria;
 using LansaNo.App.Gacha;
 using LansaNo.App.Network;
 using LansaNo.App.Scene;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine.Events;
-using LansaNo.Core.Debugging;
 
 namespace LansaNo.App.Presenter
 {
@@ -56,20 +54,20 @@ namespace LansaNo.App.Presenter
                 var button = _UI.FindObject("ButtonDecide");
 				button.SetActive(false);
 
-				if (item.code.IndexOf(Define.CodeVoiceimage) >= 0) {
+				if (item.code.IndexOf(Gacha.Define.CodeVoiceimage) >= 0) {
 					_ImageGoods.sprite = _SpriteVoiceImage;
                     // Voice image sprites sit lower than the other goods; the offset is applied
                     // only in this branch.
                     _ImageGoods.transform.SetLocalPositionY(-14.3f);
 
                     button.SetActive(true);
-				} else if (item.code.IndexOf(Define.CodeMedal) >= 0) {
+				} else if (item.code.IndexOf(Gacha.Define.CodeMedal) >= 0) {
 					_ImageGoods.sprite = _SpriteMedal;
-				} else if (item.code.IndexOf(Define.CodeTicketNormal) >= 0) {
+				} else if (item.code.IndexOf(Gacha.Define.CodeTicketNormal) >= 0) {
 					_ImageGoods.sprite = _SpriteTicketNormal;
-				} else if (item.code.IndexOf(Define.CodeTicketGold) >= 0) {
+				} else if (item.code.IndexOf(Gacha.Define.CodeTicketGold) >= 0) {
 					_ImageGoods.sprite = _SpriteTicketGold;
-				} else if (item.code.IndexOf(Define.CodeTicketExchange) >= 0) {
+				} else if (item.code.IndexOf(Gacha.Define.CodeTicketExchange) >= 0) {
 					_ImageGoods.sprite = _SpriteTicketGame;
 				}
 
@@ -104,9 +102,9 @@ namespace LansaNo.App.Presenter
                     // If the collection scene is already active, it is told which item to open;
                     // otherwise the scene changes and receives the code.
                     if (Singleton<SceneManager>.Instance.ActiveName.Equals(nameof(Collection))) {
-						GameObject.FindWithTag("Collection").GetComponent<Collection>().SetDefaultOpen(item.code);
+						GameObject.FindWithTag("Collection").GetComponent<Scene.Collection>().SetDefaultOpen(item.code);
 					} else {
-						Singleton<SceneManager>.Instance.Change(nameof(Collection), true, new Collection.DefaultOpenData() { 
+						Singleton<SceneManager>.Instance.Change(nameof(Collection), true, new Scene.Collection.DefaultOpenData() { 
 							Code = item.code
 						});
 					}

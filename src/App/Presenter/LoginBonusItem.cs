@@ -58,18 +58,18 @@ namespace LansaNo.App.Presenter
 				LeanTween.scale(_ImageDone.gameObject, Vector3.one, 0.5f).setEaseInQuint();
 			}
 
-			if (item.code.IndexOf(Define.CodeVoiceimage) >= 0) {
+			if (item.code.IndexOf(Gacha.Define.CodeVoiceimage) >= 0) {
 				_ImageGoods.sprite = _SpriteVoiceImage;
                 // Voice images sit lower in the cell; other goods keep the position set on the
                 // prefab.
                 _ImageGoods.transform.SetLocalPositionY(-25f);
-			} else if (item.code.IndexOf(Define.CodeMedal) >= 0) {
+			} else if (item.code.IndexOf(Gacha.Define.CodeMedal) >= 0) {
 				_ImageGoods.sprite = _SpriteMedal;
-			} else if (item.code.IndexOf(Define.CodeTicketNormal) >= 0) {
+			} else if (item.code.IndexOf(Gacha.Define.CodeTicketNormal) >= 0) {
 				_ImageGoods.sprite = _SpriteTicketNormal;
-			} else if (item.code.IndexOf(Define.CodeTicketGold) >= 0) {
+			} else if (item.code.IndexOf(Gacha.Define.CodeTicketGold) >= 0) {
 				_ImageGoods.sprite = _SpriteTicketGold;
-			} else if (item.code.IndexOf(Define.CodeTicketExchange) >= 0) {
+			} else if (item.code.IndexOf(Gacha.Define.CodeTicketExchange) >= 0) {
 				_ImageGoods.sprite = _SpriteTicketGame;
 			}
 		}

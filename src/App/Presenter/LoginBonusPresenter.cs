@@ -7,13 +7,11 @@ using LansaNo.Core;
 using LansaNo.Core.UI;
 using LansaNo.Utility;
 using LansaNo.App.Manager;
-using LansaNo.App.Galleria;
 using LansaNo.App.Network;
 using LansaNo.App.Scene;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine.Events;
-using LansaNo.Core.Debugging;
 
 namespace LansaNo.App.Presenter
 {

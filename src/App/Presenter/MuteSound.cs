@@ -3,15 +3,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
-using NCMB;
 using LansaNo.Utility;
 using LansaNo.Core;
 using LansaNo.Core.UI;
 using LansaNo.Data;
 using UnityEngine.EventSystems;
-using Cysharp.Threading.Tasks.Linq;
-using Cysharp.Threading.Tasks;
-using CodeStage.AntiCheat.ObscuredTypes;
 using LansaNo.App.Manager;
 
 namespace LansaNo.App.Presenter
@@ -30,7 +26,7 @@ namespace LansaNo.App.Presenter
 
 			var image = button.transform.Find("Image").GetComponent<Image>();
 
-			Action mute = () =>
+			System.Action mute = () =>
 			 {
 				 image.sprite = !SoundManager.Instance.Mute ? _Sprite[0] : _Sprite[1];
 			 };

@@ -17,7 +17,6 @@ using LansaNo.App.Manager;
 using LansaNo.App.Action;
 
 using SaveData = LansaNo.App.Manager.SaveManager.ShopData;
-using Data = LansaNo.App.Manager.ResourceManager.Json.Data;
 
 namespace LansaNo.App.Presenter {
     /// <summary>

@@ -28,16 +28,16 @@ namespace LansaNo.App.Presenter {
                 .Subscribe (_ => {
                     switch (_Type) {
                         case Type.GoodsList:
-                            Network.ShowGoodsList ();
+                            Network.Webview.ShowGoodsList ();
                             break;
                         case Type.Inquiry:
-                            Network.ShowInquiry ();
+                            Network.Webview.ShowInquiry ();
                             break;
                         case Type.Nbosctl:
-                            Network.ShowNbosctl ();
+                            Network.Webview.ShowNbosctl ();
                             break;
                         case Type.Tos:
-                            Network.ShowToS ();
+                            Network.Webview.ShowToS ();
                             break;
                     }
 

@@ -15,7 +15,6 @@ using LansaNo.App.Network;
 using LansaNo.App.Manager;
 using LansaNo.App.Action;
 
-using Data = LansaNo.App.Manager.ResourceManager.Json.Data;
 
 namespace LansaNo.App.Presenter {
 	/// <summary>

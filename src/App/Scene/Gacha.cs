@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine.AddressableAssets;
-using LansaNo.App.Network.Api;
 using LansaNo.App.Gacha;
 using LansaNo.App.Manager;
 using LansaNo.App.Network;

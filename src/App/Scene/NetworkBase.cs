@@ -8,7 +8,6 @@ using LansaNo.Core;
 using LansaNo.Core.UI;
 using UniRx;
 using UniRx.Triggers;
-using LansaNo.App.Network.Api;
 using System;
 using System.Collections.Generic;
 using CampaignData = LansaNo.App.Gacha.CampaignData;
@@ -65,9 +64,9 @@ public class NetworkBase : Base
 
 		// コインの追加と消費
 		var temp = Singleton<ApiManager>.Instance.Ticket(
-				ticketGoldAdd: 0,
-				ticketGoldUsed: Mathf.Max(a: SaveManager.Instance.Gacha.TicketGoldAdd, b: 0),
-				gachaMode: () =>
+				normal: 0,
+				gold: Mathf.Max(a: SaveManager.Instance.Gacha.TicketGoldAdd, b: 0),
+				cb: () =>
 				{
 					if (0 < SaveManager.Instance.Gacha.TicketGoldAdd)
                     {
@@ -118,7 +117,7 @@ public class NetworkBase : Base
 				SaveManager.Instance.Campaign.Id = campaignData.Campaign.campaign.campaign_id;
 			}
 			else if (campaignData.Campaign.campaign == null
-				&& SaveManager.Instance.Campaign.Check(limitDate: campaignData.LimitDate))
+				&& SaveManager.Instance.Campaign.Check(date: campaignData.LimitDate))
 			{
 				//
 				// campaign ではなく、次の日付になっていたら

@@ -2,7 +2,6 @@ namespace LansaNo.App.Scene
 {
     using Manager;
     using Network;
-    using Network.Api;
     using System.Collections;
     using UniRx;
     using UniRx.Triggers;
@@ -10,7 +9,6 @@ namespace LansaNo.App.Scene
     using UnityEngine.Events;
     using UnityEngine.UI;
     using Data;
-    using Core.Rx;
     using LansaNo.Ad;
     using System;
     using LansaNo.App.Action;

@@ -5,8 +5,8 @@ using UnityEngine.SceneManagement;
 using LansaNo.Ad;
 using LansaNo.App.Action.Presenter;
 using LansaNo.App.Manager;
+using LansaNo.App.Scene;
 using LansaNo.Core;
-using LansaNo.Core.Util;
 using LansaNo.Utility;
 using Button = UnityEngine.UI.Button;
 

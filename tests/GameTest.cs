@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using LansaNo.Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LansaNo.Tests
+{
+    /// <summary>
+    /// Starts the game the way the host does, in a save folder of its own, and keeps the errors
+    /// and exceptions the game logs.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string Folder = Path.Combine(Path.GetTempPath(), "lansano-" + Guid.NewGuid().ToString("N"));
+        protected readonly List<string> Errors = new List<string>();
+        protected readonly List<string> Logs = new List<string>();
+
+        protected GameTest()
+        {
+            Application.logMessageReceived += OnLog;
+        }
+
+        void OnLog(string text, string stack, LogType type)
+        {
+            Logs.Add(text);
+            if (type == LogType.Exception || type == LogType.Error) Errors.Add(text + "\n" + stack);
+        }
+
+        /// <summary>Boots the game (Init first) and runs it for the given seconds.</summary>
+        protected void Launch(float seconds = 1f)
+        {
+            Game.Boot(Folder);
+            Engine.Run(seconds);
+        }
+
+        protected static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+        }
+    }
+}
