@@ -1,7 +1,8 @@
-// Stand-in for the IronSource ad network SDK: ads load and show at once, nothing is drawn, and the
-// SDK's events are raised on the main thread in the next frame, in the order the network sends
-// them (a rewarded video: opened, rewarded, closed, then its availability). It records what was
-// shown.
+// Stand-in for the IronSource ad network SDK: ads load at once, nothing is drawn, and the SDK's
+// events are raised on the main thread in a later frame, in the order the network sends them (a
+// rewarded video: opened, rewarded after VideoSeconds, closed half a second later, then its
+// availability).
+// It records what was shown.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -67,11 +68,11 @@ public static class IronSourceEvents
         IronSource.Agent = new IronSource();
     }
 
-    internal static void Send(Action raise) => Engine.Post(raise);
+    internal static void Send(Action raise, float seconds = 0) => Engine.Post(raise, seconds);
     internal static void VideoOpened() => Send(() => onRewardedVideoAdOpenedEvent?.Invoke());
-    internal static void VideoClosed() => Send(() => onRewardedVideoAdClosedEvent?.Invoke());
-    internal static void VideoRewarded(IronSourcePlacement p) => Send(() => onRewardedVideoAdRewardedEvent?.Invoke(p));
-    internal static void VideoAvailability(bool available) => Send(() => onRewardedVideoAvailabilityChangedEvent?.Invoke(available));
+    internal static void VideoClosed(float seconds) => Send(() => onRewardedVideoAdClosedEvent?.Invoke(), seconds);
+    internal static void VideoRewarded(IronSourcePlacement p, float seconds) => Send(() => onRewardedVideoAdRewardedEvent?.Invoke(p), seconds);
+    internal static void VideoAvailability(bool available, float seconds = 0) => Send(() => onRewardedVideoAvailabilityChangedEvent?.Invoke(available), seconds);
     internal static void InterstitialClosed() => Send(() => onInterstitialAdClosedEvent?.Invoke());
     internal static void BannerLoaded() => Send(() => onBannerAdLoadedEvent?.Invoke());
 }
@@ -87,11 +88,15 @@ public class IronSource
     public int VideosShown { get; private set; }
     public int InterstitialsShown { get; private set; }
     public int BannersLoaded { get; private set; }
+    public int BannerDisplays { get; private set; }
     public bool BannerVisible { get; private set; }
     public bool Paused { get; private set; }
 
     /// <summary>Whether the player watches the next video to its end (a test may make them close it early).</summary>
     public bool WatchToEnd { get; set; } = true;
+
+    /// <summary>How long a video plays.</summary>
+    public float VideoSeconds { get; set; } = 1f;
 
     public void init(string appKey, string[] adUnits)
     {
@@ -111,11 +116,12 @@ public class IronSource
     {
         if (!_videoReady) return;
         VideosShown++;
-        SetVideoReady(false);
+        _videoReady = false;
+        IronSourceEvents.VideoAvailability(false);
         IronSourceEvents.VideoOpened();
-        if (WatchToEnd) IronSourceEvents.VideoRewarded(new IronSourcePlacement("DefaultRewardedVideo", "coin", 1));
-        IronSourceEvents.VideoClosed();
-        SetVideoReady(true);
+        if (WatchToEnd) IronSourceEvents.VideoRewarded(new IronSourcePlacement("DefaultRewardedVideo", "coin", 1), VideoSeconds);
+        IronSourceEvents.VideoClosed(VideoSeconds + 0.5f);
+        IronSourceEvents.Send(() => SetVideoReady(true), VideoSeconds + 0.5f);
     }
 
     public void loadInterstitial() => _interstitialReady = AdUnits.Contains(IronSourceAdUnits.INTERSTITIAL);
@@ -135,7 +141,12 @@ public class IronSource
         IronSourceEvents.BannerLoaded();
     }
 
-    public void displayBanner() => BannerVisible = true;
+    public void displayBanner()
+    {
+        BannerDisplays++;
+        BannerVisible = true;
+    }
+
     public void hideBanner() => BannerVisible = false;
     public void destroyBanner() => BannerVisible = false;
     public void onApplicationPause(bool isPaused) => Paused = isPaused;

@@ -31,6 +31,7 @@ namespace UnityEngine
         static readonly List<Object> _destroys = new List<Object>();
         static readonly Queue<Action> _sceneOps = new Queue<Action>();
         static readonly ConcurrentQueue<Action> _mainThread = new ConcurrentQueue<Action>();
+        static readonly List<(float at, Action action)> _later = new List<(float, Action)>();
         static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
         static SceneData _active, _building, _forced, _assets, _ddol;
         static int _handles, _copying, _inFlight;
@@ -64,6 +65,7 @@ namespace UnityEngine
             _destroys.Clear();
             _sceneOps.Clear();
             while (_mainThread.TryDequeue(out _)) { }
+            _later.Clear();
             _active = _building = _forced = null;
             _assets = new SceneData { Name = "Assets", IsAsset = true, Handle = ++_handles };
             _ddol = new SceneData { Name = "DontDestroyOnLoad", Handle = ++_handles, Loaded = true };
@@ -89,6 +91,9 @@ namespace UnityEngine
         /// <summary>Runs an action on the main thread at the start of the next frame.</summary>
         public static void Post(Action action) => _mainThread.Enqueue(action);
 
+        /// <summary>Runs an action on the main thread once the given real seconds of frames have passed.</summary>
+        public static void Post(Action action, float seconds) => _later.Add((Time.realtimeSinceStartup + seconds, action));
+
         /// <summary>While real work (a network request) is in flight, each frame lasts its real 1/60 s.</summary>
         public static void BeginRealWork() => System.Threading.Interlocked.Increment(ref _inFlight);
         public static void EndRealWork() => System.Threading.Interlocked.Decrement(ref _inFlight);
@@ -104,6 +109,9 @@ namespace UnityEngine
                 FrameCount++;
                 Time.Advance();
                 while (_mainThread.TryDequeue(out var action)) Guard(action);
+                var due = _later.Where(x => x.at <= Time.realtimeSinceStartup).ToList();
+                _later.RemoveAll(x => x.at <= Time.realtimeSinceStartup);
+                due.ForEach(x => Guard(x.action));
                 var ops = _sceneOps.ToList();
                 _sceneOps.Clear();
                 ops.ForEach(Guard);

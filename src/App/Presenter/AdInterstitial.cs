@@ -37,7 +37,7 @@ namespace LansaNo.App.Presenter
 
 				s.Ad.InterstitialCount++;
 
-				if ((s.Ad.PopupCount != 0) && (s.Ad.InterstitialCount >= _DataSystem.AdInterstitialInterval))
+				if (s.Ad.InterstitialCount >= _DataSystem.AdInterstitialInterval)
 				{
 					s.Ad.InterstitialCount = 0;
 
