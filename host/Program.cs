@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -8,20 +9,22 @@ using UnityEngine.SceneManagement;
 namespace LansaNo.Host
 {
     /// <summary>
-    /// Starts the game and reads the player's finger from standard input: "tap NAME", "wait
-    /// SECONDS", "quit". The save folder is --save DIR, or LANSANO_SAVE, or ./save.
+    /// Starts the game server stand-in and the game, and reads the player's finger from standard
+    /// input: "tap NAME", "wait SECONDS", "quit". The save folder is --save DIR, or LANSANO_SAVE,
+    /// or ./save; the server's port is --port N, or LANSANO_PORT, or a free one.
     /// </summary>
     public static class Program
     {
         public static void Main(string[] args)
         {
-            var index = Array.IndexOf(args, "--save");
-            var save = index >= 0 && index + 1 < args.Length ? args[index + 1]
-                : Environment.GetEnvironmentVariable("LANSANO_SAVE") ?? Path.Combine(Directory.GetCurrentDirectory(), "save");
+            var save = Setting(args, "--save", "LANSANO_SAVE") ?? Path.Combine(Directory.GetCurrentDirectory(), "save");
+            using var server = new GameServer.GameServer(int.Parse(Setting(args, "--port", "LANSANO_PORT") ?? "0"));
+            server.Start();
+            ObservableWWW.BaseUrl = server.BaseUrl;
             Application.logMessageReceived += (text, stack, type) => Console.WriteLine(type == LogType.Log ? text : type == LogType.Exception ? $"[{type}] {text}\n{stack}" : $"[{type}] {text}");
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[scene] {scene.name} loaded ({mode})");
             SceneManager.sceneUnloaded += scene => Console.WriteLine($"[scene] {scene.name} unloaded");
-            Console.WriteLine($"[host] save folder {save}");
+            Console.WriteLine($"[host] save folder {save}, game server {server.BaseUrl}");
             Game.Boot(save);
             Engine.Run(1f);
             string line;
@@ -46,6 +49,12 @@ namespace LansaNo.Host
                         break;
                 }
             }
+        }
+
+        static string Setting(string[] args, string option, string variable)
+        {
+            var index = Array.IndexOf(args, option);
+            return index >= 0 && index + 1 < args.Length ? args[index + 1] : Environment.GetEnvironmentVariable(variable);
         }
     }
 }

@@ -19,9 +19,14 @@ namespace LansaNo.Tests
         protected readonly List<string> Errors = new List<string>();
         protected readonly List<string> Logs = new List<string>();
 
+        /// <summary>The game server stand-in, on a free port of this machine.</summary>
+        protected readonly GameServer.GameServer Server = new GameServer.GameServer();
+
         protected GameTest()
         {
             Application.logMessageReceived += OnLog;
+            Server.Start();
+            UniRx.ObservableWWW.BaseUrl = Server.BaseUrl;
         }
 
         void OnLog(string text, string stack, LogType type)
@@ -37,11 +42,15 @@ namespace LansaNo.Tests
             Engine.Run(seconds);
         }
 
-        protected static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+        /// <summary>The scene the game last changed to.</summary>
+        protected static string ActiveScene => Core.Singleton<App.Manager.SceneManager>.Instance.ActiveName;
+
+        protected static bool IsLoaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
 
         public void Dispose()
         {
             Application.logMessageReceived -= OnLog;
+            Server.Dispose();
             if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
         }
     }

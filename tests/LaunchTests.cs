@@ -21,6 +21,7 @@ namespace LansaNo.Tests
             Launch();
 
             Assert.Equal($"Stage{FirstEasyStage}", ActiveScene);
+            Assert.True(IsLoaded(ActiveScene));
             Assert.True(SaveManager.Instance.Config.IsOpning);
             Assert.Equal(new[] { "InitPlugin", "startApplication", "startSession", "firstTimeExperience:1.0.0-0-000-0",
                 "retention:1.0.0-0-000-0", "firstTimeExperience:Select_3_1", "retention:Select_3_1" }, IgaworksUnityPluginAOS.Events);
@@ -37,6 +38,7 @@ namespace LansaNo.Tests
             Launch();
 
             Assert.Equal("Top", ActiveScene);
+            Assert.True(IsLoaded("Top"));
         }
 
         [Fact]

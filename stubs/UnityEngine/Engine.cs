@@ -118,6 +118,7 @@ namespace UnityEngine
 
                 RunStarts();
                 Broadcast("FixedUpdate");
+                Guard(Physics2D.Step);
                 Guard(() => AfterFixedUpdate?.Invoke());
                 RunStarts();
                 Broadcast("Update");
@@ -579,6 +580,13 @@ namespace UnityEngine
                     finally { _forced = prev; }
                     child.transform.SetParent(owner.transform, false);
                     if (type == typeof(GameObject)) return child;
+                    if (typeof(UI.Selectable).IsAssignableFrom(type))
+                    {
+                        // As Unity makes a UI button: an Image to draw and click, and a Text child.
+                        child.AddComponent<UI.Image>();
+                        var label = new GameObject("Text", typeof(UI.Text));
+                        label.transform.SetParent(child.transform, false);
+                    }
                     return child.AddComponent(type);
                 }
                 return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;

@@ -60,7 +60,7 @@ namespace LansaNo.App.Manager
 		/// A scene not yet listed is loaded; a listed one triggers Hide, and later scenes are
 		/// unloaded to go back to it.
 		/// </summary>
-		public void Change(string name, bool isSingle = true, object param = null) {
+		public void Change(string name, bool isSingle = false, object param = null) {
 			_ActiveName = name;
 			if (!_SceneList.Any(x => x.Equals(name))) {
 				_StreamScene?.OnNext(new SceneParam { Event = SceneEvent.PreLoad, Name = name });

@@ -29,6 +29,7 @@ namespace LansaNo.App.Network
 				Destroy(gameObject);
 				return;
 			}
+			TimeManager.CreateInstance();
 
 		}
 
