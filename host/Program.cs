@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using UnityEngine.UI;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -27,6 +29,7 @@ namespace LansaNo.Host
             Console.WriteLine($"[host] save folder {save}, game server {server.BaseUrl}");
             Game.Boot(save);
             Engine.Run(1f);
+            var screen = "";
             string line;
             while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             {
@@ -48,7 +51,20 @@ namespace LansaNo.Host
                         Console.WriteLine("[host] commands: tap NAME, wait SECONDS, quit");
                         break;
                 }
+                var shown = Screen();
+                if (shown != screen) Console.WriteLine(screen = shown);
             }
+        }
+
+        /// <summary>The texts the player sees in the scene the game is on.</summary>
+        static string Screen()
+        {
+            var name = Core.Singleton<App.Manager.SceneManager>.Instance?.ActiveName;
+            var texts = SceneManager.GetSceneByName(name).GetRootGameObjects()
+                .SelectMany(x => x.GetComponentsInChildren<Text>())
+                .Where(x => !string.IsNullOrEmpty(x.text))
+                .Select(x => $"{x.name}={x.text}");
+            return $"[screen] {name}: {string.Join(", ", texts)}";
         }
 
         static string Setting(string[] args, string option, string variable)

@@ -42,6 +42,22 @@ namespace LansaNo.Tests
             Engine.Run(seconds);
         }
 
+        /// <summary>Taps the active object of that name, or the given one, as a finger would, and runs the game on.</summary>
+        protected static void Tap(string name, float seconds = 0.5f)
+        {
+            Assert.True(UnityEngine.EventSystems.Pointer.Tap(name), name);
+            Engine.Run(seconds);
+        }
+
+        protected static void Tap(GameObject target, float seconds = 0.5f)
+        {
+            Assert.True(UnityEngine.EventSystems.Pointer.Tap(target), target.name);
+            Engine.Run(seconds);
+        }
+
+        /// <summary>The text shown by the active object at that path, from its scene's root.</summary>
+        protected static string TextOf(string path) => GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+
         /// <summary>The scene the game last changed to.</summary>
         protected static string ActiveScene => Core.Singleton<App.Manager.SceneManager>.Instance.ActiveName;
 

@@ -43,6 +43,10 @@ namespace UnityEngine
 
         internal static event Action AfterUpdate, AfterLateUpdate, AfterFixedUpdate, Resetting;
 
+        /// <summary>The player has the code page encodings (Shift_JIS, ...) that the .NET runtime keeps apart.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void RegisterEncodings() => System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
         internal static SceneData TargetScene => _forced ?? _building ?? _active ?? (_active = NewScene("Untitled"));
         internal static IReadOnlyList<SceneData> Scenes => _scenes;
         internal static SceneData ActiveScene { get => _active; set => _active = value; }
@@ -522,7 +526,7 @@ namespace UnityEngine
                 foreach (var item in (IList)v) list.Add(CopyValue(item, map, all));
                 return list;
             }
-            if (type.IsDefined(typeof(SerializableAttribute), false) && !all)
+            if (type.IsDefined(typeof(SerializableAttribute), false))
             {
                 if (map.TryGetValue(v, out var done)) return done;
                 var copy = Activator.CreateInstance(type, true);
