@@ -112,6 +112,7 @@ namespace UnityEngine
                 if (_inFlight > 0) System.Threading.Thread.Sleep(16);
                 FrameCount++;
                 Time.Advance();
+                Input.BeginFrame();
                 while (_mainThread.TryDequeue(out var action)) Guard(action);
                 var due = _later.Where(x => x.at <= Time.realtimeSinceStartup).ToList();
                 _later.RemoveAll(x => x.at <= Time.realtimeSinceStartup);

@@ -122,6 +122,19 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly bool[] Down = new bool[3], Held = new bool[3], Up = new bool[3];
+        static int _press;
+
+        /// <summary>A finger touches the screen in the next frame and lifts in the one after.</summary>
+        internal static void Press() => _press = 1;
+
+        internal static void BeginFrame()
+        {
+            Down[0] = Up[0] = false;
+            if (_press == 1) Down[0] = Held[0] = true;
+            if (_press == 2) { Held[0] = false; Up[0] = true; }
+            _press = _press == 1 ? 2 : 0;
+        }
+
         public static Vector3 mousePosition { get; set; }
         public static bool GetMouseButtonDown(int button) => Down[button];
         public static bool GetMouseButton(int button) => Held[button];

@@ -77,12 +77,19 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    /// <summary>The finger of the host and the tests: taps the UI as a player would.</summary>
+    /// <summary>
+    /// The finger of the host and the tests: taps the UI as a player would, and the screen under it
+    /// (Input's mouse button goes down and up over the next two frames).
+    /// </summary>
     public static class Pointer
     {
-        /// <summary>Taps the active object of that name in the loaded scenes; false when there is none.</summary>
+        /// <summary>
+        /// Taps the active object of that name in the loaded scenes, or at that "root/child" path;
+        /// false when there is none.
+        /// </summary>
         public static bool Tap(string name)
         {
+            if (name.Contains('/')) return Tap(GameObject.Find(name));
             var targets = Engine.LiveObjects().Where(g => g.name == name && g.activeInHierarchy).ToList();
             var target = targets.FirstOrDefault(g => g.GetComponent<UI.Selectable>() != null) ?? targets.FirstOrDefault();
             return target != null && Tap(target);
@@ -91,6 +98,7 @@ namespace UnityEngine.EventSystems
         public static bool Tap(GameObject target)
         {
             if (target == null || !target.activeInHierarchy) return false;
+            Input.Press();
             var data = new PointerEventData(EventSystem.current) { pointerPress = target };
             ExecuteEvents.Execute<IPointerDownHandler>(target, data, (h, e) => h.OnPointerDown((PointerEventData)e));
             ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, e) => h.OnPointerUp((PointerEventData)e));
