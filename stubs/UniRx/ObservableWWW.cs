@@ -34,6 +34,7 @@ namespace UniRx
         static IObservable<WWW> Send(Func<HttpRequestMessage> request) => Observable.Create<WWW>(observer =>
         {
             var cancel = new CancellationTokenSource();
+            var world = Engine.World;
             var done = 0;
             Action end = () => { if (Interlocked.Exchange(ref done, 1) == 0) Engine.EndRealWork(); };
             Engine.BeginRealWork();
@@ -51,7 +52,7 @@ namespace UniRx
                 Engine.Post(() =>
                 {
                     end();
-                    if (cancel.IsCancellationRequested) return;
+                    if (cancel.IsCancellationRequested || world != Engine.World) return;
                     if (www == null) observer.OnError(error ?? new OperationCanceledException());
                     else if (www.error != null) observer.OnError(new WWWErrorException(www));
                     else

@@ -39,6 +39,9 @@ namespace UnityEngine
         /// <summary>Builds the named scene's objects; set by the host (its scene table).</summary>
         public static Action<string> SceneTable { get; set; }
         public static int FrameCount { get; private set; }
+
+        /// <summary>Counts the worlds Reset has started; what belongs to an earlier one is dropped.</summary>
+        public static int World { get; private set; }
         public static bool QuitRequested { get; internal set; }
 
         internal static event Action AfterUpdate, AfterLateUpdate, AfterFixedUpdate, Resetting;
@@ -74,6 +77,7 @@ namespace UnityEngine
             _assets = new SceneData { Name = "Assets", IsAsset = true, Handle = ++_handles };
             _ddol = new SceneData { Name = "DontDestroyOnLoad", Handle = ++_handles, Loaded = true };
             _inFlight = 0;
+            World++;
             FrameCount = 0;
             QuitRequested = false;
             SceneTable = null;
@@ -100,7 +104,10 @@ namespace UnityEngine
 
         /// <summary>While real work (a network request) is in flight, each frame lasts its real 1/60 s.</summary>
         public static void BeginRealWork() => System.Threading.Interlocked.Increment(ref _inFlight);
-        public static void EndRealWork() => System.Threading.Interlocked.Decrement(ref _inFlight);
+        public static void EndRealWork()
+        {
+            if (System.Threading.Interlocked.Decrement(ref _inFlight) < 0) System.Threading.Interlocked.Exchange(ref _inFlight, 0);
+        }
 
         public static void Run(float seconds) => Step(Mathf.CeilToInt(seconds / FrameSeconds));
 
