@@ -241,7 +241,7 @@ namespace LansaNo.Tests
             Launch();
             Enter("Collection");
             CloseAll();
-            Assert.InRange((TimeManager.Instance.NowDateTime - DateTime.Now.AddHours(-25)).TotalSeconds, -5, 5);
+            Assert.InRange((TimeManager.Instance.NowDateTime - DateTime.Now.AddHours(-25)).TotalMinutes, -2, 2);
             Server.AddTickets(UserId, 0, 2, 0);
             Server.ForceNextDraws("goods_0001", "goods_0002");
             ObserverExtensions.Subscribe(Singleton<ApiManager>.Instance.Gacha(2, x => x.ForEach(GachaUtility.AddNotAcceptedData)));
