@@ -260,6 +260,24 @@ namespace LansaNo.Tests
         }
 
         [Fact]
+        public void TopChecksTheVersionOnceAndAnUpdateOpensTheStorePage()
+        {
+            App.Config.IsCheckVersion = false;
+            Server.LatestAppVersion = 2;
+            Launch();
+            Launch();
+            Engine.Run(1f);
+            Assert.Equal("新しいバージョンがあります。アップデートしてください。", TextOf("UIManager(Clone)/MessagePopup/Root/_TextMessage"));
+            Tap("_BtnCenter");
+            Assert.Equal($"{Server.BaseUrl}store/android", Application.OpenedUrls.Last());
+            Assert.NotNull(Open<MessagePopup>());
+
+            Launch();
+            Engine.Run(1f);
+            Assert.Single(Server.Requests, "get_version_checks");
+        }
+
+        [Fact]
         public void WebviewButtonsOpenTheRulesInquiryAndLegalPagesAndCloseHidesThem()
         {
             Launch();
