@@ -57,7 +57,6 @@ namespace UniRx.Triggers
     public class ObservableUpdateTrigger : MessageTrigger<Unit> { void Update() => Raise(Unit.Default); }
     public class ObservableLateUpdateTrigger : MessageTrigger<Unit> { void LateUpdate() => Raise(Unit.Default); }
     public class ObservableFixedUpdateTrigger : MessageTrigger<Unit> { void FixedUpdate() => Raise(Unit.Default); }
-    public class ObservableEnableTrigger : MessageTrigger<Unit> { void OnEnable() => Raise(Unit.Default); }
     public class ObservableDisableTrigger : MessageTrigger<Unit> { void OnDisable() => Raise(Unit.Default); }
     public class ObservableTriggerEnter2DTrigger : MessageTrigger<Collider2D> { void OnTriggerEnter2D(Collider2D other) => Raise(other); }
     public class ObservableTriggerStay2DTrigger : MessageTrigger<Collider2D> { void OnTriggerStay2D(Collider2D other) => Raise(other); }
@@ -110,7 +109,6 @@ namespace UniRx.Triggers
         public static IObservable<Unit> UpdateAsObservable(this GameObject go) => UpdateAsObservable(go.transform);
         public static IObservable<Unit> LateUpdateAsObservable(this Component c) => On<ObservableLateUpdateTrigger, Unit>(c);
         public static IObservable<Unit> FixedUpdateAsObservable(this Component c) => On<ObservableFixedUpdateTrigger, Unit>(c);
-        public static IObservable<Unit> OnEnableAsObservable(this Component c) => On<ObservableEnableTrigger, Unit>(c);
         public static IObservable<Unit> OnDisableAsObservable(this Component c) => On<ObservableDisableTrigger, Unit>(c);
         public static IObservable<Collider2D> OnTriggerEnter2DAsObservable(this Component c) => On<ObservableTriggerEnter2DTrigger, Collider2D>(c);
         public static IObservable<Collider2D> OnTriggerStay2DAsObservable(this Component c) => On<ObservableTriggerStay2DTrigger, Collider2D>(c);

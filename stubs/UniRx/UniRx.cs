@@ -76,7 +76,6 @@ namespace UniRx
     public class Subject<T> : IObserver<T>, IObservable<T>, IDisposable
     {
         readonly System.Reactive.Subjects.Subject<T> _subject = new System.Reactive.Subjects.Subject<T>();
-        public bool HasObservers => _subject.HasObservers;
         public void OnNext(T value) => _subject.OnNext(value);
         public void OnError(Exception error) => _subject.OnError(error);
         public void OnCompleted() => _subject.OnCompleted();
@@ -84,19 +83,9 @@ namespace UniRx
         public void Dispose() => _subject.Dispose();
     }
 
-    public interface IReadOnlyReactiveProperty<T> : IObservable<T>
-    {
-        T Value { get; }
-    }
-
-    public interface IReactiveProperty<T> : IReadOnlyReactiveProperty<T>
-    {
-        new T Value { get; set; }
-    }
-
     /// <summary>A value that sends its changes; a new subscriber gets the current value first.</summary>
     [Serializable]
-    public class ReactiveProperty<T> : IReactiveProperty<T>, IDisposable
+    public class ReactiveProperty<T> : IObservable<T>, IDisposable
     {
         T _value;
         readonly Subject<T> _changed = new Subject<T>();
@@ -143,9 +132,6 @@ namespace UniRx
         public override string ToString() => _value?.ToString() ?? "null";
     }
 
-    [Serializable] public class BoolReactiveProperty : ReactiveProperty<bool> { public BoolReactiveProperty() { } public BoolReactiveProperty(bool v) : base(v) { } }
-    [Serializable] public class IntReactiveProperty : ReactiveProperty<int> { public IntReactiveProperty() { } public IntReactiveProperty(int v) : base(v) { } }
-
     public static class Disposable
     {
         sealed class AnonymousDisposable : IDisposable
@@ -162,32 +148,6 @@ namespace UniRx
 
         public static readonly IDisposable Empty = new AnonymousDisposable(null);
         public static IDisposable Create(Action disposeAction) => new AnonymousDisposable(disposeAction);
-    }
-
-    public sealed class CompositeDisposable : IDisposable
-    {
-        readonly List<IDisposable> _items = new List<IDisposable>();
-        public bool IsDisposed { get; private set; }
-        public int Count => _items.Count;
-
-        public void Add(IDisposable item)
-        {
-            if (IsDisposed) item.Dispose();
-            else _items.Add(item);
-        }
-
-        public void Clear()
-        {
-            var items = _items.ToList();
-            _items.Clear();
-            items.ForEach(x => x.Dispose());
-        }
-
-        public void Dispose()
-        {
-            IsDisposed = true;
-            Clear();
-        }
     }
 
     /// <summary>Yields in a coroutine until the observable completes; its last value is the Result.</summary>
@@ -430,12 +390,6 @@ namespace UniRx
 
         public static T AddTo<T>(this T disposable, Component component) where T : IDisposable
             => AddTo(disposable, component == null ? null : component.gameObject);
-
-        public static T AddTo<T>(this T disposable, CompositeDisposable container) where T : IDisposable
-        {
-            container.Add(disposable);
-            return disposable;
-        }
     }
 
     public static class UnityUIComponentExtensions

@@ -44,7 +44,7 @@ namespace UnityEngine
         public static int World { get; private set; }
         public static bool QuitRequested { get; internal set; }
 
-        internal static event Action AfterUpdate, AfterLateUpdate, AfterFixedUpdate, Resetting;
+        internal static event Action AfterUpdate, Resetting;
 
         /// <summary>The player has the code page encodings (Shift_JIS, ...) that the .NET runtime keeps apart.</summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
@@ -52,7 +52,6 @@ namespace UnityEngine
 
         internal static SceneData TargetScene => _forced ?? _building ?? _active ?? (_active = NewScene("Untitled"));
         internal static IReadOnlyList<SceneData> Scenes => _scenes;
-        internal static SceneData ActiveScene { get => _active; set => _active = value; }
 
         static SceneData NewScene(string name)
         {
@@ -131,13 +130,11 @@ namespace UnityEngine
                 RunStarts();
                 Broadcast("FixedUpdate");
                 Guard(Physics2D.Step);
-                Guard(() => AfterFixedUpdate?.Invoke());
                 RunStarts();
                 Broadcast("Update");
                 RunCoroutines();
                 Guard(() => AfterUpdate?.Invoke());
                 Broadcast("LateUpdate");
-                Guard(() => AfterLateUpdate?.Invoke());
                 Broadcast("OnGUI");
                 EndOfFrame();
             }

@@ -5,7 +5,6 @@ using System;
 namespace UnityEngine.Playables
 {
     public enum PlayState { Paused, Playing }
-    public enum DirectorWrapMode { Hold, Loop, None }
 
     public class PlayableDirector : MonoBehaviour
     {
@@ -17,7 +16,6 @@ namespace UnityEngine.Playables
         public double duration { get; set; } = 1.0;
         public double time { get; set; }
         public PlayState state { get; private set; }
-        public DirectorWrapMode extrapolationMode { get; set; } = DirectorWrapMode.None;
 
         void Start() { if (playOnAwake) Play(); }
 

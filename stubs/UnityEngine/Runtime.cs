@@ -18,11 +18,9 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = Engine.FrameSeconds;
-        public static float fixedUnscaledDeltaTime => Engine.FrameSeconds;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad => time;
         public static int frameCount => Engine.FrameCount;
         public static float timeScale { get => _timeScale; set => _timeScale = Math.Max(0, value); }
 
@@ -46,19 +44,14 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static void Log(object message) => Application.Raise(message?.ToString() ?? "Null", "", LogType.Log);
         public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Application.Raise(message?.ToString(), "", LogType.Warning);
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Application.Raise(message?.ToString(), "", LogType.Error);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Application.Raise($"{e.GetType().Name}: {e.Message}", e.StackTrace, LogType.Exception);
         public static void Assert(bool condition, object message = null) { if (!condition) Application.Raise("Assertion failed " + message, "", LogType.Assert); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
     }
 
     public enum SystemLanguage
@@ -79,15 +72,10 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
         public static string persistentDataPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "save");
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string version { get; set; } = "1.0.0";
         public static string identifier => "com.lansano.game";
-        public static string productName => "LansaNo";
         public static int targetFrameRate { get; set; } = 30;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
         /// <summary>The device's language; a test or the host may set it.</summary>
@@ -102,21 +90,13 @@ namespace UnityEngine
         internal static void Raise(string condition, string stack, LogType type) => logMessageReceived?.Invoke(condition, stack, type);
     }
 
-    public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3, AutoRotation = 5 }
-
     public static class Screen
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
         public static float dpi { get; set; } = 420;
         public static Rect safeArea => new Rect(0, 0, width, height);
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-        public static int sleepTimeout { get; set; }
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; }
-
-    public enum KeyCode { None, Escape = 27, Space = 32 }
 
     /// <summary>The pointer, pressed by the host or a test as a finger would.</summary>
     public static class Input
@@ -139,10 +119,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => Down[button];
         public static bool GetMouseButton(int button) => Held[button];
         public static bool GetMouseButtonUp(int button) => Up[button];
-        public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKey(KeyCode key) => false;
-        public static int touchCount => Held[0] ? 1 : 0;
-        public static bool multiTouchEnabled { get; set; }
     }
 
     public static class PlayerPrefs
@@ -170,12 +146,9 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is JsonValue j && j.TryGetValue(out int i) ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) && v is JsonValue j && j.TryGetValue(out float f) ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is JsonValue j && j.TryGetValue(out string s) ? s : defaultValue;
         public static void SetInt(string key, int value) => Values[key] = JsonValue.Create(value);
-        public static void SetFloat(string key, float value) => Values[key] = JsonValue.Create(value);
         public static void SetString(string key, string value) => Values[key] = JsonValue.Create(value);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
@@ -225,12 +198,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float h = 8) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute(int a = 3, int b = 3) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute(int l = 3) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : PropertyAttribute
     {
         public RangeAttribute(float min, float max) { }
@@ -239,8 +206,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
     }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute
     {
@@ -249,8 +214,6 @@ namespace UnityEngine
         public RequireComponent(Type t0, Type t1) { m_Type0 = t0; m_Type1 = t1; }
         public RequireComponent(Type t0, Type t1, Type t2) { m_Type0 = t0; m_Type1 = t1; m_Type2 = t2; }
     }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string n) { } }
     public abstract class PropertyAttribute : Attribute { }
 }
 
@@ -285,14 +248,5 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
         public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke(T0 arg) { foreach (var l in _listeners.ToList()) l(arg); }
-    }
-}
-
-namespace UnityEngine.Assertions
-{
-    public static class Assert
-    {
-        public static void IsTrue(bool condition, string message = null) => Debug.Assert(condition, message);
-        public static void IsNotNull(object value, string message = null) => Debug.Assert(value != null, message);
     }
 }
