@@ -39,8 +39,7 @@ namespace GameServer
         string _maintenance;
         int _exchangeConsoleCount;
         int _latestAppVersion = 1;
-        string _versionNotice;
-        Random _random = new Random();
+        readonly Random _random = new Random();
 
         // ---- knobs ----
 
@@ -58,20 +57,11 @@ namespace GameServer
         /// <summary>The newest app version. A lower app_version in get_version_checks gets action 2 (update).</summary>
         public int LatestAppVersion { get { lock (_gate) return _latestAppVersion; } set { lock (_gate) _latestAppVersion = value; } }
 
-        /// <summary>Non-null: an up-to-date app gets action 1 (message) with this text.</summary>
-        public string VersionNotice { get { lock (_gate) return _versionNotice; } set { lock (_gate) _versionNotice = value; } }
-
-        /// <summary>Source of the draws; set a seeded one for repeatable draws.</summary>
-        public Random Random { get { lock (_gate) return _random; } set { lock (_gate) _random = value ?? new Random(); } }
-
         /// <summary>Starts a campaign: get_campaign returns it and "game_console" can be drawn.</summary>
         public void SetCampaign(int id, string consoleName, string message, int consoleType)
         {
             lock (_gate) _campaign = new Campaign { Id = id, ConsoleName = consoleName, Message = message, ConsoleType = consoleType };
         }
-
-        /// <summary>Ends the campaign: get_campaign returns "campaign":null.</summary>
-        public void ClearCampaign() { lock (_gate) _campaign = null; }
 
         /// <summary>Sets a user's status: "active", "suspended" or "banned".</summary>
         public void SetUserStatus(int userId, string status)
@@ -116,14 +106,8 @@ namespace GameServer
 
         public int GetMedals(int userId) { lock (_gate) return Known(userId).Medals; }
 
-        /// <summary>Codes the user owns: voice images, and goods won and not cancelled. Sorted.</summary>
-        public IReadOnlyList<string> GetOwnedCodes(int userId) { lock (_gate) return Owned(Known(userId)).OrderBy(c => c, StringComparer.Ordinal).ToList(); }
-
         /// <summary>Capsule ids of goods released by post_cancel_present, in order.</summary>
         public IReadOnlyList<int> GetCancelledCapsuleIds(int userId) { lock (_gate) return Known(userId).Cancelled.ToList(); }
-
-        /// <summary>Distinct login days in the current Monday-Sunday week, up to today (by Clock).</summary>
-        public int GetLoginCount(int userId) { lock (_gate) return LoginCount(Known(userId), _clock().Date); }
 
         /// <summary>The "mode" of every api request received, in order ("" when missing).</summary>
         public IReadOnlyList<string> Requests { get { lock (_gate) return _requests.ToList(); } }
@@ -440,11 +424,6 @@ namespace GameServer
             {
                 action = 2;
                 message = "新しいバージョンがあります。アップデートしてください。";
-            }
-            else if (!string.IsNullOrEmpty(_versionNotice))
-            {
-                action = 1;
-                message = _versionNotice;
             }
             // urls is a JSON text inside a string; the client parses it again.
             var urls = new JsonObject { ["android"] = BaseUrl + "store/android", ["ios"] = BaseUrl + "store/ios" }.ToJsonString(JsonOptions);
