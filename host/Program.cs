@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -12,7 +13,8 @@ namespace LansaNo.Host
 {
     /// <summary>
     /// Starts the game server stand-in and the game, and reads the player's finger from standard
-    /// input: "tap NAME", "wait SECONDS", "quit". The save folder is --save DIR, or LANSANO_SAVE,
+    /// input: "tap NAME [N]", "wait SECONDS", "offline" / "online" (the server goes away and comes
+    /// back), "quit". The save folder is --save DIR, or LANSANO_SAVE,
     /// or ./save; the server's port is --port N, or LANSANO_PORT, or a free one.
     /// </summary>
     public static class Program
@@ -37,18 +39,25 @@ namespace LansaNo.Host
                 switch (parts[0])
                 {
                     case "tap" when parts.Length == 2:
-                        Console.WriteLine(Pointer.Tap(parts[1]) ? $"[tap] {parts[1]}" : $"[tap] nothing named {parts[1]}");
+                        var (name, n) = Nth(parts[1]);
+                        Console.WriteLine(Pointer.Tap(name, n) ? $"[tap] {parts[1]}" : $"[tap] nothing named {parts[1]}");
                         Engine.Step();
                         break;
                     case "wait" when parts.Length == 2 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds):
                         Engine.Run(seconds);
+                        break;
+                    case "offline":
+                        server.Stop();
+                        break;
+                    case "online":
+                        server.Start();
                         break;
                     case "quit":
                         return;
                     case "":
                         break;
                     default:
-                        Console.WriteLine("[host] commands: tap NAME, wait SECONDS, quit");
+                        Console.WriteLine("[host] commands: tap NAME [N], wait SECONDS, offline, online, quit");
                         break;
                 }
                 var shown = Screen();
@@ -56,16 +65,30 @@ namespace LansaNo.Host
             }
         }
 
-        /// <summary>The texts the player sees in the scene the game is on.</summary>
+        /// <summary>"NAME N" is the N-th object of that name; "NAME" the first.</summary>
+        static (string, int) Nth(string target)
+        {
+            var last = target.LastIndexOf(' ');
+            return last > 0 && int.TryParse(target.Substring(last + 1), out var n) ? (target.Substring(0, last), n) : (target, 1);
+        }
+
+        /// <summary>
+        /// The texts the player sees in the scene the game is on, then those of each popup that is
+        /// shown.
+        /// </summary>
         static string Screen()
         {
             var name = Core.Singleton<App.Manager.SceneManager>.Instance?.ActiveName;
-            var texts = SceneManager.GetSceneByName(name).GetRootGameObjects()
+            var popups = UnityEngine.Object.FindObjectsOfType<Core.UI.UIBase>().Where(x => x.IsShow).ToList();
+            var scene = SceneManager.GetSceneByName(name).GetRootGameObjects()
                 .SelectMany(x => x.GetComponentsInChildren<Text>())
-                .Where(x => !string.IsNullOrEmpty(x.text))
-                .Select(x => $"{x.name}={x.text}");
-            return $"[screen] {name}: {string.Join(", ", texts)}";
+                .Where(x => !popups.Contains(x.GetComponentInParent<Core.UI.UIBase>()));
+            var shown = popups.Select(x => $" | {x.GetType().Name}: {Texts(x.GetComponentsInChildren<Text>())}");
+            return $"[screen] {name}: {Texts(scene)}{string.Concat(shown)}";
         }
+
+        static string Texts(IEnumerable<Text> texts)
+            => string.Join(", ", texts.Where(x => !string.IsNullOrEmpty(x.text)).Select(x => $"{x.name}={x.text}"));
 
         static string Setting(string[] args, string option, string variable)
         {

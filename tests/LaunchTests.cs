@@ -32,6 +32,18 @@ namespace LansaNo.Tests
         }
 
         [Fact]
+        public void AnUnreadableSaveStartsAsAFirstRun()
+        {
+            Directory.CreateDirectory(Folder);
+            File.WriteAllBytes(Path.Combine(Folder, "save.dat"), Enumerable.Range(0, 100).Select(i => (byte)(i * 37)).ToArray());
+            Launch();
+
+            Assert.Equal($"Stage{FirstEasyStage}", ActiveScene);
+            Assert.Equal(500, SaveManager.Instance.Game.Stage.Count);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void RelaunchGoesToTop()
         {
             Launch();

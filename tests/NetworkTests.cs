@@ -93,8 +93,17 @@ namespace LansaNo.Tests
             Server.Stop();
             Enter("Collection");
             Engine.Run(1f);
-            Assert.Equal("通信エラーが発生しました（unknown）", TextOf("UIManager(Clone)/Error/Root/_TextMessage"));
+            for (var retry = 0; retry < 2; retry++)
+            {
+                Assert.Equal("通信エラーが発生しました（unknown）", TextOf(ErrorText));
+                Tap("ButtonDecide", 1f);
+            }
+            Tap("ButtonCancel");
+            Assert.Equal("Menu", ActiveScene);
 
+            Enter("Collection");
+            Engine.Run(1f);
+            Tap("ButtonDecide", 1f);
             Server.Start();
             Tap("ButtonDecide");
             CloseAll();
@@ -112,10 +121,12 @@ namespace LansaNo.Tests
             Server.SetUserStatus(UserId, "banned");
             Enter("Collection");
             Engine.Run(1f);
-            Assert.Equal("通信エラーが発生しました（6）", TextOf("UIManager(Clone)/Error/Root/_TextMessage"));
+            Assert.Equal("通信エラーが発生しました（6）", TextOf(ErrorText));
             Tap("ButtonCancel");
             Assert.Equal("Menu", ActiveScene);
         }
+
+        const string ErrorText = "UIManager(Clone)/Error/Root/_TextMessage";
 
         [Fact]
         public void TheFirstConnectOfADayShowsTheCalendarAndTheRewardTheServerCredits()
@@ -283,14 +294,13 @@ namespace LansaNo.Tests
             Launch();
             Enter("Collection");
             CloseAll();
+            Singleton<App.Manager.SceneManager>.Instance.Change("Menu");
+            Engine.Run(1f);
             var view = UnityEngine.Object.FindObjectOfType<WebViewObject>();
-            foreach (var (type, page) in new[] { (3, "mode=info&target=rules"), (1, $"mode=inquiry&user_id={UserId}"),
-                (2, "mode=info&target=notation_based_on_speified_commercial_transaction_law") })
+            foreach (var (button, page) in new[] { ("Tos", "mode=info&target=rules"), ("Inquiry", $"mode=inquiry&user_id={UserId}"),
+                ("Nbosctl", "mode=info&target=notation_based_on_speified_commercial_transaction_law"),
+                ("GoodsList", "mode=info&target=present_rates&gacha_id=1") })
             {
-                var button = new GameObject("Page" + type, typeof(Image), typeof(Button));
-                var show = button.AddComponent<ShowWebview>();
-                show.Set("_Type", Enum.ToObject(show.GetType().GetNestedType("Type", System.Reflection.BindingFlags.NonPublic), type));
-                Engine.Step();
                 Tap(button);
                 Assert.Equal($"{Server.BaseUrl}content/?{page}", view.LoadedUrls.Last());
                 Assert.True(view.Visible);

@@ -62,16 +62,13 @@ namespace LansaNo.Tests
         public void MuteButtonTogglesTheSoundAndKeepsItInPlayerPrefs()
         {
             Launch();
-            var button = new GameObject("Mute", typeof(Image), typeof(Button));
-            var icon = new GameObject("Image", typeof(Image));
-            icon.transform.SetParent(button.transform);
-            button.AddComponent<MuteSound>()._Sprite = new[] { new Sprite { name = "on" }, new Sprite { name = "off" } };
-            Engine.Step();
-            Assert.Equal("on", icon.GetComponent<Image>().sprite.name);
+            Launch();
+            var icon = GameObject.Find("Top/MuteSound/Image").GetComponent<Image>();
+            Assert.Equal("Mute0", icon.sprite.name);
 
-            Tap("Mute");
+            Tap("MuteSound");
             Assert.True(SoundManager.Instance.Mute);
-            Assert.Equal("off", icon.GetComponent<Image>().sprite.name);
+            Assert.Equal("Mute1", icon.sprite.name);
             Assert.True(SoundManager.Instance.GetComponent<AudioSource>().mute);
 
             Launch();
@@ -88,7 +85,7 @@ namespace LansaNo.Tests
             try
             {
                 foreach (var (language, text, sprite) in new[] { (SystemLanguage.English, "Under maintenance", "en"),
-                    (SystemLanguage.Japanese, "メンテナンス中です", "ja"), (SystemLanguage.Korean, "メンテナンス中です", "kr") })
+                    (SystemLanguage.Japanese, "メンテナンス中です", "ja"), (SystemLanguage.Korean, "Under maintenance", "kr") })
                 {
                     Application.systemLanguage = language;
                     Launch();

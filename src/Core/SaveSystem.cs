@@ -46,13 +46,21 @@ namespace LansaNo.Core
 
         /// <summary>
         /// Reads the save file when there is one; CompletedLoad runs either way, so a first run is
-        /// completed too.
+        /// completed too. An unreadable file (another key, cut short) leaves the fresh data, as on
+        /// a first run.
         /// </summary>
         public void Load()
         {
             if (File.Exists(FilePath))
             {
-                LoadJson(Decrypt(File.ReadAllBytes(FilePath)));
+                try
+                {
+                    LoadJson(Decrypt(File.ReadAllBytes(FilePath)));
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("Unreadable save file, starting afresh: " + e.Message);
+                }
             }
             CompletedLoad();
         }

@@ -7,11 +7,12 @@ namespace LansaNo.Utility
 
     /// <summary>
     /// The game's text table, by language and key (a JSON text asset: {"Japanese": {"Key": "text"}}).
-    /// Get answers in the device language, else in Japanese, else the key itself: never null.
+    /// Get answers in the device language, else in English (as TextSetter and ImageSetter
+    /// fall back), else the key itself: never null.
     /// </summary>
     public class TextData : MonoBehaviour
     {
-        const string DefaultLanguage = "Japanese";
+        const string DefaultLanguage = "English";
 
         [SerializeField] TextAsset _Table = null;
 

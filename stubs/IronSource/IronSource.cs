@@ -2,7 +2,7 @@
 // events are raised on the main thread in a later frame, in the order the network sends them (a
 // rewarded video: opened, rewarded after VideoSeconds, closed half a second later, then its
 // availability).
-// It records what was shown.
+// It records what was shown and logs it (Debug.Log), so the host's player sees each ad.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -70,10 +70,10 @@ public static class IronSourceEvents
 
     internal static void Send(Action raise, float seconds = 0) => Engine.Post(raise, seconds);
     internal static void VideoOpened() => Send(() => onRewardedVideoAdOpenedEvent?.Invoke());
-    internal static void VideoClosed(float seconds) => Send(() => onRewardedVideoAdClosedEvent?.Invoke(), seconds);
-    internal static void VideoRewarded(IronSourcePlacement p, float seconds) => Send(() => onRewardedVideoAdRewardedEvent?.Invoke(p), seconds);
+    internal static void VideoClosed(float seconds) => Send(() => { Debug.Log("[ad] rewarded video closed"); onRewardedVideoAdClosedEvent?.Invoke(); }, seconds);
+    internal static void VideoRewarded(IronSourcePlacement p, float seconds) => Send(() => { Debug.Log("[ad] rewarded"); onRewardedVideoAdRewardedEvent?.Invoke(p); }, seconds);
     internal static void VideoAvailability(bool available, float seconds = 0) => Send(() => onRewardedVideoAvailabilityChangedEvent?.Invoke(available), seconds);
-    internal static void InterstitialClosed() => Send(() => onInterstitialAdClosedEvent?.Invoke());
+    internal static void InterstitialClosed() => Send(() => { Debug.Log("[ad] interstitial closed"); onInterstitialAdClosedEvent?.Invoke(); });
     internal static void BannerLoaded() => Send(() => onBannerAdLoadedEvent?.Invoke());
 }
 
@@ -116,6 +116,7 @@ public class IronSource
     {
         if (!_videoReady) return;
         VideosShown++;
+        Debug.Log("[ad] rewarded video shows");
         _videoReady = false;
         IronSourceEvents.VideoAvailability(false);
         IronSourceEvents.VideoOpened();
@@ -132,6 +133,7 @@ public class IronSource
         if (!_interstitialReady) return;
         _interstitialReady = false;
         InterstitialsShown++;
+        Debug.Log("[ad] interstitial shows");
         IronSourceEvents.InterstitialClosed();
     }
 
@@ -145,9 +147,16 @@ public class IronSource
     {
         BannerDisplays++;
         BannerVisible = true;
+        Debug.Log("[ad] banner shows");
     }
 
-    public void hideBanner() => BannerVisible = false;
-    public void destroyBanner() => BannerVisible = false;
+    public void hideBanner() => HideBanner("hidden");
+    public void destroyBanner() => HideBanner("destroyed");
+
+    void HideBanner(string how)
+    {
+        if (BannerVisible) Debug.Log("[ad] banner " + how);
+        BannerVisible = false;
+    }
     public void onApplicationPause(bool isPaused) => Paused = isPaused;
 }

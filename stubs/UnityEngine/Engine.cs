@@ -151,6 +151,10 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> LiveObjects()
             => _objects.Where(g => !g._destroyed && g._scene != null && !g._scene.IsAsset && !g._scene.Building).ToList();
 
+        /// <summary>The live objects of the loaded scenes, then those kept across loads, depth first.</summary>
+        internal static IEnumerable<GameObject> InHierarchyOrder()
+            => _scenes.Where(s => !s.Building).Append(_ddol).SelectMany(Roots).SelectMany(Tree).ToList();
+
         internal static IEnumerable<T> FindObjectsOfType<T>() where T : Object
         {
             foreach (var go in LiveObjects())

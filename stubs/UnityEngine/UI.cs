@@ -74,15 +74,19 @@ namespace UnityEngine.EventSystems
     public static class Pointer
     {
         /// <summary>
-        /// Taps the active object of that name in the loaded scenes, or at that "root/child" path;
-        /// false when there is none.
+        /// Taps the n-th active object of that name in the loaded scenes, in the order the scenes
+        /// hold them (buttons first), or the object at that "root/child" path; false when there is
+        /// none.
         /// </summary>
-        public static bool Tap(string name)
+        public static bool Tap(string name, int n = 1) => Tap(Find(name, n));
+
+        /// <summary>The object that Tap(name, n) taps.</summary>
+        public static GameObject Find(string name, int n = 1)
         {
-            if (name.Contains('/')) return Tap(GameObject.Find(name));
-            var targets = Engine.LiveObjects().Where(g => g.name == name && g.activeInHierarchy).ToList();
-            var target = targets.FirstOrDefault(g => g.GetComponent<UI.Selectable>() != null) ?? targets.FirstOrDefault();
-            return target != null && Tap(target);
+            if (name.Contains('/')) return n == 1 ? GameObject.Find(name) : null;
+            var targets = Engine.InHierarchyOrder().Where(g => g.name == name && g.activeInHierarchy).ToList();
+            var buttons = targets.Where(g => g.GetComponent<UI.Selectable>() != null).ToList();
+            return (buttons.Count > 0 ? buttons : targets).ElementAtOrDefault(n - 1);
         }
 
         public static bool Tap(GameObject target)

@@ -1,5 +1,5 @@
 // Stand-in for the unity-webview plug-in's WebViewObject: no browser; it records the URLs it
-// loads, the scripts it is asked to run and its visibility, and hands the page's messages back to
+// loads (and logs them), the scripts it is asked to run and its visibility, and hands the page's messages back to
 // the game through Receive (as a page's Unity.call would).
 using System;
 using System.Collections.Generic;
@@ -26,11 +26,16 @@ public class WebViewObject : MonoBehaviour
     {
         var full = new Uri(new Uri(UniRx.ObservableWWW.BaseUrl), url).ToString();
         LoadedUrls.Add(full);
+        Debug.Log("[webview] loads " + full);
         _loaded?.Invoke(full);
     }
 
     public void EvaluateJS(string js) => Scripts.Add(js);
-    public void SetVisibility(bool visible) => Visible = visible;
+    public void SetVisibility(bool visible)
+    {
+        if (visible != Visible) Debug.Log(visible ? "[webview] shown" : "[webview] hidden");
+        Visible = visible;
+    }
     public bool GetVisibility() => Visible;
     public void SetMargins(int left, int top, int right, int bottom) { }
 

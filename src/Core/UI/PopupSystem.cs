@@ -1,6 +1,7 @@
 namespace LansaNo.Core.UI
 {
     using System;
+    using System.Collections.Generic;
     using UniRx;
     using UnityEngine;
     using UnityEngine.Events;
@@ -15,8 +16,13 @@ namespace LansaNo.Core.UI
         UnityAction _Close;
         UnityAction _Decide;
         UnityAction _Cancel;
+        UnityAction _Closed;
+        bool _IsClosed;
 
         public UIBase UIBase { get; set; }
+
+        /// <summary>True from the popup's Close until its fade-out has ended.</summary>
+        public bool IsClosing => UIBase != null && !UIBase.IsShow && !_IsClosed;
 
         public PopupParam SetParam<T>(T param)
         {
@@ -49,7 +55,15 @@ namespace LansaNo.Core.UI
 
         /// <summary>No caller sets an open action; the popup calls this when its fade-in ends.</summary>
         public void CallOpen() { }
-        public void CallClose() => _Close?.Invoke();
+        public void CallClose()
+        {
+            _IsClosed = true;
+            _Close?.Invoke();
+            _Closed?.Invoke();
+        }
+
+        /// <summary>Runs the action once this param's popup has closed.</summary>
+        public void OnClosed(UnityAction action) => _Closed += action;
         public void CallDecide() => _Decide?.Invoke();
         public void CallCancel() => _Cancel?.Invoke();
     }
@@ -67,13 +81,24 @@ namespace LansaNo.Core.UI
         }
 
         readonly Subject<PopupRequest> _StreamPopup = new Subject<PopupRequest>();
+        readonly Dictionary<string, PopupParam> _Shown = new Dictionary<string, PopupParam>();
 
         public IObservable<PopupRequest> StreamPopup => _StreamPopup;
 
-        /// <summary>Returns the param the popup opens with: the one given, or a new one.</summary>
+        /// <summary>
+        /// Returns the param the popup opens with: the one given, or a new one. A popup asked to
+        /// open while it is still closing opens the frame after its close is done.
+        /// </summary>
         public PopupParam Show(string name, PopupParam param = null)
         {
             param = param ?? new PopupParam();
+            PopupParam shown;
+            if (_Shown.TryGetValue(name, out shown) && shown.IsClosing)
+            {
+                shown.OnClosed(() => Observable.NextFrame().Subscribe(_ => Show(name, param)).AddTo(this));
+                return param;
+            }
+            _Shown[name] = param;
             _StreamPopup.OnNext(new PopupRequest { Param0 = name, Param1 = param });
             return param;
         }
