@@ -13,7 +13,8 @@ namespace LansaNo.Host
 {
     /// <summary>
     /// Starts the game server stand-in and the game, and reads the player's finger from standard
-    /// input: "tap NAME [N]", "wait SECONDS", "offline" / "online" (the server goes away and comes
+    /// input: "tap NAME [N]", "press NAME [N]" and "release NAME [N]" (a finger held on a button),
+    /// "wait SECONDS", "offline" / "online" (the server goes away and comes
     /// back), "quit". The save folder is --save DIR, or LANSANO_SAVE,
     /// or ./save; the server's port is --port N, or LANSANO_PORT, or a free one.
     /// </summary>
@@ -43,6 +44,14 @@ namespace LansaNo.Host
                         Console.WriteLine(Pointer.Tap(name, n) ? $"[tap] {parts[1]}" : $"[tap] nothing named {parts[1]}");
                         Engine.Step();
                         break;
+                    case "press" when parts.Length == 2:
+                    case "release" when parts.Length == 2:
+                        var (held, index) = Nth(parts[1]);
+                        var target = Pointer.Find(held, index);
+                        var done = parts[0] == "press" ? Pointer.Press(target) : Pointer.Release(target);
+                        Console.WriteLine(done ? $"[{parts[0]}] {parts[1]}" : $"[{parts[0]}] nothing named {parts[1]}");
+                        Engine.Step();
+                        break;
                     case "wait" when parts.Length == 2 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds):
                         Engine.Run(seconds);
                         break;
@@ -57,7 +66,7 @@ namespace LansaNo.Host
                     case "":
                         break;
                     default:
-                        Console.WriteLine("[host] commands: tap NAME [N], wait SECONDS, offline, online, quit");
+                        Console.WriteLine("[host] commands: tap NAME [N], press NAME [N], release NAME [N], wait SECONDS, offline, online, quit");
                         break;
                 }
                 var shown = Screen();

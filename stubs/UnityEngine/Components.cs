@@ -199,7 +199,7 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "vsPlayer", "Hidden" };
         public static int NameToLayer(string name) => Array.IndexOf(Names, name);
         public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] : "";
     }

@@ -224,6 +224,15 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Calls the message on each script of the object that has woken, as Unity's physics does.</summary>
+        internal static void SendMessage(GameObject go, string name, object arg)
+        {
+            foreach (var c in go._components.ToList())
+            {
+                if (c._awoken && !c._destroyed) Invoke(c, name, new[] { arg });
+            }
+        }
+
         internal static void ComponentAdded(Component c)
         {
             if (_copying > 0 || !Running(c.gameObject) || !c.gameObject.activeInHierarchy) return;

@@ -40,13 +40,32 @@ namespace UnityEngine.EventSystems
         public int pixelDragThreshold { get; set; } = 10;
     }
 
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+
+    /// <summary>Calls the entries set for each pointer event, as the inspector sets them.</summary>
     public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler
     {
-        public virtual void OnPointerDown(PointerEventData eventData) { }
-        public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void OnPointerClick(PointerEventData eventData) { }
-        public virtual void OnPointerEnter(PointerEventData eventData) { }
-        public virtual void OnPointerExit(PointerEventData eventData) { }
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers { get; set; } = new List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (var entry in triggers.Where(x => x.eventID == id).ToList()) entry.callback.Invoke(eventData);
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
+        public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
+        public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
     }
 
     public static class ExecuteEvents
@@ -89,14 +108,41 @@ namespace UnityEngine.EventSystems
             return (buttons.Count > 0 ? buttons : targets).ElementAtOrDefault(n - 1);
         }
 
+        /// <summary>
+        /// The finger goes down on the object and lifts after the next frame's Update, as a short
+        /// tap does (so a button clicks then).
+        /// </summary>
         public static bool Tap(GameObject target)
         {
+            if (!Press(target, Input.Press)) return false;
+            Engine.Post(() => Release(target, null), 2 * Engine.FrameSeconds);
+            return true;
+        }
+
+        /// <summary>The finger goes down on the object and stays there (pointer enter and down) until Release.</summary>
+        public static bool Press(GameObject target) => Press(target, Input.Hold);
+
+        /// <summary>The finger held on the object lifts (pointer up, click and exit).</summary>
+        public static bool Release(GameObject target) => Release(target, Input.Lift);
+
+        static bool Press(GameObject target, System.Action input)
+        {
             if (target == null || !target.activeInHierarchy) return false;
-            Input.Press();
+            input();
             var data = new PointerEventData(EventSystem.current) { pointerPress = target };
+            ExecuteEvents.Execute<IPointerEnterHandler>(target, data, (h, e) => h.OnPointerEnter((PointerEventData)e));
             ExecuteEvents.Execute<IPointerDownHandler>(target, data, (h, e) => h.OnPointerDown((PointerEventData)e));
+            return true;
+        }
+
+        static bool Release(GameObject target, System.Action input)
+        {
+            if (target == null || !target.activeInHierarchy) return false;
+            input?.Invoke();
+            var data = new PointerEventData(EventSystem.current) { pointerPress = target };
             ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, e) => h.OnPointerUp((PointerEventData)e));
             ExecuteEvents.Execute<IPointerClickHandler>(target, data, (h, e) => h.OnPointerClick((PointerEventData)e));
+            ExecuteEvents.Execute<IPointerExitHandler>(target, data, (h, e) => h.OnPointerExit((PointerEventData)e));
             return true;
         }
     }

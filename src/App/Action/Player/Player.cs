@@ -584,10 +584,12 @@ namespace LansaNo.App.Action.Player
             // 復活.
             _Revive = () =>
             {
-                // Revive undoes the death: it stops the wobble, restores the tag and constraints,
-                // returns to moving with gravityScale 3, and removes the effect. It does not clear
-                // _IsDead, so a revived player cannot die, warp or clear again.
+                // Revive undoes the death: it stops the wobble, clears the dead flags of the
+                // player and the camera, restores the tag and constraints, returns to moving with
+                // gravityScale 3, and removes the effect.
                 _DeadTween?.Kill();
+                _IsDead = false;
+                _CameraFollow.IsDead = false;
 
                 gameObject.tag = tag;
                 _Rigid.constraints = constraints;

@@ -37,10 +37,10 @@ namespace LansaNo.App.Action.Presenter
 		/// </summary>
 		private void Start()
 		{
-			OnOpen().Subscribe(_ =>
+			// A game over (opened by the popup system, with a param) closes itself and opens the
+			// hint screen first; closing the hint reopens this screen, which then stays open.
+			OnOpen().Where(_ => _PopupParam != null).Subscribe(_ =>
 			{
-				// Closes itself and opens the hint screen first; closing the hint reopens this
-				// screen.
 				Close();
 				AdRectangle.Show();
 				Hint._Type = Hint.Type.GameOver;
