@@ -107,10 +107,13 @@ namespace UnityEngine
         /// <summary>A finger touches the screen in the next frame and lifts in the one after.</summary>
         internal static void Press() => _press = 1;
 
+        /// <summary>A finger touches the screen in the next frame and stays, or lifts in the next frame.</summary>
+        internal static void Hold(bool down) => _press = down ? 3 : 2;
+
         internal static void BeginFrame()
         {
             Down[0] = Up[0] = false;
-            if (_press == 1) Down[0] = Held[0] = true;
+            if (_press == 1 || _press == 3) Down[0] = Held[0] = true;
             if (_press == 2) { Held[0] = false; Up[0] = true; }
             _press = _press == 1 ? 2 : 0;
         }

@@ -1,6 +1,7 @@
 // Stand-in for Unity UI (UnityEngine.UI) and the event system (UnityEngine.EventSystems): the
 // components hold their values; a tap (Pointer.Tap, used by the host and the tests as a finger
-// would) clicks a Button or raises the pointer handlers of the object tapped.
+// would) clicks a Button or raises the pointer handlers of the object tapped, or touches the
+// screen at a point (Pointer.Tap/Down/Up with a position).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,6 +95,27 @@ namespace UnityEngine.EventSystems
             ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, e) => h.OnPointerUp((PointerEventData)e));
             ExecuteEvents.Execute<IPointerClickHandler>(target, data, (h, e) => h.OnPointerClick((PointerEventData)e));
             return true;
+        }
+
+        /// <summary>Taps the screen at that point (pixels from the bottom left), over the next two frames.</summary>
+        public static void Tap(Vector3 position)
+        {
+            Input.mousePosition = position;
+            Input.Press();
+        }
+
+        /// <summary>Puts the finger down at that point in the next frame; it stays until Up.</summary>
+        public static void Down(Vector3 position)
+        {
+            Input.mousePosition = position;
+            Input.Hold(true);
+        }
+
+        /// <summary>Lifts the finger at that point in the next frame.</summary>
+        public static void Up(Vector3 position)
+        {
+            Input.mousePosition = position;
+            Input.Hold(false);
         }
     }
 }
