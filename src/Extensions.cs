@@ -84,5 +84,35 @@ namespace LansaNo
         {
             self.localPosition = new Vector3(self.localPosition.x, y, self.localPosition.z);
         }
+
+        public static void SetPositionZ(this Transform self, float z)
+        {
+            self.position = new Vector3(self.position.x, self.position.y, z);
+        }
+
+        public static void SetAnchoredPositionX(this RectTransform self, float x)
+        {
+            self.anchoredPosition = new Vector2(x, self.anchoredPosition.y);
+        }
+
+        public static void SetAnchoredPositionY(this RectTransform self, float y)
+        {
+            self.anchoredPosition = new Vector2(self.anchoredPosition.x, y);
+        }
+
+        public static RectTransform GetRectTransform(this GameObject self)
+        {
+            return self.GetComponent<RectTransform>();
+        }
+
+        public static SpriteRenderer GetSpriteRenderer(this GameObject self)
+        {
+            return self.GetComponent<SpriteRenderer>();
+        }
+
+        public static Button GetButton(this GameObject self)
+        {
+            return self.GetComponent<Button>();
+        }
     }
 }
