@@ -15,6 +15,15 @@ namespace LansaNo.Utility
                 : $"market://details?id={Application.identifier}");
         }
 
+        /// <summary>
+        /// Shows the device's alert; the answer is sent to the named object's method, "0" for
+        /// decide and "1" for cancel.
+        /// </summary>
+        public static void ShowAlert(string title, string message, string cancel, string decide, string objectName, string method)
+        {
+            NativeAlert.Show(title, message, cancel, decide, objectName, method);
+        }
+
         /// <summary>Dots per inch over the 160 dpi baseline.</summary>
         public static float GetDensity()
         {

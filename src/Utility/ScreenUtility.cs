@@ -39,6 +39,17 @@ namespace LansaNo.Utility
             return Screen.dpi / 160f;
         }
 
+        /// <summary>The screen's size in the device's own pixels.</summary>
+        public static int GetNativeWidth()
+        {
+            return Screen.width;
+        }
+
+        public static int GetNativeHeight()
+        {
+            return Screen.height;
+        }
+
         public static int ScalingWidth(int value)
         {
             return (int)(value * Screen.width / BaseWidth);

@@ -160,6 +160,12 @@ namespace UnityEngine
             return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
+        /// <summary>Calls the method of that name, with the value, on each script of the object that has it.</summary>
+        public void SendMessage(string methodName, object value)
+        {
+            foreach (var c in _components.ToList()) Engine.Invoke(c, methodName, new[] { value });
+        }
+
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject[] FindGameObjectsWithTag(string tag)
             => Engine.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
