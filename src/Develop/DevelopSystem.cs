@@ -6,7 +6,7 @@ namespace LansaNo.Develop {
 	using UniRx;
 	using LansaNo.Core;
 	using LansaNo.App.Manager;
-	using LansaNo.App.Scene.Stage;
+	using static LansaNo.App.Scene.Stage;
 	using LansaNo.Data;
 
 	/// <summary>
@@ -39,6 +39,7 @@ namespace LansaNo.Develop {
 
 		private float _FrameRate;
 
+		[SerializeField]
 		private Canvas _Canvas;
 
 		// デバッグ設定.
@@ -260,7 +261,6 @@ namespace LansaNo.Develop {
 			// メインカメラが無い場合は適当になんか持ってくる
 			if (_Canvas.worldCamera == null)
 			{
-				// _Canvas is never assigned in this class.
 				_Canvas.worldCamera = UnityEngine.Camera.main;
 			}
 		}

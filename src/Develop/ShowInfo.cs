@@ -5,7 +5,6 @@ namespace LansaNo.Develop {
 	using LansaNo.App.Gacha;
 	using UnityEngine.UI;
 	using UniRx;
-	using LansaNo.App.Scene.Title;
 
 	/// <summary>
 	/// No behaviour of its own.

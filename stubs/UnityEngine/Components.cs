@@ -1,5 +1,6 @@
 // Stand-in for Unity's built-in assets and components (textures, sprites, audio, renderers,
-// cameras, canvas groups, particles, animators, GUI): they hold their values and draw nothing.
+// cameras, canvas groups, particles, animators, GUI): they hold their values and draw nothing;
+// a GUI button is pressed by the finger.
 // Also the SceneManagement API, which asks the host's scene table (Engine.SceneTable).
 using System;
 using System.Collections.Generic;
@@ -212,16 +213,28 @@ namespace UnityEngine
         public static Object Load(string path) => Load<Object>(path);
     }
 
+    /// <summary>
+    /// IMGUI: draws nothing; a Button is pressed in the frame the finger lifts inside its rect
+    /// (GUI space: y from the top, scaled by GUIUtility.ScaleAroundPivot until matrix is set).
+    /// </summary>
     public static class GUI
     {
+        static Matrix4x4 _matrix;
+        internal static Vector2 _scale = Vector2.one, _pivot;
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; }
+        public static Matrix4x4 matrix { get => _matrix; set { _matrix = value; _scale = Vector2.one; } }
         public static int depth { get; set; }
         public static void DrawTexture(Rect position, Texture image) { }
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
-        public static bool Button(Rect position, string text) => false;
-        public static bool Button(Rect position, string text, GUIStyle style) => false;
+        public static bool Button(Rect position, string text) => Button(position, text, null);
+
+        public static bool Button(Rect position, string text, GUIStyle style)
+        {
+            if (!Input.GetMouseButtonUp(0)) return false;
+            var p = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+            return position.Contains(new Vector2(_pivot.x + (p.x - _pivot.x) / _scale.x, _pivot.y + (p.y - _pivot.y) / _scale.y));
+        }
     }
 
     public class GUIStyleState { public Color textColor { get; set; } public Texture2D background { get; set; } }
@@ -235,7 +248,11 @@ namespace UnityEngine
 
     public static class GUIUtility
     {
-        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot) { }
+        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot)
+        {
+            GUI._scale = new Vector2(GUI._scale.x * scale.x, GUI._scale.y * scale.y);
+            GUI._pivot = pivot;
+        }
     }
 
 }
