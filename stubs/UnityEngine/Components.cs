@@ -1,6 +1,6 @@
 // Stand-in for Unity's built-in assets and components (textures, sprites, audio, renderers,
 // cameras, canvas groups, particles, animators, GUI): they hold their values and draw nothing;
-// a GUI button is pressed by the finger.
+// a GUI button is pressed by the finger, a particle system lives for its duration.
 // Also the SceneManagement API, which asks the host's scene table (Engine.SceneTable).
 using System;
 using System.Collections.Generic;
@@ -141,16 +141,19 @@ namespace UnityEngine
         public void UnPause() => isPlaying = clip != null;
     }
 
+    /// <summary>Plays for its duration (seconds of game time) from each Play, then is dead.</summary>
     public class ParticleSystem : Component
     {
         bool _playing;
-        public bool isPlaying => _playing;
-        public void Play() => _playing = true;
-        public void Play(bool withChildren) => _playing = true;
+        float _startedAt;
+        public float duration { get; set; } = 1f;
+        public bool isPlaying => _playing && Time.time - _startedAt < duration;
+        public void Play() { _playing = true; _startedAt = Time.time; }
+        public void Play(bool withChildren) => Play();
         public void Stop() => _playing = false;
         public void Stop(bool withChildren) => _playing = false;
-        public bool IsAlive() => false;
-        public bool IsAlive(bool withChildren) => false;
+        public bool IsAlive() => isPlaying;
+        public bool IsAlive(bool withChildren) => isPlaying;
     }
 
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }

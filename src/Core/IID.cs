@@ -1,0 +1,10 @@
+namespace LansaNo.Core
+{
+    /// <summary>
+    /// Hands out IDs, a new one on each call.
+    /// </summary>
+    public interface IID
+    {
+        int GetID();
+    }
+}
