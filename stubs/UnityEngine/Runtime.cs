@@ -107,9 +107,8 @@ namespace UnityEngine
         /// <summary>A finger touches the screen in the next frame and lifts in the one after.</summary>
         internal static void Press() => _press = 1;
 
-        /// <summary>A finger touches the screen in the next frame and stays until Lift.</summary>
-        internal static void Hold() => _press = 3;
-        internal static void Lift() => _press = 2;
+        /// <summary>A finger touches the screen in the next frame and stays, or lifts in the next frame.</summary>
+        internal static void Hold(bool down) => _press = down ? 3 : 2;
 
         internal static void BeginFrame()
         {

@@ -1,6 +1,7 @@
 // Stand-in for Unity UI (UnityEngine.UI) and the event system (UnityEngine.EventSystems): the
 // components hold their values; a tap (Pointer.Tap, used by the host and the tests as a finger
-// would) clicks a Button or raises the pointer handlers of the object tapped.
+// would) clicks a Button or raises the pointer handlers of the object tapped, or touches the
+// screen at a point (Pointer.Tap/Down/Up with a position).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -120,10 +121,10 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>The finger goes down on the object and stays there (pointer enter and down) until Release.</summary>
-        public static bool Press(GameObject target) => Press(target, Input.Hold);
+        public static bool Press(GameObject target) => Press(target, () => Input.Hold(true));
 
         /// <summary>The finger held on the object lifts (pointer up, click and exit).</summary>
-        public static bool Release(GameObject target) => Release(target, Input.Lift);
+        public static bool Release(GameObject target) => Release(target, () => Input.Hold(false));
 
         static bool Press(GameObject target, System.Action input)
         {
@@ -144,6 +145,27 @@ namespace UnityEngine.EventSystems
             ExecuteEvents.Execute<IPointerClickHandler>(target, data, (h, e) => h.OnPointerClick((PointerEventData)e));
             ExecuteEvents.Execute<IPointerExitHandler>(target, data, (h, e) => h.OnPointerExit((PointerEventData)e));
             return true;
+        }
+
+        /// <summary>Taps the screen at that point (pixels from the bottom left), over the next two frames.</summary>
+        public static void Tap(Vector3 position)
+        {
+            Input.mousePosition = position;
+            Input.Press();
+        }
+
+        /// <summary>Puts the finger down at that point in the next frame; it stays until Up.</summary>
+        public static void Down(Vector3 position)
+        {
+            Input.mousePosition = position;
+            Input.Hold(true);
+        }
+
+        /// <summary>Lifts the finger at that point in the next frame.</summary>
+        public static void Up(Vector3 position)
+        {
+            Input.mousePosition = position;
+            Input.Hold(false);
         }
     }
 }
