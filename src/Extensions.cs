@@ -114,5 +114,58 @@ namespace LansaNo
         {
             return self.GetComponent<Button>();
         }
+
+        public static bool HasComponent<T>(this Component self)
+        {
+            return self.gameObject.HasComponent<T>();
+        }
+
+        public static T AddComponent<T>(this Component self) where T : Component
+        {
+            return self.gameObject.AddComponent<T>();
+        }
+
+        public static void RemoveComponent<T>(this GameObject self) where T : Component
+        {
+            Object.Destroy(self.GetComponent<T>());
+        }
+
+        public static void RemoveComponent<T>(this Transform self) where T : Component
+        {
+            self.gameObject.RemoveComponent<T>();
+        }
+
+        /// <summary>The components of the children, at any depth, without those of the object itself.</summary>
+        public static T[] GetComponentsInChildrenWithoutSelf<T>(this Component self) where T : Component
+        {
+            return self.GetComponentsInChildren<T>(true).Where(x => x.gameObject != self.gameObject).ToArray();
+        }
+
+        public static GameObject GetParent(this GameObject self)
+        {
+            return self.transform.parent?.gameObject;
+        }
+
+        /// <summary>Puts the object and all its children on the layer.</summary>
+        public static void SetLayer(this GameObject self, int layer)
+        {
+            self.layer = layer;
+            foreach (Transform child in self.transform)
+            {
+                child.gameObject.SetLayer(layer);
+            }
+        }
+
+        public static void AddLocalPositionY(this Transform self, float y)
+        {
+            self.localPosition += new Vector3(0, y, 0);
+        }
+
+        public static void SetColorA(this SpriteRenderer self, float a)
+        {
+            var color = self.color;
+            color.a = a;
+            self.color = color;
+        }
     }
 }

@@ -12,6 +12,11 @@ namespace KoganeUnityLib
             var index = 0;
             foreach (var item in self) action(item, index++);
         }
+
+        public static void ForEach<T>(this IEnumerable<T> self, Action<T> action)
+        {
+            foreach (var item in self) action(item);
+        }
     }
 }
 

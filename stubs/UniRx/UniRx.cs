@@ -373,6 +373,26 @@ namespace UniRx
         }
     }
 
+    /// <summary>UniRx's schedulers, those the game names.</summary>
+    public static class Scheduler
+    {
+        /// <summary>
+        /// The thread pool: its work runs at the start of the next frame, on the main thread, so a
+        /// run stays single-threaded and repeatable.
+        /// </summary>
+        public static NextFrameScheduler ThreadPool { get; } = new NextFrameScheduler();
+    }
+
+    public sealed class NextFrameScheduler
+    {
+        public IDisposable Schedule(Action action)
+        {
+            var cancelled = false;
+            Engine.Post(() => { if (!cancelled) action(); });
+            return Disposable.Create(() => cancelled = true);
+        }
+    }
+
     public static class DisposableExtensions
     {
         /// <summary>Disposes the subscription when the object is destroyed.</summary>

@@ -126,10 +126,14 @@ namespace UnityEngine.EventSystems
         /// <summary>The finger held on the object lifts (pointer up, click and exit).</summary>
         public static bool Release(GameObject target) => Release(target, () => Input.Hold(false));
 
+        /// <summary>False while the game has switched the event system off: the finger reaches no UI then.</summary>
+        static bool Reaches => EventSystem.current == null || EventSystem.current.enabled;
+
         static bool Press(GameObject target, System.Action input)
         {
             if (target == null || !target.activeInHierarchy) return false;
             input();
+            if (!Reaches) return true;
             var data = new PointerEventData(EventSystem.current) { pointerPress = target };
             ExecuteEvents.Execute<IPointerEnterHandler>(target, data, (h, e) => h.OnPointerEnter((PointerEventData)e));
             ExecuteEvents.Execute<IPointerDownHandler>(target, data, (h, e) => h.OnPointerDown((PointerEventData)e));
@@ -140,6 +144,7 @@ namespace UnityEngine.EventSystems
         {
             if (target == null || !target.activeInHierarchy) return false;
             input?.Invoke();
+            if (!Reaches) return true;
             var data = new PointerEventData(EventSystem.current) { pointerPress = target };
             ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, e) => h.OnPointerUp((PointerEventData)e));
             ExecuteEvents.Execute<IPointerClickHandler>(target, data, (h, e) => h.OnPointerClick((PointerEventData)e));

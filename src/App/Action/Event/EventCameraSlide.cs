@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using LansaNo.App.Action.Scenario;
 using LansaNo.App.Action.Gimmick;
 using LansaNo.Core;
 using KoganeUnityLib;

@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using KoganeUnityLib;
 using LansaNo.App.Action.Event;
-using LansaNo.App.Action.Scenario;
 using LansaNo.App.Action.Gimmick;
 using LansaNo.Core;
 using UniRx;

@@ -2,13 +2,10 @@ namespace LansaNo.App.Action.Event
 {
     using System.Collections;
     using System.Collections.Generic;
-    using LansaNo.Foundation.IO;
     using UnityEngine;
     using UnityEngine.UI;
     using KoganeUnityLib;
     using LansaNo.Core;
-    using LansaNo.MonoBehaviourOverride;
-    using LansaNo.MonoBehaviourOverride.Receiver;
     /// <summary>
     /// Counts by one each second from the start value to the end value, showing each value and
     /// sending the action at the same index in the list on every tick.

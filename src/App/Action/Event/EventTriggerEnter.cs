@@ -6,8 +6,6 @@ namespace LansaNo.App.Action.Event
     using UniRx.Triggers;
     using KoganeUnityLib;
     using LansaNo.Core;
-    using LansaNo.MonoBehaviourOverride;
-    using LansaNo.MonoBehaviourOverride.Receiver;
     /// <summary>
     /// Sends an event to every target when an object with the tag enters the trigger, once only
     /// unless Once is cleared.

@@ -6,7 +6,6 @@ namespace LansaNo.App.Action.Event
     using UniRx.Triggers;
     using KoganeUnityLib;
     using LansaNo.Core;
-    using LansaNo.MonoBehaviourOverride;
 
     /// <summary>
     /// Sends an event to every target when an object with the tag leaves the trigger, once only

@@ -5,7 +5,6 @@ namespace LansaNo.App.Action.Event
     using UniRx.Triggers;
     using KoganeUnityLib;
     using LansaNo.Core;
-    using LansaNo.MonoBehaviourOverride;
     using System;
 
     /// <summary>

@@ -7,7 +7,6 @@ namespace LansaNo.App.Action.Event
     using UniRx.Triggers;
     using KoganeUnityLib;
     using LansaNo.Core;
-    using LansaNo.MonoBehaviourOverride;
     //*********************************************
     // 長押しのイベント
     //*********************************************

@@ -4,8 +4,6 @@ namespace LansaNo.App.Action.Event
     using DG.Tweening;
     using UnityEngine;
     using LansaNo.Core;
-    using LansaNo.MonoBehaviourOverride;
-    using LansaNo.MonoBehaviourOverride.Receiver;
 
     /// <summary>
     /// Tweens the collider height by Amount and moves its offset to half the new height, so the

@@ -4,8 +4,6 @@ namespace LansaNo.App.Action.Event
     using DG.Tweening;
     using UnityEngine;
     using LansaNo.Core;
-    using LansaNo.MonoBehaviourOverride;
-    using LansaNo.MonoBehaviourOverride.Receiver;
     /// <summary>
     /// Fades every SpriteRenderer under each listed object, the object itself included, to the
     /// alpha in its Data entry.

@@ -6,8 +6,6 @@ namespace LansaNo.App.Action.Event
     using UnityEngine;
     using UniRx;
     using LansaNo.Core;
-    using LansaNo.MonoBehaviourOverride;
-    using LansaNo.MonoBehaviourOverride.Receiver;
 
     /// <summary>
     /// Rotates each target to, or by, the given angles and sends the complete actions after Delay

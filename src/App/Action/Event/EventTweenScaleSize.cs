@@ -5,8 +5,6 @@ namespace LansaNo.App.Action.Event
     using DG.Tweening;
     using UnityEngine;
     using LansaNo.Core;
-    using LansaNo.MonoBehaviourOverride;
-    using LansaNo.MonoBehaviourOverride.Receiver;
     /// <summary>
     /// Scales each target and, for a pivot away from the centre, moves it at the same time so that
     /// the chosen edge stays in place.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using LansaNo.App.Action.Event;
-using LansaNo.App.Action.Scenario;
 using LansaNo.Core;
 using UniRx;
 using UniRx.Triggers;

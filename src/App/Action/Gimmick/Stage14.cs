@@ -2,9 +2,7 @@ using UnityEngine;
 using LansaNo.Touch;
 using UniRx;
 using UniRx.Triggers;
-using LansaNo.App.Action.De.Core;
 using LansaNo.Core;
-using LansaNo.Sound;
 using LansaNo.Utility;
 
 namespace LansaNo.App.Action.Gimmick

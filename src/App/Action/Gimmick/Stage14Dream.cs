@@ -5,11 +5,7 @@ using UniRx;
 using UniRx.Triggers;
 using LansaNo.App.Manager;
 using LansaNo.App.Scene;
-using LansaNo.App.System.Manager.Ad;
-using LansaNo.App.System.Manager.Tutorial;
 using LansaNo.Core;
-using LansaNo.Mobile;
-using LansaNo.Sound;
 using LansaNo.Utility;
 
 namespace LansaNo.App.Action.Gimmick

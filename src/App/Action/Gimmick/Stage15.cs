@@ -4,7 +4,6 @@ using LansaNo.Utility;
 using LansaNo.Touch;
 using LansaNo.App.Manager;
 using LansaNo.Core;
-using LansaNo.Sound;
 using UniRx;
 using UniRx.Triggers;
 

@@ -5,10 +5,7 @@ using UniRx;
 using UniRx.Triggers;
 using LansaNo.App.Action.Presenter;
 using LansaNo.App.Manager;
-using LansaNo.App.System.Manager.Ad;
 using LansaNo.Core;
-using LansaNo.Mobile;
-using LansaNo.Sound;
 using LansaNo.Utility;
 
 namespace LansaNo.App.Action.Gimmick

@@ -5,11 +5,8 @@ using UniRx.Triggers;
 using LansaNo.App.Action.Player;
 using LansaNo.App.Action.Presenter;
 using LansaNo.App.Manager;
-using LansaNo.App.System.Manager.Ad;
 using LansaNo.Core;
-using LansaNo.Mobile;
 using LansaNo.Touch;
-using LansaNo.Sound;
 using LansaNo.Utility;
 
 namespace LansaNo.App.Action.Gimmick
