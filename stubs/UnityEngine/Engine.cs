@@ -451,7 +451,8 @@ namespace UnityEngine
                 finally { _forced = prev; }
                 foreach (var pair in map.ToList())
                 {
-                    if (pair.Key is Component oc && !(oc is Transform)) CopyFields(oc, pair.Value, map, IsStub(oc.GetType()));
+                    // A stream trigger's subscribers stay with the original, as Unity copies only serialized fields.
+                    if (pair.Key is Component oc && !(oc is Transform)) CopyFields(oc, pair.Value, map, IsStub(oc.GetType()) && !(oc is UniRx.Triggers.ObservableTriggerBase));
                 }
                 clone.name = source.name + "(Clone)";
                 if (parent != null) clone.transform.SetParent(parent, worldSpace);

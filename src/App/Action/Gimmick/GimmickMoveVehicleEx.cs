@@ -128,6 +128,7 @@ namespace LansaNo.App.Action.Gimmick
 							moveCount++;
 							isMove = false;
 							_Rigid.bodyType = RigidbodyType2D.Kinematic;
+							_Rigid.velocity = Vector2.zero;
 							_Rigid.transform.position = _CompletePos;
 							// With _MoveCount 0 or 1 a non-looping vehicle stops after the first
 							// leg.

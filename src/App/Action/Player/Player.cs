@@ -865,6 +865,7 @@ namespace LansaNo.App.Action.Player
             // 地面についているなら
             if (_IsGrounded && !_IsJump)
             {
+                GetComponent<Provider>()?.SetJump(false);
                 // 止まったらランフラグ抜く
                 if (_IsRun && _Move.SafeEquals(0.0f))
                 {
@@ -890,6 +891,7 @@ namespace LansaNo.App.Action.Player
                 }
 
                 _Rigid.AddForce(new Vector2(0.0f, JumpPower));
+                GetComponent<Provider>()?.SetJump(true);
 
                 SoundManager.Instance?.PlaySe(SoundManager.Se.Jump);
             }

@@ -1,0 +1,247 @@
+using System.Linq;
+using LansaNo.App.Action.Gimmick;
+using LansaNo.App.Action.Player;
+using LansaNo.Host;
+using UnityEngine;
+using Xunit;
+
+namespace LansaNo.Tests
+{
+    /// <summary>
+    /// Gimmicks set up in the first stage beside its player, as a stage scene would hold them: each
+    /// test builds its objects under one root that is off until Go switches it on, so that Awake
+    /// sees the fields the test sets.
+    /// </summary>
+    public class GimmickTests : GameTest
+    {
+        static Player Player => Object.FindObjectOfType<Player>();
+        GameObject _root;
+
+        GameObject Make(string name, float x, float y, string tag = "Untagged")
+        {
+            if (_root == null)
+            {
+                _root = new GameObject("Gimmicks");
+                _root.SetActive(false);
+            }
+            var go = new GameObject(name) { tag = tag };
+            go.transform.SetParent(_root.transform, false);
+            go.transform.position = new Vector3(x, y);
+            return go;
+        }
+
+        /// <summary>Switches the built objects on and runs the game for the given seconds.</summary>
+        void Go(float seconds = 0.1f)
+        {
+            _root.SetActive(true);
+            Engine.Run(seconds);
+        }
+
+        /// <summary>An object that is off until an event reaches it (SendEvent switches it on).</summary>
+        static GameObject Probe()
+        {
+            var go = new GameObject("Probe");
+            go.SetActive(false);
+            return go;
+        }
+
+        static BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false)
+        {
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(w, h);
+            box.isTrigger = trigger;
+            return box;
+        }
+
+        static Rigidbody2D Body(GameObject go, RigidbodyType2D type, float gravity = 0)
+        {
+            var body = go.GetComponent<Rigidbody2D>() ?? go.AddComponent<Rigidbody2D>();
+            body.bodyType = type;
+            body.gravityScale = gravity;
+            return body;
+        }
+
+        /// <summary>Puts the placeholder a component got for that field (a child named after it) at a place.</summary>
+        static void Place(Component c, string field, float x, float y) => c.transform.Find(field).position = new Vector3(x, y);
+
+        static void PlayerAt(float x, float y)
+        {
+            Player.transform.position = new Vector3(x, y);
+            Player.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        }
+
+        [Fact]
+        public void PingPongMoversGoAndComeBackAndAVelocityMoverTurnsInItsTurnZoneAndWaitsInItsStopZone()
+        {
+            Launch();
+            var pingpong = Make("Pingpong", 0, 6).AddComponent<GimmickMovePingpong>().Set("_Sec", 0.5f);
+            Place(pingpong, "_StartPos", 0, 6);
+            Place(pingpong, "_EndPos", 2, 6);
+            var velocity = Make("VelocityPingpong", 0, 8);
+            Body(velocity, RigidbodyType2D.Kinematic);
+            var pong = velocity.AddComponent<GimmickVelocityPingpong>().Set("_Speed", 4f);
+            Place(pong, "_StartPos", 0, 8);
+            Place(pong, "_EndPos", 2, 8);
+
+            var walker = Make("Walker", 0, 10);
+            Box(walker, 1, 1);
+            Body(walker, RigidbodyType2D.Dynamic).drag = 5;
+            var sprite = walker.AddComponent<SpriteRenderer>();
+            var turn = Box(Make("Turn", 4, 10), 1, 1);
+            var stop = Box(Make("Stop", -5, 10), 3, 1, true);
+            walker.AddComponent<GimmickMoveVelocity>().Set("_Velocity", new Vector2(3, 0))
+                .Set("_TurnBackTrigger", new[] { (Collider2D)turn }.ToList()).Set("_StopMoveTrigger", new[] { (Collider2D)stop }.ToList());
+            Go(0.5f);
+            Assert.Equal(2, pingpong.transform.position.x, 1);
+            Assert.InRange(velocity.transform.position.x, 1.8f, 2.1f);
+            Engine.Run(0.5f);
+            Assert.Equal(0, pingpong.transform.position.x, 1);
+            Assert.InRange(velocity.transform.position.x, -0.1f, 0.2f);
+
+            Engine.Run(1.2f);
+            Assert.True(sprite.flipX);
+            Assert.True(turn.isTrigger);
+            Engine.Run(3f);
+            var waiting = walker.transform.position.x;
+            Assert.InRange(waiting, -6, -3);
+            Engine.Run(1f);
+            Assert.Equal(waiting, walker.transform.position.x, 1);
+            stop.gameObject.SetActive(false);
+            Engine.Run(1f);
+            Assert.True(walker.transform.position.x < waiting - 1);
+            Assert.Empty(Errors);
+        }
+
+        static void Custom(GameObject enemy, bool star)
+            => UnityEngine.EventSystems.ExecuteEvents.Execute<IRecieverCustomMessage>(enemy, null, (x, _) => x.OnReceiveCustom(star));
+
+        [Fact]
+        public void EnemiesTakeTheStarMessageMissilesAreRecycledInTheirZoneAndRotatingFireAndBeamsMove()
+        {
+            Launch();
+            var flower = Make("Flower", 30, 0.5f);
+            Body(flower, RigidbodyType2D.Dynamic, 1);
+            var parts = new[] { "Root", "Body", "Star" }.Select(x => Box(Make(x, 30, 0.5f), 1, 1, true)).ToArray();
+            foreach (var part in parts) part.transform.SetParent(flower.transform, true);
+            flower.AddComponent<GimmickMoveVelocity>().Set("_Velocity", new Vector2(-2, 0));
+            flower.AddComponent<EnemyFlower>();
+            var turtle = Make("Turtle", 35, 0.5f);
+            var shell = new[] { "StarAnim", "Dead" }.Select(x => Box(Make(x, 35, 0.5f), 1, 1, true).gameObject).ToArray();
+            foreach (var part in shell) part.transform.SetParent(turtle.transform, true);
+            turtle.AddComponent<EnemyTurtle>();
+
+            var missiles = Make("Missiles", 40, 8);
+            var missile = Make("Sprite", 40, 8);
+            missile.transform.SetParent(missiles.transform, true);
+            missile.AddComponent<SpriteRenderer>();
+            missile.AddComponent<CapsuleCollider2D>().isTrigger = true;
+            Body(missile, RigidbodyType2D.Kinematic);
+            missiles.AddComponent<EnemyMissile>().Set("_Speed", 5f).Set("_IsLoop", true).Set("_Delay", 0.5f);
+            var zone = Box(Make("Left", 38.5f, 8), 5, 2, true);
+            zone.gameObject.layer = LayerMask.NameToLayer("Zone");
+
+            var wheel = Make("Wheel", 40, 3);
+            var circle = wheel.AddComponent<CircleCollider2D>();
+            var spokes = Enumerable.Range(0, 4).Select(i => Make("Spoke", 40, 3).AddComponent<SpriteRenderer>()).ToArray();
+            foreach (var spoke in spokes) spoke.transform.SetParent(wheel.transform, true);
+            wheel.AddComponent<EnemyActRotation>();
+            var fire = Make("Fire", 45, 5).AddComponent<GimmickSpinFire>().Set("_Speed", 90f);
+            var flame = fire.transform.Find("_Spirte").GetComponent<SpriteRenderer>();
+            flame.size = new Vector2(1, 2);
+            Body(flame.gameObject, RigidbodyType2D.Kinematic);
+            var beam = Make("Beam", 48, 5);
+            var ray = beam.AddComponent<SpriteRenderer>();
+            ray.size = new Vector2(0.5f, 1);
+            Box(beam, 1, 1, true).autoTiling = true;
+            Body(beam, RigidbodyType2D.Kinematic);
+            beam.AddComponent<GimmickBeam>();
+
+            Go(1f);
+            Assert.Equal(30, flower.transform.position.x, 1);
+            Assert.Equal(RigidbodyType2D.Static, flower.GetComponent<Rigidbody2D>().bodyType);
+            Assert.False(parts[1].gameObject.activeSelf || parts[2].gameObject.activeSelf || shell[0].activeSelf);
+            Custom(flower, true);
+            Custom(turtle, true);
+            Assert.False(parts[0].enabled || shell[1].activeSelf);
+            Assert.True(parts[2].gameObject.activeSelf && shell[0].activeSelf);
+            Custom(flower, false);
+            Custom(turtle, false);
+            Assert.True(parts[0].enabled && shell[1].activeSelf);
+            Assert.False(parts[2].gameObject.activeSelf || shell[0].activeSelf);
+
+            Assert.Equal(3.7f, circle.radius, 1);
+            Assert.All(spokes, x => Assert.Equal(3, Vector3.Distance(x.transform.position, wheel.transform.position), 1));
+            Assert.Equal(90, Vector3.Angle(spokes[0].transform.localPosition, spokes[1].transform.localPosition), 0);
+            Assert.Equal(0, Vector3.Distance(new Vector3(44, 4), flame.transform.position), 1);
+            Assert.InRange(ray.size.y, 10, 12);
+
+            Assert.Contains(missiles.GetComponentsInChildren<Rigidbody2D>(), x => x.transform.position.x < 38.5f);
+            Engine.Run(3f);
+            Assert.Equal(2, missiles.transform.childCount);
+            Assert.All(missiles.GetComponentsInChildren<Rigidbody2D>(), x => Assert.InRange(x.transform.position.x, 35, 40));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void AVehicleCarriesThePlayerWithItsSignAndGoalThenStartsTheNextAndAPlatformDropsAndStays()
+        {
+            Launch();
+            Player.gameObject.AddComponent<Provider>();
+            PlayerAt(15, 3);
+            var cloud = Make("Cloud", 15, 1.5f, "Vehicle");
+            Box(cloud, 2, 0.5f);
+            Body(cloud, RigidbodyType2D.Kinematic);
+            var goal = Box(Make("GoalArea", 15, 2.5f), 1, 1, true);
+            goal.transform.SetParent(cloud.transform, true);
+            cloud.AddComponent<GimmickGoalStop>().Set("_Colls", new[] { (Collider2D)goal }.ToList());
+            var next = Make("Next", 20, 6);
+            Body(next, RigidbodyType2D.Kinematic);
+            var legs = new[] { 22, 24 }.Select(x => new GimmickMoveVehicleEx.Target { _Velocity = 4, _Transform = Make("Leg", x, 6).transform }).ToList();
+            var done = Probe();
+            next.AddComponent<GimmickMoveVehicleEx>().Set("_Target", legs).Set("_MoveCount", 2).Set("_CompleteAct", new[] { done }.ToList());
+            var vehicle = cloud.AddComponent<GimmickMoveVehicle>().Set("_Velocity", 2f).Set("_Completes", new[] { next }.ToList());
+            Place(vehicle, "_Target", 18, 1.5f);
+            var sign = Make("Sign", 15, 4).AddComponent<GimmickParent>().Set("_Parent", cloud.transform);
+            var ball = Make("Ball", 21, 0.5f);
+            Box(ball, 1, 1);
+            Body(ball, RigidbodyType2D.Dynamic, 1);
+            ball.AddComponent<GimmickJumpWithPlayer>().Set("_Power", 600f);
+            var lift = Make("Lift", 27, 1.5f);
+            Box(lift, 2, 0.5f);
+            var liftBody = Body(lift, RigidbodyType2D.Kinematic);
+            var (fell, stayed) = (Probe(), Probe());
+            lift.AddComponent<GimmickDrop>().Set("_Delay", 0.3f).Set("_GameObjects", new[] { fell }.ToList());
+            lift.AddComponent<DropStay>().Set("_StopPosY", 0.75f).Set("_CompleteAct", new[] { stayed }.ToList());
+
+            Go(1f);
+            Assert.True(cloud.transform.position.x > 15.5f);
+            Assert.False(goal.enabled);
+            Engine.Run(1.5f);
+            Assert.Equal(18, cloud.transform.position.x, 1);
+            Assert.Equal(18, Player.transform.position.x, 0);
+            Assert.Equal(18, sign.transform.position.x, 1);
+            Assert.True(goal.enabled);
+            Assert.Equal(RigidbodyType2D.Static, cloud.GetComponent<Rigidbody2D>().bodyType);
+            Assert.Equal("Vehicle", next.tag);
+            Engine.Run(1.5f);
+            Assert.Equal(24, next.transform.position.x, 1);
+            Assert.True(done.activeSelf);
+
+            Tap("ButtonJump", 0.2f);
+            Assert.True(ball.transform.position.y > 1);
+
+            PlayerAt(27, 3);
+            Engine.Run(0.3f);
+            Assert.False(fell.activeSelf);
+            Engine.Run(0.5f);
+            Assert.True(fell.activeSelf);
+            Assert.True(lift.transform.position.y < 1.4f);
+            Engine.Run(1f);
+            Assert.Equal(0.75f, lift.transform.position.y, 2);
+            Assert.Equal(RigidbodyType2D.Kinematic, liftBody.bodyType);
+            Assert.True(stayed.activeSelf);
+            Assert.Equal(1.5f, Player.transform.position.y, 1);
+            Assert.Empty(Errors);
+        }
+    }
+}
