@@ -182,6 +182,182 @@ namespace LansaNo.Tests
             Assert.Empty(Errors);
         }
 
+        /// <summary>A trigger there that sends the event to its targets when the player enters it, once.</summary>
+        GimmickTriggerCollision Touch(string name, float x, float y, params GameObject[] targets)
+        {
+            var go = Make(name, x, y);
+            Box(go, 0.5f, 1, true);
+            return go.AddComponent<GimmickTriggerCollision>().Set("_TargetObject", targets.ToList()).Set("_IsHideCollider", true);
+        }
+
+        [Fact]
+        public void PickupsAddACoinToTheSaveFillTheStarBarAndMakeThePlayerFlash()
+        {
+            Launch();
+            var save = App.Manager.SaveManager.Instance.Game;
+            var coins = save.Coin;
+            var coin = Touch("Coin", 1.8f, 0.5f).gameObject;
+            var getCoin = coin.AddComponent<GimmickGetCoin>();
+            coin.GetComponent<GimmickTriggerCollision>().Set("_TargetObject", new[] { coin }.ToList());
+            var label = coin.transform.Find("_TextMesh").gameObject;
+            label.SetActive(false);
+
+            var star = new Sprite();
+            var starCoin = Make("StarCoin", 2.6f, 0.5f).AddComponent<GimmickStarCoin>().Set("_StarImage", star);
+            starCoin._Type = GimmickStarCoin.Type.Two;
+            var hit = starCoin.transform.Find("_Coll").gameObject;
+            hit.GetComponent<BoxCollider2D>().isTrigger = true;
+            hit.AddComponent<GimmickTriggerCollision>().Set("_TargetObject", new[] { starCoin.gameObject }.ToList()).Set("_IsHideCollider", true);
+
+            var power = Make("Star", 3.4f, 0.5f);
+            Box(Make("Sprite", 3.4f, 0.5f), 0.5f, 1, true).transform.SetParent(power.transform, true);
+            var flashed = Probe();
+            power.AddComponent<GimmickStar>().Set("_IsLoop", false).Set("_MaxTimer", 1f).Set("_CompleteAct", new[] { flashed }.ToList());
+            Go();
+
+            Assert.True(UnityEngine.EventSystems.Pointer.Press(UnityEngine.EventSystems.Pointer.Find("ButtonRight")));
+            Engine.Run(0.45f);
+            UnityEngine.EventSystems.Pointer.Release(UnityEngine.EventSystems.Pointer.Find("ButtonRight"));
+            Engine.Run(0.2f);
+            Assert.Equal(coins + 1, save.Coin);
+            Assert.False(getCoin.transform.Find("_Sprite").gameObject.activeSelf);
+            Assert.True(label.activeSelf);
+            var stage = Object.FindObjectOfType<App.Scene.Stage>();
+            Assert.Same(star, stage.StarCoin[1].sprite);
+            Assert.Equal(new[] { 1 }, stage.GetStarCoin);
+            Assert.False(power.transform.Find("Sprite").gameObject.activeSelf);
+            Assert.NotEqual(Color.white, Player.GetComponent<SpriteRenderer>().color);
+
+            Engine.Run(1.2f);
+            Assert.False(label.activeSelf);
+            Assert.False(starCoin.transform.Find("_Sprite").gameObject.activeSelf || hit.activeSelf);
+            Assert.Equal(Color.white, Player.GetComponent<SpriteRenderer>().color);
+            Assert.True(flashed.activeSelf);
+            Assert.Equal(coins + 1, save.Coin);
+            Launch();
+            Assert.Equal(coins + 1, App.Manager.SaveManager.Instance.Game.Coin);
+            Assert.Empty(Errors);
+        }
+
+        /// <summary>An animator that goes from Idle to each state on the trigger "Is" + state, and back at the state's end.</summary>
+        static Animator Animate(GameObject go, params string[] states)
+        {
+            var controller = new RuntimeAnimatorController().State("Idle", 1);
+            foreach (var state in states) controller.State(state, 0.5f).Transition("Idle", state, "Is" + state).Transition(state, "Idle", atEnd: true);
+            var animator = go.GetComponent<Animator>() ?? go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            return animator;
+        }
+
+        static void Jump(float seconds = 1f) => Tap("ButtonJump", seconds);
+
+        [Fact]
+        public void BoxesHitFromBelowPlayTheirActionsSwitchesDoorsAndSpringsAnswerThePlayer()
+        {
+            Launch();
+            var hatena = Make("Hatena", 2, 2.5f);
+            Box(hatena, 1, 1);
+            var box = Make("Box", 2, 2.5f);
+            box.transform.SetParent(hatena.transform, true);
+            Animate(box, "Action");
+            var face = Make("Face", 2, 2.5f).AddComponent<SpriteRenderer>();
+            face.transform.SetParent(box.transform, true);
+            var coin = Make("Coin", 2, 3.5f);
+            coin.transform.SetParent(hatena.transform, true);
+            var pop = Animate(coin.AddComponent<GimmickCoin>().transform.Find("_Anim").gameObject, "Play");
+            var actions = new[] { Probe(), Probe() };
+            var spent = new Sprite();
+            hatena.AddComponent<GimmickHatenaBox>().Set("_BoxAction", actions).Set("_SpriteDisable", spent);
+
+            var hidden = Make("Hidden", 7.5f, 2.5f);
+            Body(hidden, RigidbodyType2D.Kinematic);
+            var hiddenBox = Make("Box", 7.5f, 2.5f);
+            hiddenBox.transform.SetParent(hidden.transform, true);
+            Box(hiddenBox, 1, 1);
+            Animate(hiddenBox, "Action");
+            var reveal = Make("Trigger", 7.5f, 2.5f);
+            reveal.transform.SetParent(hidden.transform, true);
+            Box(reveal, 1, 1, true);
+            var revealed = Probe();
+            hidden.AddComponent<GimmickHiddenBox>().Set("_Box", hiddenBox).Set("_Trigger", reveal).Set("_BoxAction", new[] { revealed }.ToList());
+
+            var plate = Make("Switch", 13, 0.5f);
+            Box(plate, 1, 1, true);
+            var lamp = Make("Lamp", 13, 0.5f).AddComponent<SpriteRenderer>();
+            lamp.transform.SetParent(plate.transform, true);
+            var (on, off, pressed) = (Probe(), Probe(), new Sprite());
+            var mode = System.Enum.ToObject(typeof(GimmickHatenaSwitch).GetNestedType("Type", System.Reflection.BindingFlags.NonPublic), 1);
+            plate.AddComponent<GimmickHatenaSwitch>().Set("_Type", mode).Set("_Tag", "Gimmick").Set("_Sprite", pressed)
+                .Set("_ActionsOn", new[] { on }.ToList()).Set("_ActionsOff", new[] { off }.ToList());
+            var weight = Make("Weight", 13, 3, "Gimmick");
+            Box(weight, 0.5f, 0.5f);
+            Body(weight, RigidbodyType2D.Dynamic, 1);
+
+            var doors = new[] { ("Enter", 16f), ("Exit", 22f) }.Select(x => Make("Door" + x.Item1, x.Item2, 0.5f)).ToArray();
+            foreach (var door in doors)
+            {
+                Box(door, 1, 1, true);
+                door.AddComponent<GimmickDoor>().Set("_Image", new[] { new Sprite(), new Sprite() });
+            }
+            doors[0].GetComponent<GimmickDoor>().Set("_ExitDoor", doors[1].GetComponent<GimmickDoor>());
+            doors[1].GetComponent<GimmickDoor>()._Type = GimmickDoor.Type.Exit;
+            Place(doors[1].GetComponent<GimmickDoor>(), "_Target", 23.5f, 0.5f);
+
+            var spring = Make("Spring", 19, 0.5f);
+            Box(spring, 1, 1, true);
+            var coil = Animate(spring, "Play", "Break");
+            var sprung = Probe();
+            spring.AddComponent<GimmickSpring>().Set("_Force", new Vector2(0, 1200)).Set("_Actions", new[] { sprung }.ToList());
+            Go();
+
+            PlayerAt(2, 0.5f);
+            Jump(0.3f);
+            Assert.True(actions[0].activeSelf && !actions[1].activeSelf);
+            Assert.True(coin.activeSelf);
+            Assert.True(pop.GetCurrentAnimatorStateInfo(0).IsName("Play"));
+            Engine.Run(1f);
+            Assert.Null(face.sprite);
+            Assert.False(coin.activeSelf);
+            Jump();
+            Assert.True(actions[1].activeSelf);
+            Assert.Same(spent, face.sprite);
+
+            PlayerAt(7.5f, 0.5f);
+            Engine.Run(0.5f);
+            Assert.False(hiddenBox.activeSelf);
+            Jump();
+            Assert.True(hiddenBox.activeSelf && revealed.activeSelf);
+            Assert.False(reveal.activeSelf);
+            Assert.True(Player.transform.position.y < 1);
+
+            Assert.True(on.activeSelf && !off.activeSelf);
+            Assert.Same(pressed, lamp.sprite);
+            weight.SetActive(false);
+            Engine.Step(2);
+            Assert.True(off.activeSelf);
+            Assert.Null(lamp.sprite);
+
+            PlayerAt(16, 0.5f);
+            Engine.Run(0.2f);
+            Assert.Equal(23.5f, Player.transform.position.x, 1);
+            PlayerAt(16, 0.5f);
+            Engine.Run(0.2f);
+            Assert.Equal(16, Player.transform.position.x, 1);
+
+            PlayerAt(19, 0.6f);
+            Engine.Step(2);
+            Assert.True(coil.GetCurrentAnimatorStateInfo(0).IsName("Play"));
+            spring.SendMessage("OnJump", null);
+            Engine.Run(0.3f);
+            Assert.True(Player.transform.position.y > 3);
+            spring.SendMessage("OnFinished", null);
+            Engine.Run(0.3f);
+            Assert.True(sprung.activeSelf);
+            Assert.False(spring.GetComponent<Collider2D>().enabled);
+            Assert.True(coil.GetCurrentAnimatorStateInfo(0).IsName("Break"));
+            Assert.Empty(Errors);
+        }
+
         [Fact]
         public void AVehicleCarriesThePlayerWithItsSignAndGoalThenStartsTheNextAndAPlatformDropsAndStays()
         {

@@ -60,7 +60,7 @@ namespace LansaNo.App.Action.Gimmick
                     SoundManager.Instance?.PlaySe(SoundManager.Se.Switch);
                 });
             collT?.OnTriggerExit2DAsObservable().Where(_ => _Type == Type.Switch)
-                .Where(x => x.CompareTag("Player") || x.CompareTag("PlayerDummy"))
+                .Where(x => x.CompareTag(_Tag) || x.CompareTag("PlayerDummy"))
                 .Subscribe(_ =>
                 {
                     sr.sprite = defaultSprite;
