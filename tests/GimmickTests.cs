@@ -1,4 +1,5 @@
 using System.Linq;
+using LansaNo.App.Action;
 using LansaNo.App.Action.Gimmick;
 using LansaNo.App.Action.Player;
 using LansaNo.Host;
@@ -355,6 +356,126 @@ namespace LansaNo.Tests
             Assert.True(sprung.activeSelf);
             Assert.False(spring.GetComponent<Collider2D>().enabled);
             Assert.True(coil.GetCurrentAnimatorStateInfo(0).IsName("Break"));
+            Assert.Empty(Errors);
+        }
+
+        static StageCheckPoint.Data Entry(int no, GameObject target, GameObject action) => new StageCheckPoint.Data
+        {
+            _CheckPointNo = no,
+            _Target = new[] { new StageCheckPoint.Target { _GameObject = target, _Value = true } }.ToList(),
+            _Action = new[] { action }.ToList(),
+        };
+
+        [Fact]
+        public void ASavePointKeepsTheCheckPointAcrossARestartAndStartCallDeadClearAndTriggerGimmicksSendTheirEvents()
+        {
+            Launch();
+            GameObject[] Build()
+            {
+                var probes = Enumerable.Range(0, 9).Select(_ => Probe()).ToArray();
+                Box(Make("SavePoint", 3, 0.5f), 0.5f, 1, true).gameObject.AddComponent<GimmickSavePoint>();
+                var hidden = Make("Hidden", 8, 8);
+                hidden.AddComponent<GimmickDefaultDisable>().Set("_IsAwake", true);
+                Make("CheckPoints", 0, 0).AddComponent<StageCheckPoint>()
+                    .Set("_TargetList", new[] { Entry(0, probes[0], probes[1]), Entry(1, hidden, probes[2]) }.ToList());
+                Make("Start", 0, 0).AddComponent<GimmickStartEvent>().Set("_GameObjects", new[] { probes[3] }.ToList());
+                var call = Make("Call", 0, 0).AddComponent<GimmickCallEvent>().Set("_GameObjects", new[] { probes[4] }.ToList());
+                call.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(call.OnCall);
+                Make("Dead", 0, 0).AddComponent<GimmickPlayerDeadReceiver>().Set("_Gameobjests", new[] { probes[5] }.ToList());
+                Make("Clear", 0, 0).AddComponent<GimmickPlayerClearReceiver>().Set("_Gameobjests", new[] { probes[6] }.ToList());
+                Box(Make("Wait", 12, 0.5f), 0.5f, 1, true).gameObject.AddComponent<GimmickTriggerCollisionWait>().Set("_Wait", 0.5f).Set("_TargetObject", new[] { probes[7] }.ToList());
+                var trigger = Box(Make("Trigger", 2, 0.5f), 0.5f, 1, true).gameObject;
+                probes[8].transform.SetParent(trigger.transform, false);
+                trigger.AddComponent<GimmickTrigger>();
+                Go();
+                return probes;
+            }
+
+            var stage = Object.FindObjectOfType<App.Scene.Stage>();
+            stage.GetStarCoin.Add(2);
+            var events = Build();
+            Assert.False(events[0].activeSelf || events[1].activeSelf || events[2].activeSelf);
+            Assert.True(events[3].activeSelf);
+            Assert.False(GameObject.Find("Hidden"));
+            Tap("Call");
+            Assert.True(events[4].activeSelf);
+
+            PlayerAt(12, 0.5f);
+            Engine.Run(0.3f);
+            PlayerAt(13, 0.5f);
+            Engine.Run(0.5f);
+            Assert.False(events[7].activeSelf);
+            PlayerAt(12, 0.5f);
+            Engine.Run(0.6f);
+            Assert.True(events[7].activeSelf);
+
+            PlayerAt(1, 0.5f);
+            Assert.True(UnityEngine.EventSystems.Pointer.Press(UnityEngine.EventSystems.Pointer.Find("ButtonRight")));
+            Engine.Run(0.3f);
+            Assert.True(events[8].activeSelf);
+            Engine.Run(1.5f);
+            Assert.True(events[5].activeSelf && !events[6].activeSelf);
+            Assert.False(GameObject.Find("SavePoint"));
+
+            Launch();
+            Assert.Equal(1, App.Manager.SaveManager.Instance.Game.Stage[1].CheckPointNo);
+            Assert.Equal(new[] { 2 }, App.Manager.SaveManager.Instance.Game.Stage[1].StarCoin);
+            Core.Singleton<App.Manager.SceneManager>.Instance.Change("Stage1", true);
+            Engine.Run(1f);
+            events = Build();
+            Assert.Equal(3, Player.transform.position.x, 1);
+            Assert.False(GameObject.Find("SavePoint"));
+            Assert.True(GameObject.Find("Hidden") && events[2].activeSelf);
+            Assert.False(events[0].activeSelf || events[1].activeSelf);
+            PlayerAt(10, 1);
+            Engine.Run(0.2f);
+            Assert.True(events[6].activeSelf && !events[5].activeSelf);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void VariablesHoldTheirValuesForTheEventsAndANumberShowsItsVariableInTheMiddleOnceItIsLow()
+        {
+            Launch();
+            var flag = Make("Flag", 0, 0);
+            flag.AddComponent<GimmickVariableBoolean>().Set("_Default", true);
+            var (yes, no) = (Probe(), Probe());
+            var branch = Make("Branch", 0, 0);
+            branch.AddComponent<LansaNo.App.Action.Event.EventTransitionVariableBoolean>().Set("_Variable", flag).Set("_True", new[] { yes }.ToList()).Set("_False", new[] { no }.ToList());
+            var clear = Make("Clear", 0, 0);
+            clear.AddComponent<LansaNo.App.Action.Event.EventVariableBoolean>().Set("_Variable", flag);
+
+            TextMesh Number(GameObject variable)
+            {
+                var text = Make("Number", 20, 5).AddComponent<TextMesh>();
+                text.gameObject.AddComponent<TextMeshScalable>();
+                text.gameObject.AddComponent<GimmickTextMeshNumber>().Set("_Variable", variable).Set("_IsCenterView", true);
+                return text;
+            }
+            var count = Make("Count", 0, 0);
+            count.AddComponent<GimmickVariableInteger>().Set("_Default", 5);
+            var shown = Number(count);
+            var set = Make("Set", 0, 0);
+            set.AddComponent<LansaNo.App.Action.Event.EventVariableInteger>().Set("_Variable", count).Set("_Value", 2);
+            var time = Make("Time", 0, 0);
+            time.AddComponent<GimmickVariableSingle>().Set("_Default", 4.5f);
+            var rounded = Number(time);
+            Go();
+
+            branch.SendEvent();
+            clear.SendEvent();
+            branch.SendEvent();
+            Assert.True(yes.activeSelf && no.activeSelf);
+            Assert.Equal("", shown.text);
+            set.SendEvent();
+            time.GetComponent<IVariable<float>>().Set(5.2f);
+            Engine.Run(0.6f);
+            Assert.Equal("2", shown.text);
+            Assert.Equal(new Vector2(Camera.main.transform.position.x, 11), (Vector2)shown.transform.position);
+            Assert.Equal(5, shown.GetComponent<TextMeshScalable>().FontScale, 1);
+            Assert.Equal(1, shown.color.a, 1);
+            Assert.Equal("6", rounded.text);
+            Assert.Equal(20, rounded.transform.position.x);
             Assert.Empty(Errors);
         }
 
