@@ -479,6 +479,68 @@ namespace LansaNo.Tests
             Assert.Empty(Errors);
         }
 
+        /// <summary>The screen point over that place.</summary>
+        static Vector3 At(float x, float y) => Camera.main.WorldToScreenPoint(new Vector3(x, y));
+
+        /// <summary>A finger goes down at one place, moves to the other over some frames, and lifts there.</summary>
+        static void Drag(Vector3 from, Vector3 to, float seconds = 0.3f)
+        {
+            UnityEngine.EventSystems.Pointer.Down(from);
+            Engine.Step(2);
+            var frames = Mathf.CeilToInt(seconds / Engine.FrameSeconds);
+            for (var i = 1; i <= frames; i++)
+            {
+                Input.mousePosition = Vector3.Lerp(from, to, (float)i / frames);
+                Engine.Step();
+            }
+            UnityEngine.EventSystems.Pointer.Up(to);
+            Engine.Step(2);
+        }
+
+        [Fact]
+        public void TapsSwipesAndDragsOnTheScreenDriveTheirGimmicks()
+        {
+            Launch();
+            var x = Camera.main.transform.position.x;
+            var taps = new[] { Probe(), Probe() };
+            var button = Make("Tap", x, 7);
+            Box(button, 1, 1);
+            button.AddComponent<GimmickTapSingle>().Set("_Actions", taps.ToList());
+            var (right, up) = (Probe(), Probe());
+            Make("Swipe", 0, 0).AddComponent<GimmickSwipe>().Set("_RightActions", new[] { right }.ToList()).Set("_UpActions", new[] { up }.ToList());
+            var (picked, dropped) = (Probe(), Probe());
+            var piece = Make("Piece", x - 1, 5);
+            Box(piece, 1, 1);
+            piece.AddComponent<GimmickDrag2DTarget>().Set("_IsReturn", true).Set("_StartEvent", picked).Set("_EndEvent", dropped);
+            var handle = Make("Handle", x + 1, 5);
+            Box(handle, 1, 1);
+            handle.AddComponent<LansaNo.Touch.Drag2D>();
+            var follower = Make("Follower", x + 1, 3).AddComponent<GimmickDrag2DLongTap>().Set("_DragObject", handle);
+            Go();
+
+            UnityEngine.EventSystems.Pointer.Tap(At(x, 7));
+            Engine.Run(0.2f);
+            Assert.True(taps[0].activeSelf && !taps[1].activeSelf);
+            UnityEngine.EventSystems.Pointer.Tap(At(x, 7));
+            Engine.Run(0.2f);
+            Assert.True(taps[1].activeSelf);
+            Assert.False(right.activeSelf || up.activeSelf);
+
+            Drag(At(x - 2, 1), At(x + 1, 1));
+            Assert.True(right.activeSelf && !up.activeSelf);
+
+            Drag(At(x - 1, 5), At(x - 1, 2), 0.2f);
+            Assert.True(picked.activeSelf && dropped.activeSelf);
+            Assert.InRange(piece.transform.position.y, 2, 4);
+            Engine.Run(0.4f);
+            Assert.Equal(5, piece.transform.position.y, 1);
+
+            Drag(At(x + 1.2f, 5), At(x + 2.2f, 6));
+            Assert.Equal(new Vector2(x + 2, 4), (Vector2)follower.transform.position);
+            Assert.Equal(x + 1, handle.transform.position.x);
+            Assert.Empty(Errors);
+        }
+
         [Fact]
         public void AVehicleCarriesThePlayerWithItsSignAndGoalThenStartsTheNextAndAPlatformDropsAndStays()
         {
