@@ -542,6 +542,96 @@ namespace LansaNo.Tests
         }
 
         [Fact]
+        public void StageScriptsHopAwayFreeButtonsStrikeAPoseTakeALongTapWindTheClockAndCheckTheSwitchOrder()
+        {
+            Launch();
+            var x = Camera.main.transform.position.x;
+            var stage = Object.FindObjectOfType<App.Scene.Stage>();
+            var (longTap, swiped) = (Probe(), Probe());
+            Make("Stage14", 0, 0).AddComponent<Stage14>().Set("_LongTapEvent", longTap).Set("_RightSwipeEvent", swiped).Set("_LeftSwipeEvent", swiped);
+
+            var lid = Make("Lid", x - 1.5f, 4.5f);
+            Box(lid, 1, 1);
+            Body(lid, RigidbodyType2D.Kinematic, 1);
+            lid.AddComponent<GimmickDrag2DTarget>();
+            var freed = new GameObject("Freed").AddComponent<UnityEngine.UI.Button>();
+            freed.gameObject.SetActive(false);
+            var lidSprite = Make("Stage9", 0, 0).AddComponent<Stage9>().Set("_DragObject", lid).Set("_ActivateButtons", new[] { freed }.ToList())
+                .transform.Find("_SpriteRenderer").GetComponent<SpriteRenderer>();
+
+            Player.gameObject.AddComponent<Animator>();
+            var (pose, posed) = (new Sprite(), Probe());
+            var limbo = Make("Limbo", x + 1.5f, 4.5f);
+            Box(limbo, 1, 1);
+            limbo.AddComponent<Stage13>().Set("_SpriteSuccess", pose).Set("_SendEvents", new[] { posed }.ToList());
+
+            var (locked, wound) = (Probe(), Probe());
+            var clock = Make("Clock", x + 1.5f, -0.5f).AddComponent<Stage17>().Set("_Lock", locked).Set("_CompleteAction", wound)
+                .Set("_SpriteAM", new Sprite()).Set("_SpriteMorning", new Sprite());
+            var hour = clock.transform.Find("_HourHand");
+
+            var solved = Probe();
+            var arrows = new[] { "↑", "↓" }.Select(a => Make(a, 0, 0).AddComponent<Stage235Gimmick>().Set("_ActName", a).Set("_CorrectAct", solved).gameObject).ToArray();
+
+            var slots = Make("Slots", 0, 0);
+            for (var i = 0; i < 10; i++) Box(Make("Slot", i + 0.5f, 0.5f), 1, 1, true).transform.SetParent(slots.transform, true);
+            var hopper = Make("Hopper", 8.5f, 3);
+            hopper.AddComponent<SpriteRenderer>();
+            hopper.AddComponent<Stage4>().Set("_ColliderRoot", slots);
+            Go();
+
+            UnityEngine.EventSystems.Pointer.Down(At(x, 7));
+            Engine.Run(1.1f);
+            UnityEngine.EventSystems.Pointer.Up(At(x, 7));
+            Engine.Step(2);
+            Assert.True(longTap.activeSelf);
+            Drag(At(x - 1, 6), At(x + 1, 6));
+            Assert.False(swiped.activeSelf);
+
+            Drag(At(x - 1.5f, 4.5f), At(x - 1.5f, 4f));
+            Assert.False(freed.gameObject.activeSelf);
+            Assert.Equal("Default", lidSprite.sortingLayerName);
+            Drag(At(x - 1.5f, 4f), At(x - 2, 2.5f));
+            Assert.True(freed.gameObject.activeSelf && freed.enabled);
+            Assert.Equal("UI", lidSprite.sortingLayerName);
+            Assert.Equal(RigidbodyType2D.Dynamic, lid.GetComponent<Rigidbody2D>().bodyType);
+
+            Drag(At(x + 1.5f, 4.5f), At(x, 4.5f));
+            var look = Player.GetComponent<SpriteRenderer>();
+            Assert.True(look.sprite == pose && look.flipX && stage.IsDisableControl);
+            Assert.False(Player.GetComponent<Animator>().enabled);
+            Engine.Run(1.5f);
+            Assert.True(posed.activeSelf);
+
+            var center = clock.transform.position;
+            UnityEngine.EventSystems.Pointer.Down(At(center.x, center.y + 1));
+            for (var a = 0; a <= 310; a += 10)
+            {
+                Input.mousePosition = At(center.x + Mathf.Sin(a * Mathf.Deg2Rad), center.y + Mathf.Cos(a * Mathf.Deg2Rad));
+                Engine.Step();
+            }
+            UnityEngine.EventSystems.Pointer.Up(Input.mousePosition);
+            Engine.Step(2);
+            Assert.True(locked.activeSelf && !wound.activeSelf);
+            Engine.Run(5f);
+            Assert.True(wound.activeSelf);
+            Assert.Equal(30, hour.eulerAngles.z, 0);
+            Assert.NotNull(clock.transform.Find("_RenderAMPM").GetComponent<SpriteRenderer>().sprite);
+            Assert.NotNull(clock.transform.Find("_RenderWindow").GetComponent<SpriteRenderer>().sprite);
+
+            foreach (var i in new[] { 0, 0, 1, 0, 0 }) arrows[i].SendEvent();
+            Assert.False(solved.activeSelf);
+            arrows[0].SendEvent();
+            Assert.True(solved.activeSelf);
+
+            PlayerAt(7.5f, 0.5f);
+            Engine.Run(0.5f);
+            Assert.InRange(hopper.transform.position.x, 1.5f, 5.5f);
+            Assert.Equal(0.5f, hopper.transform.position.x % 1, 2);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
         public void AVehicleCarriesThePlayerWithItsSignAndGoalThenStartsTheNextAndAPlatformDropsAndStays()
         {
             Launch();
