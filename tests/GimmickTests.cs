@@ -631,6 +631,162 @@ namespace LansaNo.Tests
             Assert.Empty(Errors);
         }
 
+        static bool Shown<T>() where T : Core.UI.UIBase => Object.FindObjectsOfType<T>().Any(x => x.IsShow);
+
+        [Fact]
+        public void OnStage15TheTitleLogoTapClearsTheStageAndAnyTapOnTheStageEndsTheGame()
+        {
+            Launch();
+            var x = Camera.main.transform.position.x;
+            var popups = GameObject.Find("Stage1/Popups");
+            popups.tag = "Canvas/Root";
+            var panel = popups.transform.Find("GameClear/Root");
+            panel.Find("_BtnNext").tag = "GameClear/Next";
+            var back = new GameObject("Back", typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)) { tag = "GameClear/Back" };
+            back.transform.SetParent(panel, false);
+            var stage15 = Make("Stage15", x, 4);
+            Box(stage15, 2, 2);
+            var mistake = stage15.AddComponent<Stage15>().transform.Find("_Mistake").gameObject;
+            mistake.SetActive(false);
+            var clear = Make("Stage15Clear", 0, 0);
+            var canvas = Make("Canvas", 0, 0).AddComponent<Canvas>();
+            canvas.transform.SetParent(clear.transform, false);
+            var effect = Engine.NewPrefab("Effect");
+            effect.AddComponent<ParticleSystemRenderer>();
+            var check = clear.AddComponent<Stage15Clear>().Set("_StageGimmick", stage15).Set("_PrefabEffectClear", effect).transform.Find("_CheckMark");
+            Go();
+            Assert.Same(canvas.transform, panel.parent.parent);
+
+            Core.Singleton<App.Manager.SceneManager>.Instance.Change("Top");
+            Engine.Run(1f);
+            Input.mousePosition = At(x, 0);
+            Tap("Logo", 0.1f);
+            Assert.True(check.gameObject.activeSelf);
+            Assert.False(LansaNo.Utility.EventSystemController.IsEnable);
+            Engine.Run(1.5f);
+            Assert.True(Shown<App.Action.Presenter.GameClear>());
+            Assert.True(LansaNo.Utility.EventSystemController.IsEnable);
+            Assert.Equal("UI", clear.GetComponentInChildren<ParticleSystemRenderer>().sortingLayerName);
+            Tap(back, 0.1f);
+            Assert.True(clear == null);
+            Assert.Equal("Top", App.Manager.SoundManager.Instance.GetComponent<AudioSource>().clip.name);
+
+            Assert.False(mistake.activeSelf);
+            UnityEngine.EventSystems.Pointer.Tap(At(x + 0.5f, 4.5f));
+            Engine.Run(0.2f);
+            Assert.True(mistake.activeSelf);
+            Assert.Equal(new Vector2(x + 0.5f, 4.5f), (Vector2)mistake.transform.position);
+            Engine.Run(1.5f);
+            Assert.True(Shown<App.Action.Presenter.Hint>());
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void TheStage14DreamComesOnceStage14WasEnteredHidesTheGoalStaysThroughTheTitleAndGoesOnStage12()
+        {
+            Launch();
+            var goal = GameObject.FindWithTag("Goal");
+            GameObject Dream()
+            {
+                var dream = new GameObject("Dream");
+                foreach (var part in new[] { typeof(UnityEngine.UI.Button), typeof(Canvas) })
+                {
+                    var child = new GameObject(part.Name, part);
+                    child.SetActive(part == typeof(Canvas));
+                    child.transform.SetParent(dream.transform, false);
+                }
+                dream.AddComponent<Stage14Dream>();
+                Engine.Step(2);
+                return dream;
+            }
+            Assert.True(Dream() == null);
+            Assert.True(goal.activeSelf);
+
+            App.Manager.SaveManager.Instance.Game.Stage[14].IsEnter = true;
+            var kept = Dream();
+            Assert.False(goal.activeSelf);
+            kept.transform.Find("Button").gameObject.SetActive(true);
+            kept.transform.Find("Canvas").gameObject.SetActive(false);
+            Engine.Step(2);
+            Core.Singleton<App.Manager.SceneManager>.Instance.Change("Top", true);
+            Engine.Run(1f);
+            Assert.True(kept && kept.transform.Find("Canvas").gameObject.activeSelf);
+            Core.Singleton<App.Manager.SceneManager>.Instance.Change("Stage12", true);
+            Engine.Run(1f);
+            Assert.True(kept == null);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void OnStage16TheGameOverShowsAGhostThatDraggedFarReloadsTheStageWithAGhostPlayer()
+        {
+            Launch();
+            var x = Camera.main.transform.position.x;
+            Stage16 Build()
+            {
+                GameObject.Find("Stage1/Popups").tag = "Canvas/Root";
+                var stage16 = Make("Stage16", x, 4).AddComponent<Stage16>().Set("_GameOverLogoSprite", new Sprite());
+                stage16.transform.SetParent(Make("Room", 0, 0).transform, true);
+                var ghost = stage16.transform.Find("_Ghost").gameObject;
+                Box(ghost, 1, 1);
+                ghost.AddComponent<LansaNo.Touch.Drag2D>();
+                ghost.AddComponent<SpriteRenderer>();
+                Go();
+                return stage16;
+            }
+            var ghost = Build().transform.Find("_Ghost").gameObject;
+            Assert.False(ghost.activeSelf);
+            Assert.True(UnityEngine.EventSystems.Pointer.Press(UnityEngine.EventSystems.Pointer.Find("ButtonRight")));
+            Engine.Run(1.5f);
+            UnityEngine.EventSystems.Pointer.Release(UnityEngine.EventSystems.Pointer.Find("ButtonRight"));
+            Engine.Run(1.5f);
+            Assert.True(ghost.activeSelf);
+            Assert.Equal(new Vector3(x, 4, -1), ghost.transform.position);
+
+            Drag(At(x, 4), At(x, 6));
+            Engine.Run(2f);
+            Assert.True(ghost);
+            Drag(At(x, 6), At(x, 9));
+            Engine.Run(2f);
+            Assert.False(ghost);
+            Assert.Equal(1, Player.transform.position.x, 1);
+            Build();
+            Assert.Equal("Gimmick", Player.tag);
+            Assert.Equal(LayerMask.NameToLayer("Gimmick"), Player.gameObject.layer);
+            Assert.Equal(0, GameObject.Find("Goal").layer);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void AVisibleNeedleBoxKeepsItsNeedleOnAndTheEditorSettingsComeWithTheirPrefab()
+        {
+            Launch();
+            var prefab = Engine.NewPrefab("NeedleBox");
+            foreach (var part in new[] { "Trigger", "Needle", "Dead" })
+            {
+                var child = new GameObject(part);
+                child.transform.SetParent(prefab.transform, false);
+                if (part != "Trigger") child.AddComponent<GimmickDefaultDisable>();
+            }
+            var settings = new (System.Type, string, object)[]
+            {
+                (typeof(BoxNeedleEditor), "IsHide", false), (typeof(BoxEditor), "Size", new Vector2Int(2, 3)),
+                (typeof(InfoEditor), "_Type", InfoEditor.Type.Spring), (typeof(NeedleEditor), "SizeX", 7), (typeof(PipeEditor), "SizeY", 4),
+                (typeof(ScaleEditor), "_Pivot", ScaleEditor.Pivot.RIGHT), (typeof(Stage21), "_GameClearWaitSec", 4f),
+            };
+            foreach (var (type, field, value) in settings) prefab.AddComponent(type).Set(field, value);
+
+            var box = Object.Instantiate(prefab);
+            Engine.Run(0.1f);
+            Assert.False(box.transform.Find("Trigger").gameObject.activeSelf);
+            Assert.True(box.transform.Find("Needle").gameObject.activeSelf && box.transform.Find("Dead").gameObject.activeSelf);
+            foreach (var (type, field, value) in settings)
+            {
+                Assert.Equal(value, type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box.GetComponent(type)));
+            }
+            Assert.Empty(Errors);
+        }
+
         [Fact]
         public void AVehicleCarriesThePlayerWithItsSignAndGoalThenStartsTheNextAndAPlatformDropsAndStays()
         {

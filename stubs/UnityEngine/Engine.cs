@@ -178,7 +178,8 @@ namespace UnityEngine
         {
             foreach (var b in Behaviours().Where(b => !b._started))
             {
-                if (b._destroyed || !b.isActiveAndEnabled || b._started) continue;
+                // A component whose Destroy is pending never starts.
+                if (b._destroyed || _destroys.Contains(b) || !b.isActiveAndEnabled || b._started) continue;
                 b._started = true;
                 Invoke(b, "Start", null);
             }
