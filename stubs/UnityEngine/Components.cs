@@ -1,5 +1,6 @@
 // Stand-in for Unity's built-in assets and components (textures, sprites, audio, renderers,
-// cameras, canvas groups, particles, animators, GUI): they hold their values and draw nothing.
+// cameras, canvas groups, particles, GUI): they hold their values and draw nothing. Animators
+// play the controller handed to them (named states, transitions).
 // Also the SceneManagement API, which asks the host's scene table (Engine.SceneTable).
 using System;
 using System.Collections.Generic;
@@ -161,23 +162,53 @@ namespace UnityEngine
         public bool IsName(string name) => _name == name;
     }
 
-    public class Animator : Behaviour
+    /// <summary>
+    /// What an Animator plays, in place of an animator controller asset: named states, each a set
+    /// length, the first one the entry; and transitions from a state once a parameter holds (a
+    /// trigger, or a bool of the given value), at the state's end, or both. The host's scene table
+    /// or a test builds it.
+    /// </summary>
+    public class RuntimeAnimatorController : Object
     {
-        public AnimatorUpdateMode updateMode { get; set; }
-        public List<string> Triggers { get; } = new List<string>();
-        public void SetTrigger(string name) => Triggers.Add(name);
-        public void SetBool(string name, bool v) { }
-        readonly List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
+        internal readonly List<(string Name, float Length)> _states = new List<(string, float)>();
+        internal readonly List<(string From, string To, string Parameter, bool Value, bool AtEnd)> _transitions = new List<(string, string, string, bool, bool)>();
 
-        /// <summary>Enters the state at once (there is no controller to blend with).</summary>
-        public void Play(string state, int layer = -1, float t = 0)
+        public RuntimeAnimatorController State(string name, float length)
         {
-            Triggers.Add(state);
-            var info = GetCurrentAnimatorStateInfo(0);
-            foreach (var b in _behaviours.ToList()) b.OnStateEnter(this, info, 0);
+            _states.Add((name, length));
+            return this;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { _name = Triggers.LastOrDefault(), normalizedTime = 1f };
+        public RuntimeAnimatorController Transition(string from, string to, string parameter = null, bool value = true, bool atEnd = false)
+        {
+            _transitions.Add((from, to, parameter, value, atEnd));
+            return this;
+        }
+    }
+
+    /// <summary>
+    /// Plays its controller after each frame's Update: it enters the entry state when it starts or
+    /// comes back from being inactive, raises its behaviours' OnStateUpdate with the state's
+    /// normalizedTime (which goes on past 1 while the state lasts), then takes the first transition
+    /// whose condition holds (using up its trigger) and raises OnStateEnter. Without a controller it
+    /// stays in no state.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
+        readonly HashSet<string> _triggers = new HashSet<string>();
+        readonly List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
+        (string Name, float Length) _state;
+        float _time;
+        int _tickedFrame = -1;
+
+        public AnimatorUpdateMode updateMode { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public void SetTrigger(string name) => _triggers.Add(name);
+        public void SetBool(string name, bool v) => _bools[name] = v;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
+            => new AnimatorStateInfo { _name = _state.Name, normalizedTime = _state.Length > 0 ? _time / _state.Length : 1f };
 
         /// <summary>The state machine behaviour of that type, made on first use.</summary>
         public T GetBehaviour<T>() where T : StateMachineBehaviour
@@ -185,6 +216,53 @@ namespace UnityEngine
             var b = _behaviours.OfType<T>().FirstOrDefault();
             if (b == null) _behaviours.Add(b = ScriptableObject.CreateInstance<T>());
             return b;
+        }
+
+        static readonly List<Animator> _animators = new List<Animator>();
+
+        public Animator() => _animators.Add(this);
+        internal override void OnRemoved() => _animators.Remove(this);
+
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Register()
+        {
+            Engine.Resetting += _animators.Clear;
+            Engine.AfterUpdate += () =>
+            {
+                foreach (var animator in _animators.Where(x => x.runtimeAnimatorController != null && x.isActiveAndEnabled).ToList()) animator.Tick();
+            };
+        }
+
+        void Tick()
+        {
+            var controller = runtimeAnimatorController;
+            if (controller._states.Count == 0) return;
+            var resumed = _tickedFrame == Engine.FrameCount - 1 && _state.Name != null;
+            _tickedFrame = Engine.FrameCount;
+            if (!resumed)
+            {
+                Enter(controller._states[0]);
+                return;
+            }
+            _time += updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+            var info = GetCurrentAnimatorStateInfo(0);
+            foreach (var b in _behaviours.ToList()) b.OnStateUpdate(this, info, 0);
+            foreach (var t in controller._transitions.Where(x => x.From == _state.Name))
+            {
+                var held = t.Parameter == null || (_bools.TryGetValue(t.Parameter, out var v) ? v : _triggers.Contains(t.Parameter)) == t.Value;
+                if (!held || (t.AtEnd && info.normalizedTime < 1f)) continue;
+                if (t.Parameter != null) _triggers.Remove(t.Parameter);
+                Enter(controller._states.First(x => x.Name == t.To));
+                return;
+            }
+        }
+
+        void Enter((string Name, float Length) state)
+        {
+            _state = state;
+            _time = 0;
+            var info = GetCurrentAnimatorStateInfo(0);
+            foreach (var b in _behaviours.ToList()) b.OnStateEnter(this, info, 0);
         }
     }
 
