@@ -6,7 +6,6 @@ namespace LansaNo.Develop{
 	using LansaNo.App.Gacha;
 	using UnityEngine.UI;
 	using UniRx;
-	using LansaNo.App.Scene.Title;
 
 	/// <summary>
 	///練習場購入パネル

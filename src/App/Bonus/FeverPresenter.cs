@@ -12,7 +12,6 @@ using LansaNo.Ad;
 using LansaNo.App.Bonus;
 using LansaNo.App.Scene;
 using LansaNo.Utility;
-using LansaNo.Core.Extra.Collection;
 
 namespace LansaNo.App.Bonus
 {

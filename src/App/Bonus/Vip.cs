@@ -8,15 +8,9 @@ using LansaNo.Ad;
 using LansaNo.App.Manager;
 using LansaNo.App.Network;
 using LansaNo.Utility;
-using UnityEngine.Purchasing.MiniJson;
-using Cysharp.Threading.Tasks;
-using CodeStage.AntiCheat.ObscuredTypes;
 using System.Linq;
-using static LansaNo.Data.ConstantData;
-using LansaNo.Core.Extra.Json;
 using UnityEngine.Events;
 using System.Runtime.InteropServices;
-using UnityEngine.Purchasing.Security;
 
 namespace LansaNo.App.Bonus
 {
@@ -214,7 +208,7 @@ namespace LansaNo.App.Bonus
                             }
                             return true;
                         }
-                    case AppleStore.Name:
+                    case AppleAppStore.Name:
                     case AmazonApps.Name:
                     case MacAppStore.Name:
                         {

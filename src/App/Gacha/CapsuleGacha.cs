@@ -51,7 +51,7 @@ namespace LansaNo.App.Gacha
 
         /// <summary>
         /// Static and shared by all capsules; each one created under a "Gacha10" parent takes the
-        /// next index in Awake order.
+        /// next index in Awake order, from 0 in each scene.
         /// </summary>
         static int _Index;
         /// <summary>
@@ -109,6 +109,12 @@ namespace LansaNo.App.Gacha
                 gameObject.SetActiveChild(false);
                 LeanTween.cancel(gameObject);
             });
+        }
+
+        void OnDestroy()
+        {
+            // The capsules of the next visit (or reload) number from 0 again.
+            _Index = 0;
         }
 
         void SetSprite(Collection.PrefabSprite prefab)

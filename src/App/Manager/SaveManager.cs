@@ -116,12 +116,11 @@ namespace LansaNo.App.Manager {
 
             /// <summary>
             /// Counts are stored masked and unmasked on read; TicketNormal adds TicketNormalAdd,
-            /// while TicketNormalRaw leaves it out.
+            /// while TicketNormalRaw leaves it out. A save holds both; a load sets TicketNormal to
+            /// the total first and TicketNormalRaw, written after it, puts the base back.
             /// </summary>
             public int TicketNormal {
                 get { return _Protector.Mask(_TicketNormal) + TicketNormalAdd; }
-                // The setter stores only the base value, so setting TicketNormal to what it
-                // returned double-counts the Add part.
                 set { _TicketNormal = _Protector.Mask(value); }
             }
             public int TicketGold {
@@ -148,6 +147,7 @@ namespace LansaNo.App.Manager {
             }
             public int TicketNormalRaw {
                 get { return _Protector.Mask(_TicketNormal); }
+                private set { _TicketNormal = _Protector.Mask(value); }
             }
 
             public string Guid = "";

@@ -93,6 +93,12 @@ namespace LansaNo.App.Scene
                 transition(typeof(Shop));
             });
 
+            // The start button leads to Menu, the hub of the gacha, the bonus and the collection.
+            _BtnStart?.OnClickAsObservable().ThrottleFirst(System.TimeSpan.FromSeconds(0.1f)).Where(_ => !isTransition).Subscribe(_ =>
+            {
+                transition(typeof(Menu));
+            });
+
             // メイン画面へ
             for (int i = 0; i < _BtnLevel.Length; i++)
             {
