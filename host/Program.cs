@@ -43,6 +43,15 @@ namespace LansaNo.Host
                     case "wait" when parts.Length == 2 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds):
                         Engine.Run(seconds);
                         break;
+                    // The phone's network goes and comes back: the game server stand-in stops and starts.
+                    case "offline":
+                        server.Stop();
+                        Console.WriteLine("[host] the network is off");
+                        break;
+                    case "online":
+                        server.Start();
+                        Console.WriteLine("[host] the network is on");
+                        break;
                     case "quit":
                         return;
                     case "":
