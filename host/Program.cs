@@ -14,9 +14,9 @@ namespace LansaNo.Host
     /// <summary>
     /// Starts the game server stand-in and the game, and reads the player's finger from standard
     /// input: "tap NAME [N]", "press NAME [N]" and "release NAME [N]" (a finger held on a button),
-    /// "wait SECONDS", "offline" / "online" (the server goes away and comes
-    /// back), "quit". The save folder is --save DIR, or LANSANO_SAVE,
-    /// or ./save; the server's port is --port N, or LANSANO_PORT, or a free one.
+    /// "wait SECONDS", "offline" / "online" (the server goes away and comes back), "quit". The
+    /// save folder is --save DIR, or LANSANO_SAVE, or ./save; the server's port is --port N, or
+    /// LANSANO_PORT, or a free one.
     /// </summary>
     public static class Program
     {
