@@ -1,6 +1,7 @@
 // Stand-in for Unity's built-in assets and components (textures, sprites, audio, renderers,
-// cameras, canvas groups, particles, GUI): they hold their values and draw nothing. Animators
-// play the controller handed to them (named states, transitions).
+// cameras, canvas groups, particles, GUI): they hold their values and draw nothing; a GUI button
+// is pressed by the finger, a particle system lives for its duration, an animator plays the
+// controller handed to it (named states, transitions).
 // Also the SceneManagement API, which asks the host's scene table (Engine.SceneTable).
 using System;
 using System.Collections.Generic;
@@ -141,16 +142,19 @@ namespace UnityEngine
         public void UnPause() => isPlaying = clip != null;
     }
 
+    /// <summary>Plays for its duration (seconds of game time) from each Play, then is dead.</summary>
     public class ParticleSystem : Component
     {
         bool _playing;
-        public bool isPlaying => _playing;
-        public void Play() => _playing = true;
-        public void Play(bool withChildren) => _playing = true;
+        float _startedAt;
+        public float duration { get; set; } = 1f;
+        public bool isPlaying => _playing && Time.time - _startedAt < duration;
+        public void Play() { _playing = true; _startedAt = Time.time; }
+        public void Play(bool withChildren) => Play();
         public void Stop() => _playing = false;
         public void Stop(bool withChildren) => _playing = false;
-        public bool IsAlive() => false;
-        public bool IsAlive(bool withChildren) => false;
+        public bool IsAlive() => isPlaying;
+        public bool IsAlive(bool withChildren) => isPlaying;
     }
 
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
@@ -277,7 +281,7 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "vsPlayer", "Hidden" };
         public static int NameToLayer(string name) => Array.IndexOf(Names, name);
         public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] : "";
     }
@@ -290,16 +294,28 @@ namespace UnityEngine
         public static Object Load(string path) => Load<Object>(path);
     }
 
+    /// <summary>
+    /// IMGUI: draws nothing; a Button is pressed in the frame the finger lifts inside its rect
+    /// (GUI space: y from the top, scaled by GUIUtility.ScaleAroundPivot until matrix is set).
+    /// </summary>
     public static class GUI
     {
+        static Matrix4x4 _matrix;
+        internal static Vector2 _scale = Vector2.one, _pivot;
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; }
+        public static Matrix4x4 matrix { get => _matrix; set { _matrix = value; _scale = Vector2.one; } }
         public static int depth { get; set; }
         public static void DrawTexture(Rect position, Texture image) { }
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
-        public static bool Button(Rect position, string text) => false;
-        public static bool Button(Rect position, string text, GUIStyle style) => false;
+        public static bool Button(Rect position, string text) => Button(position, text, null);
+
+        public static bool Button(Rect position, string text, GUIStyle style)
+        {
+            if (!Input.GetMouseButtonUp(0)) return false;
+            var p = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+            return position.Contains(new Vector2(_pivot.x + (p.x - _pivot.x) / _scale.x, _pivot.y + (p.y - _pivot.y) / _scale.y));
+        }
     }
 
     public class GUIStyleState { public Color textColor { get; set; } public Texture2D background { get; set; } }
@@ -313,7 +329,11 @@ namespace UnityEngine
 
     public static class GUIUtility
     {
-        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot) { }
+        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot)
+        {
+            GUI._scale = new Vector2(GUI._scale.x * scale.x, GUI._scale.y * scale.y);
+            GUI._pivot = pivot;
+        }
     }
 
 }
