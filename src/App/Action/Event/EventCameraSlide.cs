@@ -42,6 +42,7 @@ namespace LansaNo.App.Action.Event
 
 			Camera.main.transform.
 				DOMove(new Vector3(_MovePos.x, _MovePos.y, camZ), _Sec, false).
+				SetEase(_Ease).
 				SetRelative(_IsRelative).
 				OnComplete(() => 
 				{

@@ -20,8 +20,8 @@ namespace LansaNo.App.Action.Event
                 .Concat(_Rigids)
                 .ToList()
                 .ForEach(x => {
-                    // Applies a linear force in the chosen mode; no torque is applied.
-                    x.AddForce(_Force, _ForceMode);
+                    // Turns the body by the force's x, in the chosen mode.
+                    x.AddTorque(_Force.x, _ForceMode);
                 });
         }
     }

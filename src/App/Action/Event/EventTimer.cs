@@ -81,7 +81,7 @@ namespace LansaNo.App.Action.Event
             while ((_Type == Type.Subtraction) ? _Timer >= _EngingTime : _Timer <= _EngingTime)
             {
                 // アクションを送信
-                _SecAct[index]?.SendEvent();
+                if (index < _SecAct.Count) _SecAct[index]?.SendEvent();
 
                 // インデックスを加算
                 index++;
