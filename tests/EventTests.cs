@@ -36,6 +36,7 @@ namespace LansaNo.Tests
         public void ATriggerFiresItsTargetsWhichFireTheirsThroughMessagesWaitsFramesMethodsAndTimerTicks()
         {
             Launch();
+            var player = Player;
             var probe = Add<Probe>("Probe");
             var called = new List<int>();
             var call = Add<EventCallMethod>("Call");
@@ -55,12 +56,11 @@ namespace LansaNo.Tests
             var stay = Add<Probe>("Stay");
             var box = Add<BoxCollider2D>("Trigger");
             box.isTrigger = true;
-            box.transform.position = Player.transform.position + Vector3.right * 3;
+            box.transform.position = player.transform.position + Vector3.right * 3;
             box.gameObject.AddComponent<EventTriggerEnter>().Set("_Target", L(message));
             box.gameObject.AddComponent<EventTriggerExit>().Set("_Target", L(exit));
             box.gameObject.AddComponent<EventTriggerWait>().Set("_Sec", 0.3f).Set("_Target", L(stay));
             box.gameObject.AddComponent<EventTriggerHidden>().Set("_Type", EventTriggerHidden.Type.Exit);
-            var player = Player;
             Engine.Step(2);
 
             box.transform.position = player.transform.position;
@@ -298,6 +298,80 @@ namespace LansaNo.Tests
             Assert.Equal(Vector2.zero, turned.velocity);
             Assert.Equal(57.3f, turned.transform.eulerAngles.z, 1);
             Assert.Equal((RigidbodyType2D.Static, 2f, 4f, new Vector2(12, 5)), (set.bodyType, set.drag, set.mass, set.position));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void PlayerEventsWarpThroughPipesTakeControlPlaceFadeOnPlaySoundsAndTypeTextUntilATap()
+        {
+            Launch();
+            var player = Player;
+            var stage = Object.FindObjectOfType<App.Scene.Stage>();
+            Transform Spot(string name, float x, float y) { var t = new GameObject(name).transform; t.position = new Vector3(x, y); return t; }
+            Probe middle = Add<Probe>("Middle"), complete = Add<Probe>("Complete"), faded = Add<Probe>("Faded"), typed = Add<Probe>("Typed");
+            var warp = Add<EventWarp>("Warp").Set("_Trans", Spot("WarpTo", 4, 0.5f));
+            var pipe = Add<EventWarpPipe>("Pipe").Set("_Trans", Spot("PipeTo", 8, 0.5f)).Set("_PipeFrom", PipeDir.Downward).Set("_PipeTo", PipeDir.Upward)
+                .Set("_Delay", 0.5f).Set("_MiddleAct", L(middle)).Set("_CompleteAct", L(complete));
+            var cart = Add<Rigidbody2D>("Cart");
+            cart.bodyType = RigidbodyType2D.Kinematic;
+            cart.position = new Vector2(20, 5);
+            Add<BoxCollider2D>("Sprite", cart.gameObject).tag = "Gimmick";
+            var pipeEx = Add<BoxCollider2D>("PipeEx");
+            pipeEx.isTrigger = true;
+            pipeEx.transform.position = new Vector3(20, 10);
+            pipeEx.gameObject.AddComponent<EventWarpPipeEx>().Set("_Trans", Spot("PipeExTo", 30, 5)).Set("_PipeFrom", PipeDir.Downward)
+                .Set("_PipeTo", PipeDir.Rightward).Set("_StartAct", L(middle)).Set("_CompleteAct", L(complete));
+            var act = new GameObject("Act");
+            act.AddComponent<EventSetControl>().Set("_IsDisable", true);
+            var moved = Spot("Moved", 0, 0);
+            act.AddComponent<EventSetPosition>().Set("_Move", moved).Set("_Target", Spot("Here", 3, 4));
+            var axis = Spot("Axis", 0, 0);
+            act.AddComponent<EventSetPositionAxis>().Set("_Move", axis).Set("_Target", Spot("There", 5, 6)).Set("_X", true);
+            act.AddComponent<EventFader>().Set("_Sec", 0.5f).Set("_GameObjects", L(faded));
+            act.AddComponent<EventPlaySe>().Set("_Se", App.Manager.SoundManager.Se.Decide);
+            var text = Add<TextMesh>("Text");
+            text.text = "Hello";
+            text.gameObject.AddComponent<EventTextAnimation>().Set("_GameObject", typed.gameObject);
+            var line = Add<TextMesh>("Line", text.gameObject);
+            line.text = "Hi";
+            line.gameObject.AddComponent<EventTextAnimation>().Set("_GameObject", null);
+            Engine.Step();
+
+            warp.gameObject.SendEvent();
+            Engine.Run(1f);
+            Assert.Equal(new Vector3(4, 0.5f), player.transform.position);
+            pipe.gameObject.SendEvent();
+            pipeEx.transform.position = cart.position;
+            Engine.Run(0.5f);
+            Assert.Equal(0.5f - 0.75f, player.transform.position.y, 2);
+            Assert.InRange(cart.position.y, 4.2f, 4.3f);
+            Assert.Single(middle.Frames);
+            Engine.Run(1f);
+            Assert.Equal(new Vector3(8, -1), player.transform.position);
+            Assert.InRange(cart.position.x, 29.2f, 29.3f);
+            Assert.Equal(2, middle.Frames.Count);
+            Engine.Run(1f);
+            Assert.Equal(new Vector3(8, 0.5f), player.transform.position);
+            Assert.Equal(new Vector2(30, 5), cart.position);
+            Assert.Equal(2, complete.Frames.Count);
+
+            act.SendEvent();
+            text.gameObject.SendEvent();
+            Engine.Step();
+            Assert.True(stage.IsDisableControl);
+            Assert.Equal((new Vector3(3, 4), new Vector3(5, 0)), (moved.position, axis.position));
+            Assert.Contains(App.Manager.SoundManager.Instance.GetComponents<AudioSource>(), x => x.isPlaying && x.clip.name == "Decide");
+            Engine.Run(0.2f);
+            Assert.StartsWith("He", text.text);
+            Assert.Equal("Hi", line.text);
+            Engine.Run(0.4f);
+            Assert.Equal("Hello", text.text);
+            Assert.Single(faded.Frames);
+            Engine.Run(0.5f);
+            Assert.Empty(typed.Frames);
+            UnityEngine.EventSystems.Pointer.Tap(new Vector3(500, 500));
+            Engine.Step(2);
+            Assert.Single(typed.Frames);
             Assert.Empty(Errors);
         }
     }
