@@ -1,6 +1,7 @@
 // Stand-in for Unity's built-in assets and components (textures, sprites, audio, renderers,
-// cameras, canvas groups, particles, animators, GUI): they hold their values and draw nothing;
-// a GUI button is pressed by the finger, a particle system lives for its duration.
+// cameras, canvas groups, particles, GUI): they hold their values and draw nothing; a GUI button
+// is pressed by the finger, a particle system lives for its duration, an animator plays the
+// controller handed to it (named states, transitions).
 // Also the SceneManagement API, which asks the host's scene table (Engine.SceneTable).
 using System;
 using System.Collections.Generic;

@@ -116,7 +116,8 @@ namespace UnityEngine.EventSystems
         public static bool Tap(GameObject target)
         {
             if (!Press(target, Input.Press)) return false;
-            Engine.Post(() => Release(target, null), 2 * Engine.FrameSeconds);
+            // Half a frame early, so the float clock can't put the click a frame after the mouse-up.
+            Engine.Post(() => Release(target, null), 1.5f * Engine.FrameSeconds);
             return true;
         }
 
