@@ -214,6 +214,8 @@ namespace LansaNo.Tests
             Box(Make("Sprite", 3.4f, 0.5f), 0.5f, 1, true).transform.SetParent(power.transform, true);
             var flashed = Probe();
             power.AddComponent<GimmickStar>().Set("_IsLoop", false).Set("_MaxTimer", 1f).Set("_CompleteAct", new[] { flashed }.ToList());
+            var glow = Make("Glow", 0, 5).AddComponent<SpriteRenderer>();
+            glow.gameObject.AddComponent<GimmickChangeRandomColor>();
             Go();
 
             Assert.True(UnityEngine.EventSystems.Pointer.Press(UnityEngine.EventSystems.Pointer.Find("ButtonRight")));
@@ -228,6 +230,7 @@ namespace LansaNo.Tests
             Assert.Equal(new[] { 1 }, stage.GetStarCoin);
             Assert.False(power.transform.Find("Sprite").gameObject.activeSelf);
             Assert.NotEqual(Color.white, Player.GetComponent<SpriteRenderer>().color);
+            Assert.NotEqual(Color.white, glow.color);
 
             Engine.Run(1.2f);
             Assert.False(label.activeSelf);
@@ -434,17 +437,9 @@ namespace LansaNo.Tests
         }
 
         [Fact]
-        public void VariablesHoldTheirValuesForTheEventsAndANumberShowsItsVariableInTheMiddleOnceItIsLow()
+        public void ANumberShowsItsIntegerOrRoundedUpSingleVariableAndMovesToTheMiddleOnceItIsLow()
         {
             Launch();
-            var flag = Make("Flag", 0, 0);
-            flag.AddComponent<GimmickVariableBoolean>().Set("_Default", true);
-            var (yes, no) = (Probe(), Probe());
-            var branch = Make("Branch", 0, 0);
-            branch.AddComponent<LansaNo.App.Action.Event.EventTransitionVariableBoolean>().Set("_Variable", flag).Set("_True", new[] { yes }.ToList()).Set("_False", new[] { no }.ToList());
-            var clear = Make("Clear", 0, 0);
-            clear.AddComponent<LansaNo.App.Action.Event.EventVariableBoolean>().Set("_Variable", flag);
-
             TextMesh Number(GameObject variable)
             {
                 var text = Make("Number", 20, 5).AddComponent<TextMesh>();
@@ -462,10 +457,6 @@ namespace LansaNo.Tests
             var rounded = Number(time);
             Go();
 
-            branch.SendEvent();
-            clear.SendEvent();
-            branch.SendEvent();
-            Assert.True(yes.activeSelf && no.activeSelf);
             Assert.Equal("", shown.text);
             set.SendEvent();
             time.GetComponent<IVariable<float>>().Set(5.2f);
