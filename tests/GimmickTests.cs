@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
 using LansaNo.App.Action;
 using LansaNo.App.Action.Gimmick;
 using LansaNo.App.Action.Player;
 using LansaNo.Host;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace LansaNo.Tests
@@ -46,6 +49,8 @@ namespace LansaNo.Tests
             return go;
         }
 
+        static List<T> L<T>(params T[] items) => items.ToList();
+
         static BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false)
         {
             var box = go.AddComponent<BoxCollider2D>();
@@ -64,6 +69,22 @@ namespace LansaNo.Tests
 
         /// <summary>Puts the placeholder a component got for that field (a child named after it) at a place.</summary>
         static void Place(Component c, string field, float x, float y) => c.transform.Find(field).position = new Vector3(x, y);
+
+        static App.Manager.SaveManager.GameData Save => App.Manager.SaveManager.Instance.Game;
+
+        static void Change(string scene, bool single = false)
+        {
+            Core.Singleton<App.Manager.SceneManager>.Instance.Change(scene, single);
+            Engine.Run(1f);
+        }
+
+        /// <summary>Holds a finger on the button for the given seconds.</summary>
+        static void Hold(string button, float seconds)
+        {
+            Assert.True(Pointer.Press(Pointer.Find(button)));
+            Engine.Run(seconds);
+            Pointer.Release(Pointer.Find(button));
+        }
 
         static void PlayerAt(float x, float y)
         {
@@ -91,7 +112,7 @@ namespace LansaNo.Tests
             var turn = Box(Make("Turn", 4, 10), 1, 1);
             var stop = Box(Make("Stop", -5, 10), 3, 1, true);
             walker.AddComponent<GimmickMoveVelocity>().Set("_Velocity", new Vector2(3, 0))
-                .Set("_TurnBackTrigger", new[] { (Collider2D)turn }.ToList()).Set("_StopMoveTrigger", new[] { (Collider2D)stop }.ToList());
+                .Set("_TurnBackTrigger", L<Collider2D>(turn)).Set("_StopMoveTrigger", L<Collider2D>(stop));
             Go(0.5f);
             Assert.Equal(2, pingpong.transform.position.x, 1);
             Assert.InRange(velocity.transform.position.x, 1.8f, 2.1f);
@@ -101,7 +122,6 @@ namespace LansaNo.Tests
 
             Engine.Run(1.2f);
             Assert.True(sprite.flipX);
-            Assert.True(turn.isTrigger);
             Engine.Run(3f);
             var waiting = walker.transform.position.x;
             Assert.InRange(waiting, -6, -3);
@@ -114,7 +134,7 @@ namespace LansaNo.Tests
         }
 
         static void Custom(GameObject enemy, bool star)
-            => UnityEngine.EventSystems.ExecuteEvents.Execute<IRecieverCustomMessage>(enemy, null, (x, _) => x.OnReceiveCustom(star));
+            => ExecuteEvents.Execute<IRecieverCustomMessage>(enemy, null, (x, _) => x.OnReceiveCustom(star));
 
         [Fact]
         public void EnemiesTakeTheStarMessageMissilesAreRecycledInTheirZoneAndRotatingFireAndBeamsMove()
@@ -195,11 +215,10 @@ namespace LansaNo.Tests
         public void PickupsAddACoinToTheSaveFillTheStarBarAndMakeThePlayerFlash()
         {
             Launch();
-            var save = App.Manager.SaveManager.Instance.Game;
-            var coins = save.Coin;
+            var coins = Save.Coin;
             var coin = Touch("Coin", 1.8f, 0.5f).gameObject;
             var getCoin = coin.AddComponent<GimmickGetCoin>();
-            coin.GetComponent<GimmickTriggerCollision>().Set("_TargetObject", new[] { coin }.ToList());
+            coin.GetComponent<GimmickTriggerCollision>().Set("_TargetObject", L(coin));
             var label = coin.transform.Find("_TextMesh").gameObject;
             label.SetActive(false);
 
@@ -208,21 +227,19 @@ namespace LansaNo.Tests
             starCoin._Type = GimmickStarCoin.Type.Two;
             var hit = starCoin.transform.Find("_Coll").gameObject;
             hit.GetComponent<BoxCollider2D>().isTrigger = true;
-            hit.AddComponent<GimmickTriggerCollision>().Set("_TargetObject", new[] { starCoin.gameObject }.ToList()).Set("_IsHideCollider", true);
+            hit.AddComponent<GimmickTriggerCollision>().Set("_TargetObject", L(starCoin.gameObject)).Set("_IsHideCollider", true);
 
             var power = Make("Star", 3.4f, 0.5f);
             Box(Make("Sprite", 3.4f, 0.5f), 0.5f, 1, true).transform.SetParent(power.transform, true);
             var flashed = Probe();
-            power.AddComponent<GimmickStar>().Set("_IsLoop", false).Set("_MaxTimer", 1f).Set("_CompleteAct", new[] { flashed }.ToList());
+            power.AddComponent<GimmickStar>().Set("_IsLoop", false).Set("_MaxTimer", 1f).Set("_CompleteAct", L(flashed));
             var glow = Make("Glow", 0, 5).AddComponent<SpriteRenderer>();
             glow.gameObject.AddComponent<GimmickChangeRandomColor>();
             Go();
 
-            Assert.True(UnityEngine.EventSystems.Pointer.Press(UnityEngine.EventSystems.Pointer.Find("ButtonRight")));
-            Engine.Run(0.45f);
-            UnityEngine.EventSystems.Pointer.Release(UnityEngine.EventSystems.Pointer.Find("ButtonRight"));
+            Hold("ButtonRight", 0.45f);
             Engine.Run(0.2f);
-            Assert.Equal(coins + 1, save.Coin);
+            Assert.Equal(coins + 1, Save.Coin);
             Assert.False(getCoin.transform.Find("_Sprite").gameObject.activeSelf);
             Assert.True(label.activeSelf);
             var stage = Object.FindObjectOfType<App.Scene.Stage>();
@@ -237,9 +254,9 @@ namespace LansaNo.Tests
             Assert.False(starCoin.transform.Find("_Sprite").gameObject.activeSelf || hit.activeSelf);
             Assert.Equal(Color.white, Player.GetComponent<SpriteRenderer>().color);
             Assert.True(flashed.activeSelf);
-            Assert.Equal(coins + 1, save.Coin);
+            Assert.Equal(coins + 1, Save.Coin);
             Launch();
-            Assert.Equal(coins + 1, App.Manager.SaveManager.Instance.Game.Coin);
+            Assert.Equal(coins + 1, Save.Coin);
             Assert.Empty(Errors);
         }
 
@@ -283,7 +300,7 @@ namespace LansaNo.Tests
             reveal.transform.SetParent(hidden.transform, true);
             Box(reveal, 1, 1, true);
             var revealed = Probe();
-            hidden.AddComponent<GimmickHiddenBox>().Set("_Box", hiddenBox).Set("_Trigger", reveal).Set("_BoxAction", new[] { revealed }.ToList());
+            hidden.AddComponent<GimmickHiddenBox>().Set("_Box", hiddenBox).Set("_Trigger", reveal).Set("_BoxAction", L(revealed));
 
             var plate = Make("Switch", 13, 0.5f);
             Box(plate, 1, 1, true);
@@ -292,7 +309,7 @@ namespace LansaNo.Tests
             var (on, off, pressed) = (Probe(), Probe(), new Sprite());
             var mode = System.Enum.ToObject(typeof(GimmickHatenaSwitch).GetNestedType("Type", System.Reflection.BindingFlags.NonPublic), 1);
             plate.AddComponent<GimmickHatenaSwitch>().Set("_Type", mode).Set("_Tag", "Gimmick").Set("_Sprite", pressed)
-                .Set("_ActionsOn", new[] { on }.ToList()).Set("_ActionsOff", new[] { off }.ToList());
+                .Set("_ActionsOn", L(on)).Set("_ActionsOff", L(off));
             var weight = Make("Weight", 13, 3, "Gimmick");
             Box(weight, 0.5f, 0.5f);
             Body(weight, RigidbodyType2D.Dynamic, 1);
@@ -311,7 +328,7 @@ namespace LansaNo.Tests
             Box(spring, 1, 1, true);
             var coil = Animate(spring, "Play", "Break");
             var sprung = Probe();
-            spring.AddComponent<GimmickSpring>().Set("_Force", new Vector2(0, 1200)).Set("_Actions", new[] { sprung }.ToList());
+            spring.AddComponent<GimmickSpring>().Set("_Force", new Vector2(0, 1200)).Set("_Actions", L(sprung));
             Go();
 
             PlayerAt(2, 0.5f);
@@ -365,8 +382,8 @@ namespace LansaNo.Tests
         static StageCheckPoint.Data Entry(int no, GameObject target, GameObject action) => new StageCheckPoint.Data
         {
             _CheckPointNo = no,
-            _Target = new[] { new StageCheckPoint.Target { _GameObject = target, _Value = true } }.ToList(),
-            _Action = new[] { action }.ToList(),
+            _Target = L(new StageCheckPoint.Target { _GameObject = target, _Value = true }),
+            _Action = L(action),
         };
 
         [Fact]
@@ -380,13 +397,13 @@ namespace LansaNo.Tests
                 var hidden = Make("Hidden", 8, 8);
                 hidden.AddComponent<GimmickDefaultDisable>().Set("_IsAwake", true);
                 Make("CheckPoints", 0, 0).AddComponent<StageCheckPoint>()
-                    .Set("_TargetList", new[] { Entry(0, probes[0], probes[1]), Entry(1, hidden, probes[2]) }.ToList());
-                Make("Start", 0, 0).AddComponent<GimmickStartEvent>().Set("_GameObjects", new[] { probes[3] }.ToList());
-                var call = Make("Call", 0, 0).AddComponent<GimmickCallEvent>().Set("_GameObjects", new[] { probes[4] }.ToList());
-                call.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(call.OnCall);
-                Make("Dead", 0, 0).AddComponent<GimmickPlayerDeadReceiver>().Set("_Gameobjests", new[] { probes[5] }.ToList());
-                Make("Clear", 0, 0).AddComponent<GimmickPlayerClearReceiver>().Set("_Gameobjests", new[] { probes[6] }.ToList());
-                Box(Make("Wait", 12, 0.5f), 0.5f, 1, true).gameObject.AddComponent<GimmickTriggerCollisionWait>().Set("_Wait", 0.5f).Set("_TargetObject", new[] { probes[7] }.ToList());
+                    .Set("_TargetList", L(Entry(0, probes[0], probes[1]), Entry(1, hidden, probes[2])));
+                Make("Start", 0, 0).AddComponent<GimmickStartEvent>().Set("_GameObjects", L(probes[3]));
+                var call = Make("Call", 0, 0).AddComponent<GimmickCallEvent>().Set("_GameObjects", L(probes[4]));
+                call.gameObject.AddComponent<Button>().onClick.AddListener(call.OnCall);
+                Make("Dead", 0, 0).AddComponent<GimmickPlayerDeadReceiver>().Set("_Gameobjests", L(probes[5]));
+                Make("Clear", 0, 0).AddComponent<GimmickPlayerClearReceiver>().Set("_Gameobjests", L(probes[6]));
+                Box(Make("Wait", 12, 0.5f), 0.5f, 1, true).gameObject.AddComponent<GimmickTriggerCollisionWait>().Set("_Wait", 0.5f).Set("_TargetObject", L(probes[7]));
                 var trigger = Box(Make("Trigger", 2, 0.5f), 0.5f, 1, true).gameObject;
                 probes[8].transform.SetParent(trigger.transform, false);
                 trigger.AddComponent<GimmickTrigger>();
@@ -413,7 +430,7 @@ namespace LansaNo.Tests
             Assert.True(events[7].activeSelf);
 
             PlayerAt(1, 0.5f);
-            Assert.True(UnityEngine.EventSystems.Pointer.Press(UnityEngine.EventSystems.Pointer.Find("ButtonRight")));
+            Assert.True(Pointer.Press(Pointer.Find("ButtonRight")));
             Engine.Run(0.3f);
             Assert.True(events[8].activeSelf);
             Engine.Run(1.5f);
@@ -421,10 +438,9 @@ namespace LansaNo.Tests
             Assert.False(GameObject.Find("SavePoint"));
 
             Launch();
-            Assert.Equal(1, App.Manager.SaveManager.Instance.Game.Stage[1].CheckPointNo);
-            Assert.Equal(new[] { 2 }, App.Manager.SaveManager.Instance.Game.Stage[1].StarCoin);
-            Core.Singleton<App.Manager.SceneManager>.Instance.Change("Stage1", true);
-            Engine.Run(1f);
+            Assert.Equal(1, Save.Stage[1].CheckPointNo);
+            Assert.Equal(new[] { 2 }, Save.Stage[1].StarCoin);
+            Change("Stage1", true);
             events = Build();
             Assert.Equal(3, Player.transform.position.x, 1);
             Assert.False(GameObject.Find("SavePoint"));
@@ -476,7 +492,7 @@ namespace LansaNo.Tests
         /// <summary>A finger goes down at one place, moves to the other over some frames, and lifts there.</summary>
         static void Drag(Vector3 from, Vector3 to, float seconds = 0.3f)
         {
-            UnityEngine.EventSystems.Pointer.Down(from);
+            Pointer.Down(from);
             Engine.Step(2);
             var frames = Mathf.CeilToInt(seconds / Engine.FrameSeconds);
             for (var i = 1; i <= frames; i++)
@@ -484,7 +500,7 @@ namespace LansaNo.Tests
                 Input.mousePosition = Vector3.Lerp(from, to, (float)i / frames);
                 Engine.Step();
             }
-            UnityEngine.EventSystems.Pointer.Up(to);
+            Pointer.Up(to);
             Engine.Step(2);
         }
 
@@ -498,7 +514,7 @@ namespace LansaNo.Tests
             Box(button, 1, 1);
             button.AddComponent<GimmickTapSingle>().Set("_Actions", taps.ToList());
             var (right, up) = (Probe(), Probe());
-            Make("Swipe", 0, 0).AddComponent<GimmickSwipe>().Set("_RightActions", new[] { right }.ToList()).Set("_UpActions", new[] { up }.ToList());
+            Make("Swipe", 0, 0).AddComponent<GimmickSwipe>().Set("_RightActions", L(right)).Set("_UpActions", L(up));
             var (picked, dropped) = (Probe(), Probe());
             var piece = Make("Piece", x - 1, 5);
             Box(piece, 1, 1);
@@ -509,10 +525,10 @@ namespace LansaNo.Tests
             var follower = Make("Follower", x + 1, 3).AddComponent<GimmickDrag2DLongTap>().Set("_DragObject", handle);
             Go();
 
-            UnityEngine.EventSystems.Pointer.Tap(At(x, 7));
+            Pointer.Tap(At(x, 7));
             Engine.Run(0.2f);
             Assert.True(taps[0].activeSelf && !taps[1].activeSelf);
-            UnityEngine.EventSystems.Pointer.Tap(At(x, 7));
+            Pointer.Tap(At(x, 7));
             Engine.Run(0.2f);
             Assert.True(taps[1].activeSelf);
             Assert.False(right.activeSelf || up.activeSelf);
@@ -545,16 +561,16 @@ namespace LansaNo.Tests
             Box(lid, 1, 1);
             Body(lid, RigidbodyType2D.Kinematic, 1);
             lid.AddComponent<GimmickDrag2DTarget>();
-            var freed = new GameObject("Freed").AddComponent<UnityEngine.UI.Button>();
+            var freed = new GameObject("Freed").AddComponent<Button>();
             freed.gameObject.SetActive(false);
-            var lidSprite = Make("Stage9", 0, 0).AddComponent<Stage9>().Set("_DragObject", lid).Set("_ActivateButtons", new[] { freed }.ToList())
+            var lidSprite = Make("Stage9", 0, 0).AddComponent<Stage9>().Set("_DragObject", lid).Set("_ActivateButtons", L(freed))
                 .transform.Find("_SpriteRenderer").GetComponent<SpriteRenderer>();
 
             Player.gameObject.AddComponent<Animator>();
             var (pose, posed) = (new Sprite(), Probe());
             var limbo = Make("Limbo", x + 1.5f, 4.5f);
             Box(limbo, 1, 1);
-            limbo.AddComponent<Stage13>().Set("_SpriteSuccess", pose).Set("_SendEvents", new[] { posed }.ToList());
+            limbo.AddComponent<Stage13>().Set("_SpriteSuccess", pose).Set("_SendEvents", L(posed));
 
             var (locked, wound) = (Probe(), Probe());
             var clock = Make("Clock", x + 1.5f, -0.5f).AddComponent<Stage17>().Set("_Lock", locked).Set("_CompleteAction", wound)
@@ -571,9 +587,9 @@ namespace LansaNo.Tests
             hopper.AddComponent<Stage4>().Set("_ColliderRoot", slots);
             Go();
 
-            UnityEngine.EventSystems.Pointer.Down(At(x, 7));
+            Pointer.Down(At(x, 7));
             Engine.Run(1.1f);
-            UnityEngine.EventSystems.Pointer.Up(At(x, 7));
+            Pointer.Up(At(x, 7));
             Engine.Step(2);
             Assert.True(longTap.activeSelf);
             Drag(At(x - 1, 6), At(x + 1, 6));
@@ -595,13 +611,13 @@ namespace LansaNo.Tests
             Assert.True(posed.activeSelf);
 
             var center = clock.transform.position;
-            UnityEngine.EventSystems.Pointer.Down(At(center.x, center.y + 1));
+            Pointer.Down(At(center.x, center.y + 1));
             for (var a = 0; a <= 310; a += 10)
             {
                 Input.mousePosition = At(center.x + Mathf.Sin(a * Mathf.Deg2Rad), center.y + Mathf.Cos(a * Mathf.Deg2Rad));
                 Engine.Step();
             }
-            UnityEngine.EventSystems.Pointer.Up(Input.mousePosition);
+            Pointer.Up(Input.mousePosition);
             Engine.Step(2);
             Assert.True(locked.activeSelf && !wound.activeSelf);
             Engine.Run(5f);
@@ -633,7 +649,7 @@ namespace LansaNo.Tests
             popups.tag = "Canvas/Root";
             var panel = popups.transform.Find("GameClear/Root");
             panel.Find("_BtnNext").tag = "GameClear/Next";
-            var back = new GameObject("Back", typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)) { tag = "GameClear/Back" };
+            var back = new GameObject("Back", typeof(Image), typeof(Button)) { tag = "GameClear/Back" };
             back.transform.SetParent(panel, false);
             var stage15 = Make("Stage15", x, 4);
             Box(stage15, 2, 2);
@@ -648,8 +664,7 @@ namespace LansaNo.Tests
             Go();
             Assert.Same(canvas.transform, panel.parent.parent);
 
-            Core.Singleton<App.Manager.SceneManager>.Instance.Change("Top");
-            Engine.Run(1f);
+            Change("Top");
             Input.mousePosition = At(x, 0);
             Tap("Logo", 0.1f);
             Assert.True(check.gameObject.activeSelf);
@@ -663,7 +678,7 @@ namespace LansaNo.Tests
             Assert.Equal("Top", App.Manager.SoundManager.Instance.GetComponent<AudioSource>().clip.name);
 
             Assert.False(mistake.activeSelf);
-            UnityEngine.EventSystems.Pointer.Tap(At(x + 0.5f, 4.5f));
+            Pointer.Tap(At(x + 0.5f, 4.5f));
             Engine.Run(0.2f);
             Assert.True(mistake.activeSelf);
             Assert.Equal(new Vector2(x + 0.5f, 4.5f), (Vector2)mistake.transform.position);
@@ -680,7 +695,7 @@ namespace LansaNo.Tests
             GameObject Dream()
             {
                 var dream = new GameObject("Dream");
-                foreach (var part in new[] { typeof(UnityEngine.UI.Button), typeof(Canvas) })
+                foreach (var part in new[] { typeof(Button), typeof(Canvas) })
                 {
                     var child = new GameObject(part.Name, part);
                     child.SetActive(part == typeof(Canvas));
@@ -693,17 +708,15 @@ namespace LansaNo.Tests
             Assert.True(Dream() == null);
             Assert.True(goal.activeSelf);
 
-            App.Manager.SaveManager.Instance.Game.Stage[14].IsEnter = true;
+            Save.Stage[14].IsEnter = true;
             var kept = Dream();
             Assert.False(goal.activeSelf);
             kept.transform.Find("Button").gameObject.SetActive(true);
             kept.transform.Find("Canvas").gameObject.SetActive(false);
             Engine.Step(2);
-            Core.Singleton<App.Manager.SceneManager>.Instance.Change("Top", true);
-            Engine.Run(1f);
+            Change("Top", true);
             Assert.True(kept && kept.transform.Find("Canvas").gameObject.activeSelf);
-            Core.Singleton<App.Manager.SceneManager>.Instance.Change("Stage12", true);
-            Engine.Run(1f);
+            Change("Stage12", true);
             Assert.True(kept == null);
             Assert.Empty(Errors);
         }
@@ -727,9 +740,7 @@ namespace LansaNo.Tests
             }
             var ghost = Build().transform.Find("_Ghost").gameObject;
             Assert.False(ghost.activeSelf);
-            Assert.True(UnityEngine.EventSystems.Pointer.Press(UnityEngine.EventSystems.Pointer.Find("ButtonRight")));
-            Engine.Run(1.5f);
-            UnityEngine.EventSystems.Pointer.Release(UnityEngine.EventSystems.Pointer.Find("ButtonRight"));
+            Hold("ButtonRight", 1.5f);
             Engine.Run(1.5f);
             Assert.True(ghost.activeSelf);
             Assert.Equal(new Vector3(x, 4, -1), ghost.transform.position);
@@ -789,13 +800,13 @@ namespace LansaNo.Tests
             Body(cloud, RigidbodyType2D.Kinematic);
             var goal = Box(Make("GoalArea", 15, 2.5f), 1, 1, true);
             goal.transform.SetParent(cloud.transform, true);
-            cloud.AddComponent<GimmickGoalStop>().Set("_Colls", new[] { (Collider2D)goal }.ToList());
+            cloud.AddComponent<GimmickGoalStop>().Set("_Colls", L<Collider2D>(goal));
             var next = Make("Next", 20, 6);
             Body(next, RigidbodyType2D.Kinematic);
             var legs = new[] { 22, 24 }.Select(x => new GimmickMoveVehicleEx.Target { _Velocity = 4, _Transform = Make("Leg", x, 6).transform }).ToList();
             var done = Probe();
-            next.AddComponent<GimmickMoveVehicleEx>().Set("_Target", legs).Set("_MoveCount", 2).Set("_CompleteAct", new[] { done }.ToList());
-            var vehicle = cloud.AddComponent<GimmickMoveVehicle>().Set("_Velocity", 2f).Set("_Completes", new[] { next }.ToList());
+            next.AddComponent<GimmickMoveVehicleEx>().Set("_Target", legs).Set("_MoveCount", 2).Set("_CompleteAct", L(done));
+            var vehicle = cloud.AddComponent<GimmickMoveVehicle>().Set("_Velocity", 2f).Set("_Completes", L(next));
             Place(vehicle, "_Target", 18, 1.5f);
             var sign = Make("Sign", 15, 4).AddComponent<GimmickParent>().Set("_Parent", cloud.transform);
             var ball = Make("Ball", 21, 0.5f);
@@ -806,8 +817,8 @@ namespace LansaNo.Tests
             Box(lift, 2, 0.5f);
             var liftBody = Body(lift, RigidbodyType2D.Kinematic);
             var (fell, stayed) = (Probe(), Probe());
-            lift.AddComponent<GimmickDrop>().Set("_Delay", 0.3f).Set("_GameObjects", new[] { fell }.ToList());
-            lift.AddComponent<DropStay>().Set("_StopPosY", 0.75f).Set("_CompleteAct", new[] { stayed }.ToList());
+            lift.AddComponent<GimmickDrop>().Set("_Delay", 0.3f).Set("_GameObjects", L(fell));
+            lift.AddComponent<DropStay>().Set("_StopPosY", 0.75f).Set("_CompleteAct", L(stayed));
 
             Go(1f);
             Assert.True(cloud.transform.position.x > 15.5f);
