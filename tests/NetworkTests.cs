@@ -101,7 +101,7 @@ namespace LansaNo.Tests
             Tap("ButtonCancel");
             Assert.Equal("Menu", ActiveScene);
 
-            Enter("Collection");
+            Enter("Collection", relaunch: false);
             Engine.Run(1f);
             Tap("ButtonDecide", 1f);
             Server.Start();

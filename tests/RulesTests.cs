@@ -37,6 +37,8 @@ namespace LansaNo.Tests
             Engine.Run(1f);
             Assert.Equal("通信エラーが発生しました（not enough gold tickets）", TextOf("UIManager(Clone)/Error/Root/_TextMessage"));
             Tap("UIManager(Clone)/Error/Root/ButtonCancel");
+            Singleton<App.Manager.SceneManager>.Instance.Change("Collection", true);
+            Engine.Run(1f);
 
             Server.SetUserStatus(id, "suspended");
             ObserverExtensions.Subscribe(Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Medal()));

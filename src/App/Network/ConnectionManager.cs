@@ -75,7 +75,7 @@ namespace LansaNo.App.Network
 										// here.
 										var message = data.maintenance_info.message ?? "";
 										UIManager.Instance.Show(nameof(MessagePopup), new PopupParam().SetParam(MessagePopup.GetParamOne(title, ((message))))).SetClose(() => {
-											SceneManager.Instance.Change(nameof(LansaNo.App.Scene.Menu));
+											SceneManager.Instance.Change(nameof(LansaNo.App.Scene.Menu), true);
 										});
 									}
 									else
@@ -91,7 +91,7 @@ namespace LansaNo.App.Network
 										});
 										param.SetCancel(() => {
 											// やめる
-											SceneManager.Instance.Change(nameof(LansaNo.App.Scene.Menu));
+											SceneManager.Instance.Change(nameof(LansaNo.App.Scene.Menu), true);
 										});
 
 										UIManager.Instance.Show(nameof(Presenter.Error), param);
