@@ -688,7 +688,7 @@ namespace LansaNo.Tests
         }
 
         [Fact]
-        public void TheStage14DreamComesOnceStage14WasEnteredHidesTheGoalStaysThroughTheTitleAndGoesOnStage12()
+        public void TheStage14DreamComesOnceStage14WasEnteredHidesTheGoalStaysThroughTheStageSelectAndGoesOnStage12()
         {
             Launch();
             var goal = GameObject.FindWithTag("Goal");
@@ -714,7 +714,7 @@ namespace LansaNo.Tests
             kept.transform.Find("Button").gameObject.SetActive(true);
             kept.transform.Find("Canvas").gameObject.SetActive(false);
             Engine.Step(2);
-            Change("Top", true);
+            Change("Select", true);
             Assert.True(kept && kept.transform.Find("Canvas").gameObject.activeSelf);
             Change("Stage12", true);
             Assert.True(kept == null);
