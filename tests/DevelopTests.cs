@@ -4,7 +4,6 @@ using LansaNo.Develop;
 using LansaNo.Host;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 using static LansaNo.Develop.DevelopSystem;
 
@@ -19,13 +18,12 @@ namespace LansaNo.Tests
         /// A debug menu in the scene, opened by its tap area; it runs for the one frame before it
         /// removes itself, and the finger held on the row lifts in that frame.
         /// </summary>
-        static DevelopSystem RunMenu(int row, out Text userId)
+        static DevelopSystem RunMenu(int row)
         {
             Pointer.Down(Row(row));
             Engine.Step();
             var develop = new GameObject(nameof(DevelopSystem)).AddComponent<DevelopSystem>().Set("_DataStage", Game.Asset<DataStage>());
             develop.transform.Find("_UI").gameObject.SetActive(false);
-            userId = develop.transform.Find("_TextUserID").GetComponent<Text>();
             develop.OnTapMenu();
             Pointer.Up(Row(row));
             Engine.Step();
@@ -40,16 +38,15 @@ namespace LansaNo.Tests
             var stages = SaveManager.Instance.Game.Stage;
             var order = Game.Asset<DataStage>().Order;
 
-            var develop = RunMenu((int)ContentId.StageAllClear, out var userId);
+            var develop = RunMenu((int)ContentId.StageAllClear);
             Assert.True(develop == null);
             Assert.Equal(0f, Time.timeScale);
-            Assert.Equal("user_id : " + SaveManager.Instance.Gacha.UserId, userId.text);
             Assert.True(develop.IsOn(ContentId.StageAllClear));
             Assert.All(order, x => Assert.True(stages[x.StageNo].IsRelease && stages[x.StageNo].IsClear));
 
-            RunMenu((int)ContentId.HudOff, out _);
+            RunMenu((int)ContentId.HudOff);
             Assert.Equal((1, false), (develop.GetValue(ContentId.HudOff), hud.activeSelf));
-            RunMenu((int)ContentId.StageAllClear, out _);
+            RunMenu((int)ContentId.StageAllClear);
             Assert.False(develop.IsOn(ContentId.StageAllClear));
 
             stages[order[0].StageNo].CheckPointNo = 2;

@@ -15,7 +15,7 @@ namespace LansaNo.Tests
     public class EventTests : GameTest
     {
         /// <summary>Keeps the frames in which it was sent an event.</summary>
-        class Probe : MonoBehaviour, IReceiveMessage
+        internal class Probe : MonoBehaviour, IReceiveMessage
         {
             public readonly List<int> Frames = new List<int>();
             public void OnReceive() => Frames.Add(Time.frameCount);
@@ -339,6 +339,10 @@ namespace LansaNo.Tests
             var line = Add<TextMesh>("Line", text.gameObject);
             line.text = "Hi";
             line.gameObject.AddComponent<EventTextAnimation>().Set("_GameObject", null);
+            var nested = Add<TextMesh>("Nested", text.gameObject);
+            nested.text = "<b><i>X</i></b>Y";
+            var next = Add<Probe>("Next");
+            nested.gameObject.AddComponent<EventTextAnimation>().Set("_GameObject", next.gameObject).Set("_IsAuto", true);
             Engine.Step();
 
             warp.gameObject.SendEvent();
@@ -368,6 +372,7 @@ namespace LansaNo.Tests
             Engine.Run(0.2f);
             Assert.StartsWith("He", text.text);
             Assert.Equal("Hi", line.text);
+            Assert.Equal(("<b><i>X</i></b>Y", 1), (nested.text, next.Frames.Count));
             Engine.Run(0.4f);
             Assert.Equal("Hello", text.text);
             Assert.Single(faded.Frames);

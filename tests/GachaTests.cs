@@ -258,6 +258,8 @@ namespace LansaNo.Tests
             Server.AddTickets(UserId, data.ExchangeNormalToGoldNum - login - picked, 0, 0);
             Tap("_BtnBonus", 1f);
             Prepared();
+            Assert.Equal(0, Tickets);
+            Engine.Run(data.IntervalGenerateSec);
             Tap("Ticket", 0.1f);
             Assert.True(Playing(SoundManager.Se.BonusExchange));
             Engine.Run(0.5f);
@@ -301,6 +303,26 @@ namespace LansaNo.Tests
             Engine.Run(1.2f);
             Assert.True(Active("Bonus/FeverPresenter/Root/_Disable"));
             Assert.True(GameObject.Find("Bonus/FeverPresenter/Root/_Button").GetComponent<Button>().IsInteractable());
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void AFeverLeftForMenuAndEnteredAgainInOneLaunchGoesOnFromTheTimeLeft()
+        {
+            Enter("_BtnBonus");
+            Tap("ButtonClose");
+            Tap("Bonus/FeverPresenter/Root/_Button", 20f);
+            var left = System.TimeSpan.Parse("00:" + TextOf("Bonus/FeverPresenter/Root/_TextSec"));
+            Gacha.TicketNormalAdd = 9;
+            Server.Stop();
+            Tap("Ticket", 1f);
+            Tap("ButtonCancel");
+            Assert.Equal("Menu", ActiveScene);
+
+            Server.Start();
+            Tap("_BtnBonus", 1f);
+            Prepared();
+            Assert.InRange(System.TimeSpan.Parse("00:" + TextOf("Bonus/FeverPresenter/Root/_TextSec")), left - System.TimeSpan.FromSeconds(4), left);
             Assert.Empty(Errors);
         }
 

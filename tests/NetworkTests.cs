@@ -100,6 +100,7 @@ namespace LansaNo.Tests
             }
             Tap("ButtonCancel");
             Assert.Equal("Menu", ActiveScene);
+            Assert.Null(Open<Connection>());
 
             Enter("Collection", relaunch: false);
             Engine.Run(1f);
@@ -116,6 +117,7 @@ namespace LansaNo.Tests
             Assert.Equal("メンテナンス中です", TextOf("UIManager(Clone)/MessagePopup/Root/_TextTitle"));
             Tap("_BtnCenter");
             Assert.Equal("Menu", ActiveScene);
+            Assert.Null(Open<Connection>());
 
             Server.MaintenanceMessage = null;
             Server.SetUserStatus(UserId, "banned");

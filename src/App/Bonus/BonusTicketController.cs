@@ -320,7 +320,7 @@ namespace LansaNo.App.Bonus
 				Enumerable.Range(0, tickets.Count).ToList().ForEach(x =>
 				{
 					// 記録
-					save.IsBonusTickets.Add(tickets[x].IsEnable);
+					save.IsBonusTickets.Add(tickets[x].IsShow);
 				});
 
 				// 保存

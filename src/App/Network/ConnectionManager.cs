@@ -75,6 +75,7 @@ namespace LansaNo.App.Network
 										// here.
 										var message = data.maintenance_info.message ?? "";
 										UIManager.Instance.Show(nameof(MessagePopup), new PopupParam().SetParam(MessagePopup.GetParamOne(title, ((message))))).SetClose(() => {
+											EndConnect();
 											SceneManager.Instance.Change(nameof(LansaNo.App.Scene.Menu), true);
 										});
 									}
@@ -91,6 +92,7 @@ namespace LansaNo.App.Network
 										});
 										param.SetCancel(() => {
 											// やめる
+											EndConnect();
 											SceneManager.Instance.Change(nameof(LansaNo.App.Scene.Menu), true);
 										});
 

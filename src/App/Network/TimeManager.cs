@@ -36,6 +36,7 @@ namespace LansaNo.App.Network {
                 GameObject.Destroy(gameObject);
                 return;
             }
+            DontDestroyOnLoad(gameObject);
 
             if (_BootupDate == DateTime.MinValue) {
                 _BootupDate = DateTime.Now;

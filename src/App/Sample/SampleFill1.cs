@@ -27,9 +27,17 @@ namespace LansaNo.App.Sample
                 .ThrottleFirst(TimeSpan.FromSeconds(0.1f))
                 .Subscribe(_ =>
                            {
-                               // This only flips a local flag. No banner ad is shown or hidden
-                               // from it.
+                               // The flag starts false, so the first click shows the banner ad
+                               // and the next one hides it.
                                isShowAdBanner = !isShowAdBanner;
+                               if (isShowAdBanner)
+                               {
+                                   Ad.AdBanner.Show();
+                               }
+                               else
+                               {
+                                   Ad.AdBanner.Hide();
+                               }
                            });
             bool isShowAdRectangle = false;
             _BtnAdRectangle?.OnClickAsObservable()

@@ -64,7 +64,7 @@ namespace LansaNo.App.Timeline
                     // closing tag, so markup like rich text tags is never shown half done.
                     if (tagIndex >= 0 && tagIndex == txt.Length - 1)
                     {
-                        tagIndex = message.IndexOf("</", tagIndex + 1);
+                        tagIndex = message.IndexOf("</", tagIndex);
                         tagIndex = message.IndexOf(">", tagIndex + 1);
                         // Moves timer to just past the tag, so the next frame carries on from
                         // there.

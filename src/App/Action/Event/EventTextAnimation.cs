@@ -80,7 +80,7 @@ namespace LansaNo.App.Action.Event
 					int closeIndex = msg.LastIndexOf("<");
 					if (closeIndex >= 0 && closeIndex == msg.Length - 1)
 					{
-						closeIndex = message.IndexOf("</", closeIndex + 1);
+						closeIndex = message.IndexOf("</", closeIndex);
 						closeIndex = message.IndexOf(">", closeIndex + 1);
 						timer = closeIndex + 1;
 						msg = message.Substring(0, (int)timer);

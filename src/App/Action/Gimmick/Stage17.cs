@@ -100,6 +100,7 @@ namespace LansaNo.App.Action.Gimmick
 			// オートの時の挙動
 			this.UpdateAsObservable()
 				.Where(_ => isAuto)
+				.TakeWhile(_ => angle < Oclock7Angle)
 				.Subscribe(_ =>
 				{
 					// Rate is chosen so a full wind from zero would take _SecAuto seconds: 3960 /
@@ -108,7 +109,7 @@ namespace LansaNo.App.Action.Gimmick
 					if (angle >= Oclock7Angle)
 					{
 						angle = Oclock7Angle;
-						// Sent every frame once clamped, because this stream is never stopped.
+						// Sent once: the stream ends on the next frame, once the angle is clamped.
 						_CompleteAction?.SendEvent();
 					}
 					this._MinuteHand.rotation = Quaternion.Euler(0.0f, 0.0f, -angle);
