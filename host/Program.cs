@@ -14,9 +14,10 @@ namespace LansaNo.Host
     /// <summary>
     /// Starts the game server stand-in and the game, and reads the player's finger from standard
     /// input: "tap NAME [N]", "press NAME [N]" and "release NAME [N]" (a finger held on a button),
-    /// "wait SECONDS", "offline" / "online" (the server goes away and comes back), "quit". The
-    /// save folder is --save DIR, or LANSANO_SAVE, or ./save; the server's port is --port N, or
-    /// LANSANO_PORT, or a free one.
+    /// "page MESSAGE" (the shown web page sends it), "wait SECONDS", "offline" / "online" (the
+    /// server goes away and comes back), "quit". The save folder is --save DIR, or LANSANO_SAVE,
+    /// or ./save; the server's port is --port N, or LANSANO_PORT, or a free one. The device's
+    /// language is the machine's UI language, Japanese where it names none.
     /// </summary>
     public static class Program
     {
@@ -29,7 +30,8 @@ namespace LansaNo.Host
             Application.logMessageReceived += (text, stack, type) => Console.WriteLine(type == LogType.Log ? text : type == LogType.Exception ? $"[{type}] {text}\n{stack}" : $"[{type}] {text}");
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[scene] {scene.name} loaded ({mode})");
             SceneManager.sceneUnloaded += scene => Console.WriteLine($"[scene] {scene.name} unloaded");
-            Console.WriteLine($"[host] save folder {save}, game server {server.BaseUrl}");
+            Application.systemLanguage = Language(CultureInfo.CurrentUICulture);
+            Console.WriteLine($"[host] save folder {save}, game server {server.BaseUrl}, language {Application.systemLanguage}");
             Game.Boot(save);
             Engine.Run(1f);
             var screen = "";
@@ -52,6 +54,12 @@ namespace LansaNo.Host
                         Console.WriteLine(done ? $"[{parts[0]}] {parts[1]}" : $"[{parts[0]}] nothing named {parts[1]}");
                         Engine.Step();
                         break;
+                    case "page" when parts.Length == 2:
+                        var page = UnityEngine.Object.FindObjectsOfType<WebViewObject>().FirstOrDefault(x => x.Visible);
+                        page?.Receive(parts[1]);
+                        Console.WriteLine(page != null ? $"[page] {parts[1]}" : "[page] no page is shown");
+                        Engine.Step();
+                        break;
                     case "wait" when parts.Length == 2 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds):
                         Engine.Run(seconds);
                         break;
@@ -66,7 +74,7 @@ namespace LansaNo.Host
                     case "":
                         break;
                     default:
-                        Console.WriteLine("[host] commands: tap NAME [N], press NAME [N], release NAME [N], wait SECONDS, offline, online, quit");
+                        Console.WriteLine("[host] commands: tap NAME [N], press NAME [N], release NAME [N], page MESSAGE, wait SECONDS, offline, online, quit");
                         break;
                 }
                 var shown = Screen();
@@ -98,6 +106,16 @@ namespace LansaNo.Host
 
         static string Texts(IEnumerable<Text> texts)
             => string.Join(", ", texts.Where(x => !string.IsNullOrEmpty(x.text)).Select(x => $"{x.name}={x.text}"));
+
+        /// <summary>The language of the culture or of the nearest parent that names one; Japanese for none.</summary>
+        static SystemLanguage Language(CultureInfo culture)
+        {
+            for (; culture.Name != ""; culture = culture.Parent)
+            {
+                if (Enum.TryParse<SystemLanguage>(culture.EnglishName, out var language)) return language;
+            }
+            return CultureInfo.CurrentUICulture.Name == "" ? SystemLanguage.Japanese : SystemLanguage.Unknown;
+        }
 
         static string Setting(string[] args, string option, string variable)
         {

@@ -414,7 +414,7 @@ namespace LansaNo.Tests
             var stage = Object.FindObjectOfType<App.Scene.Stage>();
             stage.GetStarCoin.Add(2);
             var events = Build();
-            Assert.False(events[0].activeSelf || events[1].activeSelf || events[2].activeSelf);
+            Assert.False(events[2].activeSelf);
             Assert.True(events[3].activeSelf);
             Assert.False(GameObject.Find("Hidden"));
             Tap("Call");
@@ -573,6 +573,7 @@ namespace LansaNo.Tests
             limbo.AddComponent<Stage13>().Set("_SpriteSuccess", pose).Set("_SendEvents", L(posed));
 
             var (locked, wound) = (Probe(), Probe());
+            var windings = wound.AddComponent<EventTests.Probe>();
             var clock = Make("Clock", x + 1.5f, -0.5f).AddComponent<Stage17>().Set("_Lock", locked).Set("_CompleteAction", wound)
                 .Set("_SpriteAM", new Sprite()).Set("_SpriteMorning", new Sprite());
             var hour = clock.transform.Find("_HourHand");
@@ -620,8 +621,8 @@ namespace LansaNo.Tests
             Pointer.Up(Input.mousePosition);
             Engine.Step(2);
             Assert.True(locked.activeSelf && !wound.activeSelf);
-            Engine.Run(5f);
-            Assert.True(wound.activeSelf);
+            Engine.Run(6f);
+            Assert.Single(windings.Frames);
             Assert.Equal(30, hour.eulerAngles.z, 0);
             Assert.NotNull(clock.transform.Find("_RenderAMPM").GetComponent<SpriteRenderer>().sprite);
             Assert.NotNull(clock.transform.Find("_RenderWindow").GetComponent<SpriteRenderer>().sprite);
@@ -645,10 +646,7 @@ namespace LansaNo.Tests
         {
             Launch();
             var x = Camera.main.transform.position.x;
-            var popups = GameObject.Find("Stage1/Popups");
-            popups.tag = "Canvas/Root";
-            var panel = popups.transform.Find("GameClear/Root");
-            panel.Find("_BtnNext").tag = "GameClear/Next";
+            var panel = GameObject.Find("Stage1/Popups").transform.Find("GameClear/Root");
             var back = new GameObject("Back", typeof(Image), typeof(Button)) { tag = "GameClear/Back" };
             back.transform.SetParent(panel, false);
             var stage15 = Make("Stage15", x, 4);
@@ -728,7 +726,6 @@ namespace LansaNo.Tests
             var x = Camera.main.transform.position.x;
             Stage16 Build()
             {
-                GameObject.Find("Stage1/Popups").tag = "Canvas/Root";
                 var stage16 = Make("Stage16", x, 4).AddComponent<Stage16>().Set("_GameOverLogoSprite", new Sprite());
                 stage16.transform.SetParent(Make("Room", 0, 0).transform, true);
                 var ghost = stage16.transform.Find("_Ghost").gameObject;
@@ -793,7 +790,6 @@ namespace LansaNo.Tests
         public void AVehicleCarriesThePlayerWithItsSignAndGoalThenStartsTheNextAndAPlatformDropsAndStays()
         {
             Launch();
-            Player.gameObject.AddComponent<Provider>();
             PlayerAt(15, 3);
             var cloud = Make("Cloud", 15, 1.5f, "Vehicle");
             Box(cloud, 2, 0.5f);

@@ -67,10 +67,12 @@ namespace LansaNo.Tests
             hold.OnLongTap().Subscribe(longTaps.Add);
             Engine.Step();
 
+            Assert.True(Pointer.Tap("Touch"));
+            Engine.Step(2);
             Stroke(OnScreen(2, 5), OnScreen(2.2f, 5.1f));
             Stroke(OnScreen(2, 5), OnScreen(4, 5));
             Stroke(OnScreen(4, 5), OnScreen(2, 5));
-            Assert.Equal(new[] { "down (2.0, 5.0, 0.0)", "up (2.2, 5.1, 0.0)", "down (2.0, 5.0, 0.0)" }, seen);
+            Assert.Equal(new[] { "down (2.0, 5.0, 0.0)", "up (2.0, 5.0, 0.0)", "down (2.0, 5.0, 0.0)", "up (2.2, 5.1, 0.0)", "down (2.0, 5.0, 0.0)" }, seen);
             seen.Clear();
             Pointer.Down(OnScreen(-1, 5));
             Engine.Step();
@@ -79,7 +81,7 @@ namespace LansaNo.Tests
             Pointer.Up(OnScreen(1, 7));
             Engine.Step();
             Assert.Equal(new[] { "start (-1.0, 5.0, 0.0)", "drag (-1.0, 5.0, 0.0)", "drag (0.0, 6.0, 0.0)", "end (1.0, 7.0, 0.0)" }, seen);
-            Assert.Equal(new Vector3(1, 7), far[3]);
+            Assert.Equal(new Vector3(1, 7), far[4]);
             Assert.Empty(longTaps);
 
             Stroke(OnScreen(3, 3), OnScreen(3, 3), 59);

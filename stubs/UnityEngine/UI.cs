@@ -89,7 +89,8 @@ namespace UnityEngine.EventSystems
 
     /// <summary>
     /// The finger of the host and the tests: taps the UI as a player would, and the screen under it
-    /// (Input's mouse button goes down and up over the next two frames).
+    /// (Input's mouse button goes down and up over the next two frames); on an object with a
+    /// Collider2D the finger is at its screen point.
     /// </summary>
     public static class Pointer
     {
@@ -133,6 +134,8 @@ namespace UnityEngine.EventSystems
         static bool Press(GameObject target, System.Action input)
         {
             if (target == null || !target.activeInHierarchy) return false;
+            var collider = target.GetComponent<Collider2D>();
+            if (collider != null && Camera.main != null) Input.mousePosition = Camera.main.WorldToScreenPoint(collider.bounds.center);
             input();
             if (!Reaches) return true;
             var data = new PointerEventData(EventSystem.current) { pointerPress = target };

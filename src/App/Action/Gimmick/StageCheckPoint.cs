@@ -8,8 +8,8 @@ using LansaNo.App.Manager;
 namespace LansaNo.App.Action.Gimmick
 {
 	/// <summary>
-	/// On load, sets objects active or inactive and fires events for the saved checkpoint number; 0
-	/// means no checkpoint.
+	/// On load, sets objects active or inactive and fires events for the saved checkpoint number; a
+	/// negative number means no checkpoint.
 	/// </summary>
 	public class StageCheckPoint : MonoBehaviour
 	{
@@ -35,7 +35,7 @@ namespace LansaNo.App.Action.Gimmick
 			if (_TargetList == null) return;
 			var stageNo = GameObject.FindWithTag("Stage").GetComponent<Stage>().StageNo;
 			var checkPoint = SaveManager.Instance.Game.Stage[stageNo].CheckPointNo;
-			if (checkPoint > 0)
+			if (checkPoint >= 0)
 			{
 				_TargetList.ForEach(x =>
 				{
