@@ -110,11 +110,12 @@ namespace LansaNo.Host
         /// <summary>The language of the culture or of the nearest parent that names one; Japanese for none.</summary>
         static SystemLanguage Language(CultureInfo culture)
         {
+            if (culture.Name == "") return SystemLanguage.Japanese;
             for (; culture.Name != ""; culture = culture.Parent)
             {
                 if (Enum.TryParse<SystemLanguage>(culture.EnglishName, out var language)) return language;
             }
-            return CultureInfo.CurrentUICulture.Name == "" ? SystemLanguage.Japanese : SystemLanguage.Unknown;
+            return SystemLanguage.Unknown;
         }
 
         static string Setting(string[] args, string option, string variable)
