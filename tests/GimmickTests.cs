@@ -647,8 +647,6 @@ namespace LansaNo.Tests
             Launch();
             var x = Camera.main.transform.position.x;
             var panel = GameObject.Find("Stage1/Popups").transform.Find("GameClear/Root");
-            var back = new GameObject("Back", typeof(Image), typeof(Button)) { tag = "GameClear/Back" };
-            back.transform.SetParent(panel, false);
             var stage15 = Make("Stage15", x, 4);
             Box(stage15, 2, 2);
             var mistake = stage15.AddComponent<Stage15>().transform.Find("_Mistake").gameObject;
@@ -662,7 +660,7 @@ namespace LansaNo.Tests
             Go();
             Assert.Same(canvas.transform, panel.parent.parent);
 
-            Change("Top");
+            Tap("_BtnHome", 1f);
             Input.mousePosition = At(x, 0);
             Tap("Logo", 0.1f);
             Assert.True(check.gameObject.activeSelf);
@@ -671,7 +669,7 @@ namespace LansaNo.Tests
             Assert.True(Shown<App.Action.Presenter.GameClear>());
             Assert.True(LansaNo.Utility.EventSystemController.IsEnable);
             Assert.Equal("UI", clear.GetComponentInChildren<ParticleSystemRenderer>().sortingLayerName);
-            Tap(back, 0.1f);
+            Tap("_BtnHome", 0.1f);
             Assert.True(clear == null);
             Assert.Equal("Top", App.Manager.SoundManager.Instance.GetComponent<AudioSource>().clip.name);
 

@@ -191,7 +191,7 @@ namespace LansaNo.Tests
         }
 
         [Fact]
-        public void TheCollectionListsWhatIsOwnedAndOpensItsDetailWithTheVoice()
+        public void TheCollectionListsWhatIsOwnedAndOpensItsDetailWithTheVoiceAndTheShare()
         {
             Launch();
             Enter("Collection");
@@ -215,6 +215,8 @@ namespace LansaNo.Tests
             Tap("_BtnVoice");
             Assert.True(SoundManager.Instance.IsPlayingVoice);
             Assert.Equal("voiceimage_0002", GameObject.Find("Popups/CollectionPresenter/Root/_AudioSource").GetComponent<AudioSource>().clip.name);
+            Tap("_BtnShare");
+            Assert.EndsWith("text=I%20got%20this%20prize%21", Application.OpenedUrls.Last());
             Assert.Empty(Errors);
         }
 

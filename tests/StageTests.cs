@@ -156,8 +156,24 @@ namespace LansaNo.Tests
             Assert.False(Shown<Hint>());
             Assert.Equal(1f, Time.timeScale);
             Assert.False(IronSource.Agent.BannerVisible);
+            Tap("_BtnHint");
+            Tap("Stage1/Popups/Hint/Root/ButtonClose");
+            Assert.False(Shown<Hint>());
+            Assert.Equal(1f, Time.timeScale);
+            Tap("_BtnHint");
+            Assert.True(Shown<Hint>());
             Launch();
             Assert.Equal(50, SaveManager.Instance.Game.Coin);
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void TheHomeButtonBringsTopOverTheStage()
+        {
+            Launch();
+            Tap("_BtnHome", 1f);
+            Assert.Equal("Top", ActiveScene);
+            Assert.True(IsLoaded("Top") && IsLoaded("Stage1"));
             Assert.Empty(Errors);
         }
 

@@ -58,6 +58,9 @@ namespace LansaNo.App.Action.Presenter
 						AdRectangle.Hide();
 					});
 				});
+			// ホームボタン
+			_BtnHome.OnClickAsObservable()
+				.Subscribe(_ => Singleton<App.Manager.SceneManager>.Instance.Change(name: "Top"));
 			// Keeps home and retry drawn above the other HUD items.
 			_BtnHome.image.transform.SetAsLastSibling();
 			_BtnRetry.image.transform.SetAsLastSibling();
