@@ -146,6 +146,9 @@ namespace LansaNo.Tests
             act.AddComponent<EventColliderChangeOffset>().Set("_Target", new List<EventColliderChangeOffset.Data>
                 { new EventColliderChangeOffset.Data { _Colls = new List<Collider2D> { box }, _Offset = new Vector2(1, 2) } });
             act.AddComponent<EventComponentActivate>().Set("_GameObjects", L(anim)).Set("_ClassName", "Animator");
+            var eBox = Add<BoxCollider2D>("EBox", e);
+            act.AddComponent<EventComponentActivate>().Set("_GameObjects", new List<GameObject> { e }).Set("_ClassName", "BoxCollider2D");
+            var self = Add<EventActivate>("Self").Set("_Value", false);
             act.AddComponent<EventChangeLayer>().Set("_GameObjects", L(e.transform)).Set("_Name", "vsPlayer");
             act.AddComponent<EventChangeSorting>().Set("_GameObjects", L(e.transform)).Set("_LayerNamer", "UI").Set("_Order", 5);
             var face = new Sprite { name = "Face" };
@@ -161,14 +164,14 @@ namespace LansaNo.Tests
             var coin = Engine.NewPrefab("Coin");
             var creator = Add<EventCreator>("Creator").Set("_Original", coin).Set("_Offset", new Vector2(0, 1));
             var doomed = Add<EventDestroyer>("Doomed");
-            act.AddComponent<EventMessage>().Set("_GameObjects", L(colour, creator, doomed));
+            act.AddComponent<EventMessage>().Set("_GameObjects", L(colour, creator, doomed, self));
             Engine.Step();
             origin.sortingOrder = 9;
 
             act.SendEvent();
             Engine.Step();
-            Assert.Equal((false, true, false), (a.activeSelf, b.activeSelf, c.activeSelf));
-            Assert.Equal((false, new Vector2(1, 2), false), (box.enabled, box.offset, anim.enabled));
+            Assert.Equal((false, true, false, false), (a.activeSelf, b.activeSelf, c.activeSelf, self.gameObject.activeSelf));
+            Assert.Equal((false, new Vector2(1, 2), false, false), (box.enabled, box.offset, anim.enabled, eBox.enabled));
             Assert.Equal((8, 8, "Goal"), (e.layer, eChild.gameObject.layer, e.tag));
             Assert.Equal(("UI", 5, face, true, 0), (sprite.sortingLayerName, sprite.sortingOrder, sprite.sprite, sprite.flipX, origin.sortingOrder));
             Assert.Equal(new Vector3(0, 1), creator.transform.Find("Coin(Clone)").localPosition);
@@ -343,6 +346,9 @@ namespace LansaNo.Tests
             nested.text = "<b><i>X</i></b>Y";
             var next = Add<Probe>("Next");
             nested.gameObject.AddComponent<EventTextAnimation>().Set("_GameObject", next.gameObject).Set("_IsAuto", true);
+            var blank = Add<TextMesh>("Blank", text.gameObject);
+            var afterBlank = Add<Probe>("AfterBlank");
+            blank.gameObject.AddComponent<EventTextAnimation>().Set("_GameObject", afterBlank.gameObject).Set("_IsAuto", true);
             Engine.Step();
 
             warp.gameObject.SendEvent();
@@ -372,7 +378,7 @@ namespace LansaNo.Tests
             Engine.Run(0.2f);
             Assert.StartsWith("He", text.text);
             Assert.Equal("Hi", line.text);
-            Assert.Equal(("<b><i>X</i></b>Y", 1), (nested.text, next.Frames.Count));
+            Assert.Equal(("<b><i>X</i></b>Y", 1, 1), (nested.text, next.Frames.Count, afterBlank.Frames.Count));
             Engine.Run(0.4f);
             Assert.Equal("Hello", text.text);
             Assert.Single(faded.Frames);

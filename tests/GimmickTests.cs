@@ -113,7 +113,12 @@ namespace LansaNo.Tests
             var stop = Box(Make("Stop", -5, 10), 3, 1, true);
             walker.AddComponent<GimmickMoveVelocity>().Set("_Velocity", new Vector2(3, 0))
                 .Set("_TurnBackTrigger", L<Collider2D>(turn)).Set("_StopMoveTrigger", L<Collider2D>(stop));
+            var faller = Make("Faller", 20, 30);
+            var fall = Body(faller, RigidbodyType2D.Dynamic, 1);
+            faller.AddComponent<GimmickMoveVelocity>().Set("_Velocity", new Vector2(2, 0)).ChangeSpeed(2f);
             Go(0.5f);
+            Assert.Equal(4f, fall.velocity.x);
+            Assert.InRange(fall.velocity.y, -5.5f, -4.3f);
             Assert.Equal(2, pingpong.transform.position.x, 1);
             Assert.InRange(velocity.transform.position.x, 1.8f, 2.1f);
             Engine.Run(0.5f);
@@ -586,6 +591,7 @@ namespace LansaNo.Tests
             var hopper = Make("Hopper", 8.5f, 3);
             hopper.AddComponent<SpriteRenderer>();
             hopper.AddComponent<Stage4>().Set("_ColliderRoot", slots);
+            var rocks = new[] { 2.5f, 5.5f }.Select(r => Body(Box(Make("Rock", r, 0.5f), 1, 1).gameObject, RigidbodyType2D.Kinematic)).ToArray();
             Go();
 
             Pointer.Down(At(x, 7));
@@ -632,6 +638,11 @@ namespace LansaNo.Tests
             arrows[0].SendEvent();
             Assert.True(solved.activeSelf);
 
+            PlayerAt(8.5f, 0.5f);
+            Engine.Run(0.5f);
+            Assert.Equal(8.5f, hopper.transform.position.x);
+            foreach (var rock in rocks) rock.position += Vector2.up * 50;
+            Engine.Step();
             PlayerAt(7.5f, 0.5f);
             Engine.Run(0.5f);
             Assert.InRange(hopper.transform.position.x, 1.5f, 5.5f);

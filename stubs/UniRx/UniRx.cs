@@ -150,6 +150,23 @@ namespace UniRx
         public static IDisposable Create(Action disposeAction) => new AnonymousDisposable(disposeAction);
     }
 
+    /// <summary>Holds one subscription at a time: setting the next disposes the one before. Hands on to System.Reactive's.</summary>
+    public sealed class SerialDisposable : IDisposable
+    {
+        readonly System.Reactive.Disposables.SerialDisposable _inner = new System.Reactive.Disposables.SerialDisposable();
+        public IDisposable Disposable { get => _inner.Disposable; set => _inner.Disposable = value; }
+        public void Dispose() => _inner.Dispose();
+    }
+
+    /// <summary>Subscriptions disposed together by Clear or Dispose. Hands on to System.Reactive's.</summary>
+    public sealed class CompositeDisposable : IDisposable
+    {
+        readonly System.Reactive.Disposables.CompositeDisposable _inner = new System.Reactive.Disposables.CompositeDisposable();
+        public void Add(IDisposable item) => _inner.Add(item);
+        public void Clear() => _inner.Clear();
+        public void Dispose() => _inner.Dispose();
+    }
+
     /// <summary>Yields in a coroutine until the observable completes; its last value is the Result.</summary>
     public class ObservableYieldInstruction<T> : IEnumerator<T>
     {
@@ -410,6 +427,12 @@ namespace UniRx
 
         public static T AddTo<T>(this T disposable, Component component) where T : IDisposable
             => AddTo(disposable, component == null ? null : component.gameObject);
+
+        public static T AddTo<T>(this T disposable, CompositeDisposable container) where T : IDisposable
+        {
+            container.Add(disposable);
+            return disposable;
+        }
     }
 
     public static class UnityUIComponentExtensions

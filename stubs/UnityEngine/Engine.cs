@@ -50,6 +50,11 @@ namespace UnityEngine
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void RegisterEncodings() => System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 
+        /// <summary>The player's engine assembly is "UnityEngine"; this stand-in answers to that name.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void AnswerForUnityEngine() => AppDomain.CurrentDomain.AssemblyResolve +=
+            (_, e) => new AssemblyName(e.Name).Name == "UnityEngine" ? typeof(Engine).Assembly : null;
+
         internal static SceneData TargetScene => _forced ?? _building ?? _active ?? (_active = NewScene("Untitled"));
         internal static IReadOnlyList<SceneData> Scenes => _scenes;
 

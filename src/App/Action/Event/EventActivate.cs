@@ -19,12 +19,12 @@ namespace LansaNo.App.Action.Event
 		[SerializeField] private bool _Value = true;
 
 		/// <summary>
-		/// With no list the object itself is switched on or off; with a list, each of those objects
-		/// is, and then each Target gets its own value.
+		/// With no list, or an empty one, the object itself is switched on or off; with a list, each
+		/// of those objects is, and then each Target gets its own value.
 		/// </summary>
 		void IReceiveMessage.OnReceive()
 		{
-			if (_GameObjects == null)
+			if (_GameObjects == null || _GameObjects.Count == 0)
 			{
 				gameObject.SetActive(_Value);
 			}

@@ -35,12 +35,14 @@ namespace LansaNo.App.Action.Event
 
 		float _Timer = 0;
 
+		readonly SerialDisposable _Loop = new SerialDisposable();
+
 		void Start()
 		{
 		}
 
 		/// <summary>
-		/// This replaces the lists rather than copying them; the old lists are cleared first.
+		/// This copies the lists, so clearing the old ones never clears the caller's.
 		/// </summary>
 		public void SetUp(bool loop, float timer, List<GameObject> startAct, List<GameObject> completeAct)
 		{
@@ -55,10 +57,10 @@ namespace LansaNo.App.Action.Event
             _MaxTimer = timer;
 
 			_StartAct.Clear();
-            _StartAct = startAct;
+            _StartAct = new List<GameObject>(startAct);
 
 			_CompleteAct.Clear();
-			_CompleteAct = completeAct;
+			_CompleteAct = new List<GameObject>(completeAct);
 		}
 
 		public void OnReceive()
@@ -80,8 +82,8 @@ namespace LansaNo.App.Action.Event
 
 			var timer = 0.0f;
 			var complete = false;
-			// _Timer is reset on each trigger, but a second trigger starts another update loop
-			// alongside the first.
+			// _Timer is reset on each trigger, and a second trigger's update loop replaces the
+			// first.
 			_Timer = 0;
 
 			_StartAct.ForEach(x =>
@@ -97,7 +99,7 @@ namespace LansaNo.App.Action.Event
 				}
 			});
 
-			this.UpdateAsObservable()
+			_Loop.Disposable = this.UpdateAsObservable()
 				.Where(_ => enabled)
 				.Where(_ => !complete)
 				.Subscribe(_ =>

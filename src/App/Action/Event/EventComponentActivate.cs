@@ -29,7 +29,7 @@ namespace LansaNo.App.Action.Event
                 {
                     // Otherwise resolves the name as a UnityEngine type, then as a Gimmick type,
                     // and toggles every match in the children.
-                    System.Type t = System.Type.GetType($"UnityEngine.{_ClassName}, UnityEngine.dll") ?? System.Type.GetType($"LansaNo.App.Action.Gimmick.{_ClassName}");
+                    System.Type t = System.Type.GetType($"UnityEngine.{_ClassName}, UnityEngine") ?? System.Type.GetType($"LansaNo.App.Action.Gimmick.{_ClassName}");
                     x.GetComponentsInChildren(t)
                         .ToList()
                         .ForEach(y =>

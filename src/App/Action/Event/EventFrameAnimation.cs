@@ -28,6 +28,7 @@ namespace LansaNo.App.Action.Event
         private Vector3 _DefaultPos;
         private Vector3 _DefaultScale;
         private bool _IsShow;
+        private readonly SerialDisposable _Finish = new SerialDisposable();
 
         /// <summary>
         /// Captures the shown position and scale before any hiding, so later shows return here.
@@ -49,12 +50,13 @@ namespace LansaNo.App.Action.Event
         }
 
         /// <summary>
-        /// IsPlaying stays true until the Sec delay ends; a trigger during that time reverses from
-        /// the current mid-tween state.
+        /// IsPlaying stays true until the Sec delay ends; a trigger during that time cancels the
+        /// running tweens and their finish, and reverses from the current mid-tween state.
         /// </summary>
         public void OnReceive()
         {
             IsPlaying = true;
+            LeanTween.cancel(gameObject);
             if (!_IsShow)
             {
                 _IsShow = true;
@@ -67,7 +69,7 @@ namespace LansaNo.App.Action.Event
                 LeanTween.alpha(gameObject, 1.0f, Sec);
                 // Finish messages fire on a timer of the same length as the tweens instead of a
                 // tween callback.
-                Observable.ReturnUnit()
+                _Finish.Disposable = Observable.ReturnUnit()
                     .Delay(System.TimeSpan.FromSeconds(Sec))
                     .Take(1)
                     .Subscribe(_ => {
@@ -94,7 +96,7 @@ namespace LansaNo.App.Action.Event
             LeanTween.move(gameObject, _StartTrans.position, Sec);
             LeanTween.scale(gameObject, Vector3.one * ScaleMin, Sec);
             LeanTween.alpha(gameObject, 0.0f, Sec);
-            Observable.ReturnUnit()
+            _Finish.Disposable = Observable.ReturnUnit()
                 .Delay(System.TimeSpan.FromSeconds(Sec))
                 .Take(1)
                 .Subscribe(_ => {

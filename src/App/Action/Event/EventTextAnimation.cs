@@ -25,7 +25,8 @@ namespace LansaNo.App.Action.Event
 			// The authored text is saved here and the mesh cleared, so nothing shows until the
 			// event fires.
 			var message = textMesh.text;
-			var isFinish = false;
+			// An empty text has nothing to type, so it is finished from the start.
+			var isFinish = string.IsNullOrEmpty(message);
 			var stage = GameObject.FindWithTag("Stage").GetComponent<Stage>();
 			textMesh.text = string.Empty;
 
@@ -75,10 +76,10 @@ namespace LansaNo.App.Action.Event
 
 					string msg = message.Substring(0, num);
 
-					// If the cut ends exactly on a "<", the shown text is extended to the end of
-					// the matching closing tag, so a tag is never shown half typed.
+					// If the cut ends exactly on a "<" with a closing tag after it, the shown text is
+					// extended to the end of that closing tag, so a tag is never shown half typed.
 					int closeIndex = msg.LastIndexOf("<");
-					if (closeIndex >= 0 && closeIndex == msg.Length - 1)
+					if (closeIndex >= 0 && closeIndex == msg.Length - 1 && message.IndexOf("</", closeIndex) >= 0)
 					{
 						closeIndex = message.IndexOf("</", closeIndex);
 						closeIndex = message.IndexOf(">", closeIndex + 1);

@@ -16,8 +16,15 @@ namespace LansaNo.App.Action.Event
 
 		private int _Id = -1;
 
+		/// <summary>
+		/// A new message cancels a tween still running and starts from the variable's value.
+		/// </summary>
 		void IReceiveMessage.OnReceive()
 		{
+			if (_Id >= 0)
+			{
+				LeanTween.cancel(_Id);
+			}
 			var var = _Variable.GetComponent<IVariable<float>>();
 			_Id = LeanTween.value(var.Get(), _Target, _Time)
 				.setOnUpdate(x =>

@@ -39,13 +39,9 @@ namespace LansaNo.App.Action.Gimmick {
                 .Subscribe(_ => {
                     var velo = rigid.velocity;
                     // Zero components are left to physics, so a horizontal mover still falls under
-                    // gravity.
-                    if (Mathf.Abs(this._Velocity.x) > 0f) velo.x = this._Velocity.x;
-                    if (Mathf.Abs(this._Velocity.y) > 0f) velo.y = this._Velocity.y;
-                    // The scale multiplies whatever velocity results, including a gravity-driven
-                    // axis left by physics.
-                    velo.x *= this._Scale;
-                    velo.y *= this._Scale;
+                    // gravity; the scale multiplies only the set components.
+                    if (Mathf.Abs(this._Velocity.x) > 0f) velo.x = this._Velocity.x * this._Scale;
+                    if (Mathf.Abs(this._Velocity.y) > 0f) velo.y = this._Velocity.y * this._Scale;
                     rigid.velocity = velo;
                 });
             // Turning around flips x velocity and sprite together and mirrors listed children

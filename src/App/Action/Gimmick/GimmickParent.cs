@@ -21,7 +21,8 @@ namespace LansaNo.App.Action.Gimmick {
                     this._Parent
                         .ObserveEveryValueChanged(x => x.position)
                         .Where(__ => this.enabled)
-                        .Subscribe(x => this.transform.position = x - offset);
+                        .Subscribe(x => this.transform.position = x - offset)
+                        .AddTo(this);
                 });
         }
     }

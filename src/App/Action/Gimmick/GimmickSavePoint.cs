@@ -61,7 +61,7 @@ namespace LansaNo.App.Action.Gimmick {
                         // and away from the player with a matching spin.
                         var dir = (x.transform.position.x <= this.transform.position.x);
                         LeanTween
-                            .move(this.gameObject, this.transform.position + new Vector3((dir) ? -1 : 1, 1.5f),
+                            .move(this.gameObject, this.transform.position + new Vector3((dir) ? 1 : -1, 1.5f),
                                 0.3f);
                         LeanTween
                             .rotateLocal(this.gameObject, new Vector3(0, 0, 360*2*((dir) ? 1 : -1)), 0.3f);

@@ -36,8 +36,9 @@ namespace LansaNo.App.Action.Gimmick
 		    stream.Subscribe(x =>
 		    {
 		        flags[x] = true;
-		        // A touch on the current slot or a neighbour triggers a jump. Slots touched
-		        // further away are only recorded.
+		        // A touch on the current slot or a neighbour triggers a jump, to the same slot when
+		        // no inner slot is free with free neighbours. Slots touched further away are only
+		        // recorded.
 		        if (idx == x || idx - 1 == x || idx + 1 == x)
 		        {
 		            /*
@@ -47,7 +48,7 @@ namespace LansaNo.App.Action.Gimmick
 		                .Where(z => z.Index > 0 && z.Index < flags.Count - 1)
 		                .Where(z => !z.Value)
 		                .Where(z => !flags[z.Index - 1] && !flags[z.Index + 1])
-		                .OrderBy(__ => Guid.NewGuid()).FirstOrDefault().Index;
+		                .OrderBy(__ => Guid.NewGuid()).FirstOrDefault()?.Index ?? idx;
 		            LeanTween.alpha(gameObject, 0, 0.1f).setOnComplete(() => {
 		                // Adding 0.5 centres the object in the slot, so flooring x later gives
 		                // back idx.

@@ -146,6 +146,9 @@ namespace LansaNo.App.Action.Player
         /// <summary>  ランアニメーション. </summary>
         private Tween _RunTween;
 
+        /// <summary> The move state's observers, disposed when the move state starts again. </summary>
+        private readonly CompositeDisposable _MoveStreams = new CompositeDisposable();
+
         // ----------------------------------------------------
 
         /// <summary>ワープ</summary>
@@ -708,6 +711,7 @@ namespace LansaNo.App.Action.Player
         private void InitMove()
         {
             _Update = UpdateMove;
+            _MoveStreams.Clear();
 
             // cnt alternates between 0 and 1 every 0.1s of unscaled time, flipping between the two
             // run frames.
@@ -751,7 +755,7 @@ namespace LansaNo.App.Action.Player
                     {
                         _SpriteRenderer.sprite = _JumpSprite;
                     }
-                });
+                }).AddTo(_MoveStreams);
 
             // ランフラグ切り替え
             this.ObserveEveryValueChanged(x => x._IsRun)
@@ -774,7 +778,7 @@ namespace LansaNo.App.Action.Player
                         _IsMove = false;
                         _SpriteRenderer.sprite = _IdleSprite;
                     }
-                });
+                }).AddTo(_MoveStreams);
 
             // ムーブフラグ切り替え
             this.ObserveEveryValueChanged(x => x._IsMove)
@@ -790,7 +794,7 @@ namespace LansaNo.App.Action.Player
                     {
                         _SpriteRenderer.sprite = _JumpSprite;
                     }
-                });
+                }).AddTo(_MoveStreams);
 
             // This sets the jump sprite right away when entering the move state in mid-air,
             // because the observers only react to later changes.

@@ -36,6 +36,8 @@ namespace LansaNo.App.Action.Presenter
 
 		private static int _ShowCount;
 		private Subject<Unit> _StreamOpen;
+		/// <summary>The one watch of the video's availability on the roulette button, ended with this screen.</summary>
+		private readonly SerialDisposable _StreamAdVideo = new SerialDisposable();
 
 		[SerializeField] private List<Image> _StarCoin;
 		[SerializeField] private Sprite _StarCoinSprite;
@@ -46,6 +48,7 @@ namespace LansaNo.App.Action.Presenter
 		private void Start()
 		{
 			Sprite defaultRouletteSprite = null;
+			_StreamAdVideo.AddTo(this);
 
 			Stage stage = GameObject.FindWithTag("Stage").GetComponent<Stage>();
 			Hub hub = GameObject.FindWithTag("Canvas/Hud").GetComponent<Hub>();
@@ -118,7 +121,7 @@ namespace LansaNo.App.Action.Presenter
 					Scene.Roulette.Show(() =>
 					{
 						// Re-enables the button only while a video is loaded.
-						AdVideo.OnStream().Subscribe(x => _BtnRoulette.interactable = x);
+						_StreamAdVideo.Disposable = AdVideo.OnStream().Subscribe(x => _BtnRoulette.interactable = x);
 						AdRectangle.Show();
 					});		
 				}
@@ -145,7 +148,7 @@ namespace LansaNo.App.Action.Presenter
 			OnOpen().Subscribe(_ =>
 			{
 				stage.SaveGetStarCoin();
-				AdVideo.OnStream().Subscribe(x => _BtnRoulette.interactable = x);
+				_StreamAdVideo.Disposable = AdVideo.OnStream().Subscribe(x => _BtnRoulette.interactable = x);
 				hub._BtnHome.SetParent(gameObject);
 				hub._BtnRetry.SetParent(gameObject);
 				hub._BtnHome.transform.SetAsLastSibling();

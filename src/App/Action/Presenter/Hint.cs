@@ -170,7 +170,7 @@ namespace LansaNo.App.Action.Presenter
 			{
 				isLoadedVideo = x;
 				streamPage.OnNext(Unit.Default);
-			});
+			}).AddTo(this);
 
 			// 次へ・戻るボタンイベント
 			_BtnNext?.OnClickAsObservable()
