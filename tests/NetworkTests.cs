@@ -83,7 +83,22 @@ namespace LansaNo.Tests
             Enter("Collection");
             CloseAll();
             Assert.Single(Server.Requests, "post_login");
+
+            ApiResult medals = null;
+            ObserverExtensions.Subscribe(Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Medal()), x => medals = x);
+            Engine.Run(1f);
+            Assert.Equal(NetworkStatus.Status.OK, medals?.Status);
             Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void TicketCountsOfAKindTheReplyLacksAreZero()
+        {
+            const string json = "{\"tickets\":[{\"kind\":3,\"count\":4}]}";
+            var tickets = JsonUtility.FromJson<Api.TicketsData>(json);
+            var capsules = JsonUtility.FromJson<Api.CapsuleData>(json);
+            Assert.Equal((0, 0, 4), (tickets.NormalTicketNum, tickets.GoldTicketNum, tickets.GameTicketNum));
+            Assert.Equal((0, 0, 4), (capsules.NormalTicketNum, capsules.GoldTicketNum, capsules.GameTicketNum));
         }
 
         [Fact]
@@ -151,6 +166,13 @@ namespace LansaNo.Tests
             Assert.NotEqual(reward, _Seen.First(x => x.Name == nameof(LoginBonusGetPresenter)).Texts);
             Assert.Equal(2, SaveManager.Instance.LoginBonus.Count);
             Assert.Equal(1, Server.GetMedals(UserId));
+
+            // On the Sunday the calendar still shows the week from that Monday to this Sunday.
+            Server.Clock = () => Tuesday.AddDays(5);
+            Enter("Collection");
+            CloseAll();
+            var week = $"{Tuesday.AddDays(-1).ToShortDateString()}〜{Tuesday.AddDays(5).ToShortDateString()}";
+            Assert.Contains(week, _Seen.First(x => x.Name == nameof(LoginBonusPresenter)).Texts);
         }
 
         [Fact]
@@ -286,6 +308,10 @@ namespace LansaNo.Tests
             Tap("_BtnCenter");
             Assert.Equal($"{Server.BaseUrl}store/android", Application.OpenedUrls.Last());
             Assert.NotNull(Open<MessagePopup>());
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            Tap("_BtnCenter");
+            Application.platform = RuntimePlatform.Android;
+            Assert.Equal($"{Server.BaseUrl}store/ios", Application.OpenedUrls.Last());
 
             Launch();
             Engine.Run(1f);

@@ -144,11 +144,12 @@ namespace LansaNo.Tests
             for (var spin = 0; spin < 2; spin++)
             {
                 var before = SaveManager.Instance.Game.Coin;
-                Tap("_BtnSpin", 9f);
+                // The video is back while the second spin turns the wheel; a tap then spins nothing.
+                Tap("_BtnSpin", spin == 0 ? 9f : 3f);
+                if (spin == 1) Tap("_BtnSpin", 15f);
                 Assert.Equal(spin, IronSource.Agent.VideosShown);
-                if (spin == 1) Engine.Run(9f);
                 var angle = GameObject.Find("Roulette/_Circle").transform.eulerAngles.z;
-                var slot = Enumerable.Range(0, slots.Length).Last(i => 360f / slots.Length * i < angle);
+                var slot = Enumerable.Range(0, slots.Length).Last(i => 360f / slots.Length * i <= angle);
                 Assert.Equal(before + slots[slot], SaveManager.Instance.Game.Coin);
             }
             Assert.Equal(1, IronSource.Agent.VideosShown);

@@ -12,7 +12,7 @@ namespace GameServer
     /// <summary>
     /// The game server stand-in. Answers POST forms and GET queries on "api/" by their "mode".
     /// Every reply is HTTP 200 with a JSON body and a Date header from <see cref="Clock"/>, and
-    /// carries "status" and "user":{id,status}, which the client checks on every reply.
+    /// carries "status" and, but for maintenance, "user":{id,status}, which the client checks.
     /// The HTTP transport is in GameServer.Http.cs. All state is guarded by one lock.
     /// </summary>
     public sealed partial class GameServer : IDisposable
@@ -229,8 +229,8 @@ namespace GameServer
 
                 if (_maintenance != null)
                 {
-                    var m = Reply(user, "maintenance");
-                    m["maintenance_info"] = new JsonObject { ["message"] = _maintenance };
+                    // The documented maintenance reply: status and message, no user.
+                    var m = new JsonObject { ["status"] = "maintenance", ["maintenance_info"] = new JsonObject { ["message"] = _maintenance } };
                     return m.ToJsonString(JsonOptions);
                 }
                 if (user != null && user.Status != "active")

@@ -1,6 +1,7 @@
 namespace LansaNo.App.Collection
 {
     using UniRx;
+    using UniRx.Triggers;
     using UnityEngine;
     using UnityEngine.UI;
     using LansaNo.App.Manager;
@@ -119,6 +120,8 @@ namespace LansaNo.App.Collection
         {
             Addressables.LoadAsset<GameObject>(code).Completed += op =>
             {
+                // The loaded asset is released with this item.
+                this.OnDestroyAsObservable().Subscribe(_ => Addressables.Release(op));
                 // Skips when the load has no result or this item's image is destroyed.
                 if (op.Result && _Item!=null)
                 {

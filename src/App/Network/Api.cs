@@ -72,9 +72,8 @@ namespace LansaNo.App.Network
 			/// </summary>
 			public int NormalTicketNum {
 				get {
-					// An empty list gives 0, but a list with no entry of this kind makes
-					// FirstOrDefault return null, and reading count then throws.
-					if (tickets.Count == 0) {
+					// A list with no entry of this kind gives 0, as GameTicketNum does.
+					if (!tickets.Any(d => d.kind == TicketKindNormal)) {
 						return 0;
 					}
 					return tickets.FirstOrDefault(d => d.kind == TicketKindNormal).count;
@@ -86,7 +85,7 @@ namespace LansaNo.App.Network
 			/// </summary>
 			public int GoldTicketNum {
 				get {
-					if (tickets.Count == 0) {
+					if (!tickets.Any(d => d.kind == TicketKindGold)) {
 						return 0;
 					}
 					return tickets.FirstOrDefault(d => d.kind == TicketKindGold).count;
@@ -225,11 +224,10 @@ namespace LansaNo.App.Network
 			/// </summary>
 			public int NormalTicketNum {
 				get {
-					if (tickets.Count == 0) {
+					// A reply without this kind gives 0, like the getters above.
+					if (!tickets.Any(d => d.kind == TicketKindNormal)) {
 						return 0;
 					}
-					// List.Find gives null when no entry matches, so a reply without this kind
-					// throws here, like the FirstOrDefault getters above.
 					return tickets.Find(d => d.kind == TicketKindNormal).count;
 				}
 			}
@@ -239,7 +237,7 @@ namespace LansaNo.App.Network
 			/// </summary>
 			public int GoldTicketNum {
 				get {
-					if (tickets.Count == 0) {
+					if (!tickets.Any(d => d.kind == TicketKindGold)) {
 						return 0;
 					}
 					return tickets.Find(d => d.kind == TicketKindGold).count;
@@ -463,7 +461,14 @@ namespace LansaNo.App.Network
 			// 	}
 			// }
 
-			var data = JsonUtility.FromJson<CommonData>(json);
+			CommonData data;
+			try {
+				data = JsonUtility.FromJson<CommonData>(json);
+			} catch (Exception ex) {
+				// A body that is not JSON (an error page) is reported as an error.
+				Error(ex, cb);
+				return;
+			}
 			// Every reply is first read as CommonData so user, maintenance and error fields are
 			// checked the same way whatever the command.
 			var status = CheckError(data);
@@ -501,14 +506,14 @@ namespace LansaNo.App.Network
 		{
 			var status = new ApiResult(NetworkStatus.Status.OK);
 
-			// A reply without a user object is reported as UserNone even when its status is
-			// "maintenance".
-			if (common.user == null) {
+			// A reply without a user object is reported as UserNone, unless it is the maintenance
+			// reply, which carries none.
+			if (common.user == null && common.maintenance_info == null) {
 				status.Status = NetworkStatus.Status.UserNone;
 				return status;
 			}
 
-			switch (common.user.status) {
+			switch (common.user?.status) {
 			case "suspended":
 				status.Status = NetworkStatus.Status.Bad;
 				return status;

@@ -102,7 +102,8 @@ namespace LansaNo.App.Network
 								}
 								else
 								{
-									// On success, completes without sending the result on.
+									// On success, sends the result on and completes.
+									observer.OnNext(result);
 									observer.OnCompleted();
 								}
 							}).AddTo(this);

@@ -98,7 +98,8 @@ namespace LansaNo.App.Presenter
                     }).AddTo(this);
 
                 // コレクションに遷移
-                OnDecideObservable().Take(1).Subscribe(__ => {
+                // Only this open's item goes: the wait ends when the popup closes.
+                OnDecideObservable().Take(1).TakeUntil(OnClose()).Subscribe(__ => {
                     // If the collection scene is already active, it is told which item to open;
                     // otherwise the scene changes and receives the code.
                     if (Singleton<SceneManager>.Instance.ActiveName.Equals(nameof(Collection))) {

@@ -83,10 +83,11 @@ namespace LansaNo.App.Presenter
 
                 string text = TextData.Get("LoginBonus4");
                 var nowJst = Singleton<TimeManager>.Instance.NowDateTime;
-                // DayOfWeek has Sunday as 0, so the week runs from Monday to Sunday; on a Sunday
-                // both dates fall one week later.
-                var nowJstWeekFirst = nowJst.AddDays(1 - (int)nowJst.DayOfWeek);
-                var nowJstWeekEnd = nowJst.AddDays(7 - (int)nowJst.DayOfWeek);
+                // The week runs from Monday to Sunday; DayOfWeek has Sunday as 0, so a Sunday
+                // counts as day 7, the last of its week.
+                var day = nowJst.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)nowJst.DayOfWeek;
+                var nowJstWeekFirst = nowJst.AddDays(1 - day);
+                var nowJstWeekEnd = nowJst.AddDays(7 - day);
 
                 text = text.Replace("{s}", nowJstWeekFirst.ToShortDateString());
 				text = text.Replace("{e}", nowJstWeekEnd.ToShortDateString());

@@ -87,9 +87,9 @@ namespace LansaNo.App.Presenter
                 }
             });
 
-            // The center button is required here, while the right button is optional; _BtnLeft has
-            // no click handler, so Callback0 runs only from the center button.
-            _BtnCenter.OnClickAsObservable().ThrottleFirst(System.TimeSpan.FromSeconds(0.1f)).Where(_ => param != null).Subscribe(_ =>
+            // The center button is required here, while the left and right buttons are optional;
+            // Callback0 runs from the center button and from the left one.
+            _BtnCenter.OnClickAsObservable().Merge(_BtnLeft ? _BtnLeft.OnClickAsObservable() : Observable.Empty<Unit>()).ThrottleFirst(System.TimeSpan.FromSeconds(0.1f)).Where(_ => param != null).Subscribe(_ =>
             {
                 param.Callback0?.Invoke();
                 if (!param.IsContinue)

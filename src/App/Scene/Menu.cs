@@ -46,7 +46,8 @@ public class Menu : Base
 		// Menuシーンに戻ったらisTransitionをfalseに変更
 		SceneManager.Instance.OnChangeScene()
 			.Where(x => x.Name.Equals(nameof(Menu)))
-			.Subscribe(_ => isTransition = false);
+			.Subscribe(_ => isTransition = false)
+			.AddTo(this);
 
 
 		// バックボタン

@@ -53,6 +53,12 @@ namespace LansaNo.App.Scene
 
             private List<float> RangeAngle = new List<float>();
 
+            /// <summary>
+            /// The one watch of the video's availability on the spin button: a spin ends it, and it
+            /// ends with the scene.
+            /// </summary>
+            private readonly SerialDisposable _StreamAdVideo = new SerialDisposable();
+
             [SerializeField]
             private Sprite _SpinAgainImage;
 
@@ -71,6 +77,7 @@ namespace LansaNo.App.Scene
             private void Start()
             {
                   _TextCoin.text = $"{Coin}";
+                  _StreamAdVideo.AddTo(this);
 
                   bool adVideo = false;
 
@@ -127,6 +134,7 @@ namespace LansaNo.App.Scene
                         anim.enabled = false;
 
                         // 回せるボタン押せない設定
+                        _StreamAdVideo.Disposable = null;
                         _BtnSpin.interactable = false;
 
                         // Stops any running show or hide tweens so the scale tweens below don't
@@ -166,7 +174,7 @@ namespace LansaNo.App.Scene
                                                             angle = angle >= MaxAngle ? angle - MaxAngle * Mathf.FloorToInt(angle / MaxAngle) : angle < MinAngle ? angle + MaxAngle * (Mathf.FloorToInt(Mathf.Abs(angle) / MaxAngle) + 1) : angle;
 
                                                             // 金額取得
-                                                            int index = RangeAngle.FindLastIndex(x => x < angle);
+                                                            int index = RangeAngle.FindLastIndex(x => x <= angle);
                                                             // The old value is kept so the counter can count up
                                                             // from it, while the new total is saved straight
                                                             // away. The reward is stored even if the scene is
@@ -192,7 +200,7 @@ namespace LansaNo.App.Scene
                                                                                     anim.enabled = true;
                                                                                     // Later spins need an ad, so the button is enabled
                                                                                     // only while AdVideo's stream reports true.
-                                                                                    AdVideo.OnStream().Subscribe(x => _BtnSpin.interactable = x);
+                                                                                    _StreamAdVideo.Disposable = AdVideo.OnStream().Subscribe(x => _BtnSpin.interactable = x);
                                                                               });
 
                                                                         // Cancelボタン表示
@@ -249,7 +257,7 @@ namespace LansaNo.App.Scene
 
                         UnityEngine.Events.UnityAction cancelAct = () =>
                                      {
-                                           AdVideo.OnStream().Subscribe(x => _BtnSpin.interactable = x);
+                                           _StreamAdVideo.Disposable = AdVideo.OnStream().Subscribe(x => _BtnSpin.interactable = x);
                                            _BtnCancel.interactable = true;
                                      };
 

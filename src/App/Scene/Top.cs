@@ -306,8 +306,8 @@ namespace LansaNo.App.Scene
                             pp.IsContinue = true;
                             pp.Callback0 = () =>
                             {
-                                // Opens only the android link, on every platform.
-                                Application.OpenURL(urls.android);
+                                // Opens the store link of the platform the game runs on.
+                                Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? urls.ios : urls.android);
                             };
                             param.SetParam(pp);
                             UIManager.Instance.Show(nameof(MessagePopup), param);

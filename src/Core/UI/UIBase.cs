@@ -52,8 +52,12 @@ namespace LansaNo.Core.UI {
 			_UI = current.FindEx( "Root" );
 			_CanvasGroup = _UI.GetComponent<CanvasGroup>();
 			
-			// Falls back to a parent CanvasScaler. _CanvasSize stays zero when none is found.
-			CanvasScaler canvas = current.GetComponent<CanvasScaler>() ?? current.GetComponentInParent<CanvasScaler>();
+			// Falls back to a parent CanvasScaler. _CanvasSize stays zero when none is found. A
+			// missing component may be a fake null, so it is tested as a bool, not with ??.
+			CanvasScaler canvas = current.GetComponent<CanvasScaler>();
+			if( !canvas ) {
+				canvas = current.GetComponentInParent<CanvasScaler>();
+			}
 			if( canvas ) {
 				_CanvasSize = canvas.referenceResolution;
 			}
