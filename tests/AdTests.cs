@@ -81,7 +81,7 @@ namespace LansaNo.Tests
         }
 
         [Fact]
-        public void RectangleShowAndHideReachTheBannerOnceAndTheFifthHideReloadsIt()
+        public void RectangleShowAndHideReachTheBannerOnceTheFifthHideReloadsItAndALoadLetsItShowAgain()
         {
             Launch();
             Engine.Step();
@@ -98,6 +98,12 @@ namespace LansaNo.Tests
                 Assert.False(IronSource.Agent.BannerVisible);
             }
             Assert.Equal(2, IronSource.Agent.BannersLoaded);
+
+            AdRectangle.Show();
+            AdRectangle.Load();
+            AdRectangle.Show();
+            Engine.Step(2);
+            Assert.True(IronSource.Agent.BannerVisible);
         }
     }
 }

@@ -127,6 +127,12 @@ namespace LansaNo.Tests
             Assert.True(Active("Popups/GachaResultPopup/Root/_BtnGoods"));
             Tap("ButtonClose", 1f);
             Assert.Equal((10, 10), (Server.GetTickets(UserId).Gold, Gacha.TicketGold));
+            // The effect's stars, turned off with it, twinkle no more.
+            var stars = Object.FindObjectOfType<EffectGacha>().GetComponentsInChildren<EffectGachaStar>(true).Select(x => x.transform.Find("_Star")).ToList();
+            Engine.Run(2f);
+            var still = stars.Select(x => x.localScale).ToList();
+            Engine.Run(3f);
+            Assert.Equal(still, stars.Select(x => x.localScale));
             Assert.Equal(new[] { "goods_0002" }, Gacha.NotAccepted.Select(x => x.Code));
             Assert.Contains("goods_0002", Gacha.GotPresents);
 

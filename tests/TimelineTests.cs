@@ -78,6 +78,7 @@ namespace LansaNo.Tests
             var mesh = text.GetComponent<TextMesh>();
             var arrow = text.transform.Find("_Arrow").gameObject;
             Clip<EventTextAsset>(0.1, 0.2, x => x.Set("_Event", Ref("Text")).Set("_TextId", "Error4"));
+            Clip<EventTextAsset>(0.35, 0.1, x => x.Set("_Event", Ref("Text")).Set("_TextId", ""));
             Clip<EventTextAsset>(0.5, 0.1, x => x.Set("_Event", Ref("Text")).Set("_TextId", "Error4").Set("_StopType", StopType.End));
             var director = Director(("Text", text.gameObject));
 
@@ -90,6 +91,13 @@ namespace LansaNo.Tests
             Assert.Equal("メンテナンス中です", mesh.text);
             Assert.True(arrow.activeSelf);
             Assert.Equal(PlayState.Paused, director.state);
+            Pointer.Tap(Vector3.zero);
+            Engine.Run(0.1f);
+            Assert.Equal(PlayState.Playing, director.state);
+
+            // An empty text is done at once: its arrow shows and a tap goes on.
+            Engine.Run(0.3f);
+            Assert.Equal((PlayState.Paused, "", true), (director.state, mesh.text, arrow.activeSelf));
             Pointer.Tap(Vector3.zero);
             Engine.Run(0.1f);
             Assert.Equal(PlayState.Playing, director.state);

@@ -59,6 +59,7 @@ namespace LansaNo.Ad {
 				ChangeInstance();
 			}
 			// Loading always ends hidden, so the ad appears only after ShowBase.
+			_IsShow = false;
 			LoadAd( false );
 			HideAd();
 		}

@@ -1,7 +1,7 @@
 namespace LansaNo.Ad.Admob
 {
-    /// <summary>バナー広告</summary>
-    public class AdRectangle : LansaNo.Ad.AdBanner
+    /// <summary>レクタングル広告</summary>
+    public class AdRectangle : LansaNo.Ad.AdRectangle
     {
         #region メソッド
         /// <summary>

@@ -28,6 +28,7 @@ namespace LansaNo.Ad.IS {
 		public static bool _IsShowAd { get; private set; } = false;
 		public static bool _IsHideAd { get; private set; } = true;
 		private static int _ShowCount = 0;
+		private static Action _OnLoadedPlace;
 
 		protected override void Start() {
 			base.Start();
@@ -72,9 +73,9 @@ namespace LansaNo.Ad.IS {
 			}
 			AndroidJavaClass UnityPlayer = new AndroidJavaClass( "com.unity3d.player.UnityPlayer" );
 			AndroidJavaObject oCurrentActivity = UnityPlayer.GetStatic<AndroidJavaObject>( "currentActivity" );
-			// Each LoadAd call adds another handler here, so every later load event runs all
-			// handlers added so far.
-			IronSourceEvents.onBannerAdLoadedEvent += () => {
+			// Each LoadAd call replaces the handler of the one before.
+			IronSourceEvents.onBannerAdLoadedEvent -= _OnLoadedPlace;
+			IronSourceEvents.onBannerAdLoadedEvent += _OnLoadedPlace = () => {
 				// Changes to the Android view must run on the UI thread.
 				oCurrentActivity.Call( "runOnUiThread", new AndroidJavaRunnable( () => {
 					ins?.Get<AndroidJavaObject>( "mBannerContainer" )?.Call( "setTranslationY", Offset * density );

@@ -242,6 +242,7 @@ namespace LansaNo.App.Bonus
 						_EffectMove.GetComponent<Animator>().GetBehaviour<ObservableStateMachineTrigger>().OnStateUpdateAsObservable()
 						.Where(x => x.StateInfo.IsName("Play"))
 						.Where(x => x.StateInfo.normalizedTime >= 1.0f)
+						.Take(1)
 						.Subscribe(__ =>
 						{
 							_EffectMove.SetActive(false);

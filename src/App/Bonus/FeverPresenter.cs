@@ -166,7 +166,7 @@ namespace LansaNo.App.Bonus
 
 				// 更新
 				streamUpdate.OnNext(Unit.Default);
-			});
+			}).AddTo(this);
 
 
 			// VIPストリーム

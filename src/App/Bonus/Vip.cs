@@ -158,8 +158,8 @@ namespace LansaNo.App.Bonus
             if ( transform.parent != null)
             {
                 transform.parent = null;
-                DontDestroyOnLoad(gameObject);
             }
+            DontDestroyOnLoad(gameObject);
         }
 
         /// <summary>

@@ -24,9 +24,9 @@ namespace LansaNo.App.Gacha
                 _Stream = new ReactiveProperty<CampaignData>();
             }
             var dt = Singleton<TimeManager>.Instance.NowDateTime;
-            // DayOfWeek is 0 on Sunday, so Sunday adds 7 and lands on the next Sunday; a Wednesday
-            // (3) adds 4.
-            dt = dt.AddDays(7 - (int) dt.DayOfWeek);   // 次の日曜日を加算
+            // The week ends on Sunday: a Wednesday (3) adds 4, and a Sunday (DayOfWeek 0) adds
+            // nothing, being the last day of its week.
+            dt = dt.AddDays((7 - (int) dt.DayOfWeek) % 7);   // 次の日曜日を加算
             // Keeps the date but moves the time to 23:59:59 so the deadline covers the whole
             // Sunday.
             dt = new DateTime(dt.Year, dt.Month, dt.Day, 23, 59, 59);

@@ -31,14 +31,13 @@ namespace LansaNo.App.Gacha
         // 開始
         void Start()
         {
-            // Skips the initial null; a non-null value is still assumed to carry a non-null
-            // Campaign.
+            // Skips the initial null; a value with no server payload shows the no-campaign panel.
             GameObject.FindWithTag("Campaign").GetComponent<Campaign>().OnStream().Where(x => x != null).Subscribe(x =>
             {
                 // Both panels are hidden first so only one of them is shown after each update.
                 _Within.SetActive(false);
                 _Outside.SetActive(false);
-                if (x.Campaign.campaign != null)
+                if (x.Campaign?.campaign != null)
                 {
                     // ある
                     _Within.SetActive(true);

@@ -24,8 +24,8 @@ namespace LansaNo.App.Gacha
 
         void OnCompleteMove()
         {
-            // Stops the repeating loop once the star or this component has been turned off.
-            if (!this.enabled || !_Star.gameObject.activeSelf)
+            // Stops the repeating loop once the star, this effect or a parent has been turned off.
+            if (!this.enabled || !_Star.gameObject.activeInHierarchy)
             {
                 return;
             }

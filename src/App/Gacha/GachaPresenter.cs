@@ -354,8 +354,8 @@ namespace LansaNo.App.Gacha
             capsules.Sort((a, b) => Define.GetRare(b) - Define.GetRare(a));
             foreach (CapsuleItem data in capsules)
             {
-                // Lowest-rarity items get no popup and are not passed to RegisteredGotPresent
-                // here.
+                // Lowest-rarity items get no popup; every item is passed to RegisteredGotPresent,
+                // as in the single draw.
                 if (Define.GetRare(data) != Rare.Rare1)
                 {
                     bool isNext = false;
@@ -377,10 +377,10 @@ namespace LansaNo.App.Gacha
                     {
                         yield return null;
                     }
-
-                    // 履歴へ追加
-                    GachaUtility.RegisteredGotPresent(data);
                 }
+
+                // 履歴へ追加
+                GachaUtility.RegisteredGotPresent(data);
             }
 
             this._Root.SetActive(false);

@@ -47,7 +47,7 @@ namespace LansaNo.App.Presenter
 					// インタースティシャル広告
 					Ad.AdInterstitial.Show();
 				}
-			});
+			}).AddTo(this);
 		}
 	}
 }

@@ -46,7 +46,8 @@ namespace LansaNo.App.Sample
                                                                                sec += 0.1f;
                                                                            });
                                                  });
-                           });
+                           })
+                .AddTo(this);
         }
     }
 }

@@ -21,7 +21,8 @@ namespace LansaNo.App.Sample
                 .Subscribe(d =>
                 {
                     score.text = $"{d}";
-                });
+                })
+                .AddTo(this);
         }
 
         // Update is called once per frame

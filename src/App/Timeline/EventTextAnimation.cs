@@ -12,15 +12,16 @@ namespace LansaNo.App.Timeline
 
         /// <summary>
         /// Shows the message a little at a time at speed characters per second. When the text is
-        /// fully shown it displays the arrow, and the next tap release calls cb once.
+        /// fully shown it displays the arrow, and the next tap release calls cb once. An empty
+        /// message is shown at once.
         /// </summary>
         public void Run(string message, float speed, UnityAction cb)
         {
             var timer = 0.0f;
             var textMesh = this.GetComponent<TextMesh>();
-            var isFinish = false;
+            var isFinish = string.IsNullOrEmpty(message);
             textMesh.text = string.Empty;
-            _Arrow.SetActive(false);
+            _Arrow.SetActive(isFinish);
             System.IDisposable clickDisposable = null;
             // Finishing and the tap happen in different frames, so the tap that completes the text
             // does not also call cb.
