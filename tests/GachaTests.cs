@@ -42,12 +42,12 @@ namespace LansaNo.Tests
         }
 
         /// <summary>
-        /// A relaunch to Top, as much later on the server's clock as the game has run (the frames
-        /// outrun the wall clock), so that the times the game saved lie behind it, as on a device.
+        /// A relaunch to Top, with the server's clock at the time the game's own clock has reached
+        /// (the frames outrun the wall clock), so that the times the game saved lie behind it, as on a device.
         /// </summary>
         void Relaunch()
         {
-            var later = Server.Clock().AddSeconds(Time.realtimeSinceStartup);
+            var later = LansaNo.App.Network.TimeManager.Instance.NowDateTime;
             Server.Clock = () => later;
             Launch();
             Tap("_BtnStart");
