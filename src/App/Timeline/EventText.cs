@@ -36,8 +36,8 @@ namespace LansaNo.App.Timeline
             {
                 this.Director.Pause();
             }
-            var test = this.Event.GetComponent<EventTextAnimation>();
-            test.Run(TextData.Get(this.TextId), this.Speed, () => { this._StreamFinish.Value = true; });
+            var textAnimation = this.Event.GetComponent<EventTextAnimation>();
+            textAnimation.Run(TextData.Get(this.TextId), this.Speed, () => { this._StreamFinish.Value = true; });
             this._StreamFinish
                .Where(x => x)
                .Where(_ => this.StopType == StopType.Start)

@@ -49,7 +49,7 @@ namespace LansaNo.App.Timeline
                     timer += Time.deltaTime * speed;
                     // The value is rounded up, so at speed 10 and 0.05 seconds the timer reaches
                     // 0.5 and one character is shown.
-                    var index = (int)(Mathf.CeilToInt(timer));
+                    var index = Mathf.CeilToInt(timer);
                     if (index >= message.Length)
                     {
                         index = message.Length;
