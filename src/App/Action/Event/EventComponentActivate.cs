@@ -21,24 +21,24 @@ namespace LansaNo.App.Action.Event
             {
                 // Looks up the component by name on the object itself first and toggles only that
                 // one.
-                if (x.GetComponent(_ClassName) is Behaviour b1 && b1 != null)
+                if (x.GetComponent(_ClassName) is Behaviour behaviour && behaviour != null)
                 {
-                    b1.enabled = _Value;
+                    behaviour.enabled = _Value;
                 }
                 else
                 {
                     // Otherwise resolves the name as a UnityEngine type, then as a Gimmick type,
                     // and toggles every match in the children.
-                    System.Type t = System.Type.GetType($"UnityEngine.{_ClassName}, UnityEngine") ?? System.Type.GetType($"LansaNo.App.Action.Gimmick.{_ClassName}");
-                    x.GetComponentsInChildren(t)
+                    System.Type type = System.Type.GetType($"UnityEngine.{_ClassName}, UnityEngine") ?? System.Type.GetType($"LansaNo.App.Action.Gimmick.{_ClassName}");
+                    x.GetComponentsInChildren(type)
                         .ToList()
                         .ForEach(y =>
                         {
                             // Components that are not Behaviours cannot be enabled and are
                             // skipped.
-                            if (y is Behaviour b2 && b2 != null)
+                            if (y is Behaviour childBehaviour && childBehaviour != null)
                             {
-                                b2.enabled = _Value;
+                                childBehaviour.enabled = _Value;
                             }
                         });
                 }

@@ -17,25 +17,25 @@ namespace LansaNo.App.Action.Event
 
 		void IReceiveMessage.OnReceive()
 		{
-			var val = _Variable.GetComponent<IVariable<int>>().Get();
+			var current = _Variable.GetComponent<IVariable<int>>().Get();
 			var isTrue = false;
 			// _Type selects the test: 0 ==, 1 >=, 2 >, 3 <=, 4 <. Any other value counts as false.
 			switch (_Type)
 			{
 				case 0:
-					isTrue = val == _Value;
+					isTrue = current == _Value;
 					break;
 				case 1:
-					isTrue = val >= _Value;
+					isTrue = current >= _Value;
 					break;
 				case 2:
-					isTrue = val > _Value;
+					isTrue = current > _Value;
 					break;
 				case 3:
-					isTrue = val <= _Value;
+					isTrue = current <= _Value;
 					break;
 				case 4:
-					isTrue = val < _Value;
+					isTrue = current < _Value;
 					break;
 			}
 			if(isTrue)

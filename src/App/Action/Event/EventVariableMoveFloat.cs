@@ -25,11 +25,11 @@ namespace LansaNo.App.Action.Event
 			{
 				LeanTween.cancel(_Id);
 			}
-			var var = _Variable.GetComponent<IVariable<float>>();
-			_Id = LeanTween.value(var.Get(), _Target, _Time)
+			var variable = _Variable.GetComponent<IVariable<float>>();
+			_Id = LeanTween.value(variable.Get(), _Target, _Time)
 				.setOnUpdate(x =>
 				{
-					var.Set(x);
+					variable.Set(x);
 				})
 				.setOnComplete(() =>
 				{
