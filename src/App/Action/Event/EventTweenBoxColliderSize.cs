@@ -47,16 +47,16 @@ namespace LansaNo.App.Action.Event
                 return;
 
             // 変更前の値を取得
-            var val = _BoxCollider.size;
+            var size = _BoxCollider.size;
             // A height of zero or less is raised to 0.01, so for example a height of 1 with an
             // Amount of -3 becomes 0.01 and not -2.
-            var y = val.y + Amount;
+            var y = size.y + Amount;
             // Only the size tween carries the start and complete actions, and the offset tween
             // runs with the same delay, time and ease.
             y = (y > 0) ? y : 0.01f;
 
             // DoTween
-            DOTween.To(() => _BoxCollider.size, n => _BoxCollider.size = n, new Vector2(val.x, y), Sec)
+            DOTween.To(() => _BoxCollider.size, n => _BoxCollider.size = n, new Vector2(size.x, y), Sec)
                 .SetDelay(Delay)
                 .SetEase(_Ease)
                 .OnStart(() => {

@@ -47,7 +47,7 @@ namespace LansaNo.App.Action.Event
             _TargetList.ForEach(x => {
                 
                 // 代入
-                var targetLotate = x._Rotate;
+                var targetRotate = x._Rotate;
                 // These values are copied so the same settings are used for the single target and
                 // for every item in the list.
                 var ease = x._Ease;
@@ -58,7 +58,7 @@ namespace LansaNo.App.Action.Event
                 {
                     // RotateMode.Fast takes the shortest path, so a target of 270 degrees from 0
                     // turns by -90 rather than +270.
-                    x._Target.transform.DORotate(targetLotate, _Sec, RotateMode.Fast)
+                    x._Target.transform.DORotate(targetRotate, _Sec, RotateMode.Fast)
                         .SetDelay(_Delay)
                         .SetEase(ease)
                         .SetRelative(isRelative);
@@ -69,7 +69,7 @@ namespace LansaNo.App.Action.Event
                 {
                     if (obj != null)
                     {
-                        obj.transform.DORotate(targetLotate, _Sec, RotateMode.Fast)
+                        obj.transform.DORotate(targetRotate, _Sec, RotateMode.Fast)
                             .SetDelay(_Delay)
                             .SetEase(ease)
                             .SetRelative(isRelative);

@@ -120,10 +120,10 @@ namespace LansaNo.App.Action.Event
 
 
                             // Vector型で軸を確定
-                            var fixedScale = new Vector2(x, y);
+                            var offset = new Vector2(x, y);
 
                             // ずれる大きさを修正し中心を戻る
-                            obj.transform.DOMove(fixedScale, _Sec)
+                            obj.transform.DOMove(offset, _Sec)
                                 .SetRelative()
                                 .SetDelay(_Delay)
                                 .SetEase(ease);
