@@ -31,9 +31,9 @@ namespace LansaNo.App.Action.Event
 			textMesh.text = string.Empty;
 
 			// タップアニメ処理
-			IDisposable disposable = null;
+			IDisposable tapDisposable = null;
 			// Runs only after typing is finished; it fires _GameObject once and then unsubscribes.
-			disposable = this.UpdateAsObservable()
+			tapDisposable = this.UpdateAsObservable()
 				.Where(_ => _IsRunning)
 				.Where(_ => isFinish)
 				.Where(_ => !stage.IsTapHud)
@@ -41,11 +41,11 @@ namespace LansaNo.App.Action.Event
 				.Subscribe(_ =>
 				{
 					_GameObject?.SendEvent();
-					disposable.Dispose();
+					tapDisposable.Dispose();
 				});
 
-			IDisposable disposable2 = null;
-			disposable2 =
+			IDisposable typingDisposable = null;
+			typingDisposable =
 			// テキストアニメ処理
 			this.UpdateAsObservable()
 				.Where(_ => _IsRunning)
@@ -64,17 +64,17 @@ namespace LansaNo.App.Action.Event
 
 					timer += Time.deltaTime * _Speed;
 					// The counter rounds up, e.g. timer 2.1 shows 3 characters.
-					int num = Mathf.CeilToInt(timer);
+					int shownLength = Mathf.CeilToInt(timer);
 
-					if (num >= message.Length)
+					if (shownLength >= message.Length)
 					{
-						num = message.Length;
+						shownLength = message.Length;
 						isFinish = true;
 
-						disposable2.Dispose();
+						typingDisposable.Dispose();
 					}
 
-					string msg = message.Substring(0, num);
+					string msg = message.Substring(0, shownLength);
 
 					// If the cut ends exactly on a "<" with a closing tag after it, the shown text is
 					// extended to the end of that closing tag, so a tag is never shown half typed.
