@@ -44,28 +44,28 @@ namespace LansaNo.App.Action.Event
                                        if (parent != null) go = parent;
                                    }
 
-                                   Vector3 mpos = go.transform.position;
+                                   Vector3 entryPos = go.transform.position;
                                    // The entry slide continues in the pipe's direction. For
                                    // example, Downward from y=4 targets y=2.5.
                                    switch (_PipeFrom)
                                    {
                                        case PipeDir.Upward:
-                                           mpos.y += WarpOffset;
+                                           entryPos.y += WarpOffset;
                                            break;
                                        case PipeDir.Downward:
-                                           mpos.y -= WarpOffset;
+                                           entryPos.y -= WarpOffset;
                                            break;
                                        case PipeDir.Rightward:
-                                           mpos.x += WarpOffset;
+                                           entryPos.x += WarpOffset;
                                            break;
                                        case PipeDir.Leftward:
-                                           mpos.x -= WarpOffset;
+                                           entryPos.x -= WarpOffset;
                                            break;
                                    }
 
                                    // The entry slide takes one second at constant speed. _StartAct
                                    // fires when it begins.
-                                   go.transform.DOMove(mpos, 1)
+                                   go.transform.DOMove(entryPos, 1)
                                        .SetEase(Ease.Linear)
                                        .OnStart(() =>
                                                 {
