@@ -15,17 +15,17 @@ namespace LansaNo.App.Gacha
         // 開始
         void Start()
         {
-            var t = GetComponent<Text>();
+            var text = GetComponent<Text>();
             var format = TextData.Get("Campaign1");
             GameObject.FindWithTag("Campaign").GetComponent<Campaign>().OnStream().Where(x => x != null).Subscribe(x =>
             {
                 // Resets from the template each time so a second update does not replace into
                 // already-filled text.
-                t.text = format;
+                text.text = format;
                 // Month and day are inserted without zero padding, e.g. 3 and 9 rather than 03 and
                 // 09.
-                t.text = t.text.Replace("{m}", $"{x.LimitDate.Month}");
-                t.text = t.text.Replace("{d}", $"{x.LimitDate.Day}");
+                text.text = text.text.Replace("{m}", $"{x.LimitDate.Month}");
+                text.text = text.text.Replace("{d}", $"{x.LimitDate.Day}");
             }).AddTo(this);
         }
     }

@@ -66,8 +66,8 @@ namespace LansaNo.App.Gacha
         void Awake()
         {
             var g = GameObject.FindWithTag("Gacha");
-            var p = g?.GetComponent<GachaPresenter>();
-            if (p != null)
+            var gacha = g?.GetComponent<GachaPresenter>();
+            if (gacha != null)
             {
                 // ガチャ結果受け取る
                 if (transform.parent.gameObject.name.StartsWith("Gacha10"))
@@ -76,11 +76,11 @@ namespace LansaNo.App.Gacha
                     var index = _Index++;
                     // Only events matching this capsule's index are handled; index -1 is for the
                     // single fixed-result capsule below.
-                    p.OnStreamCapsule().Where(x => x.Index == index).Subscribe(x =>
+                    gacha.OnStreamCapsule().Where(x => x.Index == index).Subscribe(x =>
                     {
                         SetSprite(x.PrefabSprite);
                     });
-                    p.OnStreamCapsuleAction().Where(x => x.Index == index).Subscribe(x =>
+                    gacha.OnStreamCapsuleAction().Where(x => x.Index == index).Subscribe(x =>
                     {
                         StartCoroutine(Play(x.Delay));
                     });
@@ -88,7 +88,7 @@ namespace LansaNo.App.Gacha
                 else
                 {
                     // 確定演出
-                    p.OnStreamCapsule().Where(x => x.Index == -1).Subscribe(x =>
+                    gacha.OnStreamCapsule().Where(x => x.Index == -1).Subscribe(x =>
                     {
                         SetSprite(x.PrefabSprite);
                     });

@@ -27,15 +27,15 @@ namespace LansaNo.App.Gacha
             DisableEffect();
 
             var g = GameObject.FindWithTag("Gacha");
-            var p = g?.GetComponent<GachaPresenter>();
-            if (p != null)
+            var gacha = g?.GetComponent<GachaPresenter>();
+            if (gacha != null)
             {
                 // Values below Max start the effect and Max itself stops it.
-                p.OnStreamEffect().Where(x => x < Rare.Max).Subscribe(x =>
+                gacha.OnStreamEffect().Where(x => x < Rare.Max).Subscribe(x =>
                 {
                     Play(x);
                 });
-                p.OnStreamEffect().Where(x => x == Rare.Max).Subscribe(_ =>
+                gacha.OnStreamEffect().Where(x => x == Rare.Max).Subscribe(_ =>
                 {
                     Stop();
                 });
@@ -59,14 +59,14 @@ namespace LansaNo.App.Gacha
         private void Play(Rare rare)
         {
             // 星
-            var num = EffectNum[(int) rare];
+            var starCount = EffectNum[(int) rare];
             // Needs at least as many EffectGachaStar children as the count, e.g. 16, or the index
             // goes out of range.
-            for (var i = 0; i < num; i++)
+            for (var i = 0; i < starCount; i++)
             {
                 // Spreads the stars evenly round a circle, e.g. 6 stars are 60 degrees apart, each
                 // with a small random distance.
-                _ListStar[i].Play(360.0f / num * i, Random.Range(-0.3f, 0.3f));
+                _ListStar[i].Play(360.0f / starCount * i, Random.Range(-0.3f, 0.3f));
             }
 
             // 火の演出

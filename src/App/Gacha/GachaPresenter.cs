@@ -185,7 +185,7 @@ namespace LansaNo.App.Gacha
             // are spent.
             var capsule = new CapsuleItem
             {
-                code = "voiceimage_0001",
+                code = Define.FixedVoiceImageCode,
                 id = -1,
             };
             capsule.name = PresentAssetsUtil.GetName(capsule.code);
@@ -201,18 +201,18 @@ namespace LansaNo.App.Gacha
             StartCoroutine(this.StartGachaOnce(capsule));
         }
 
-        private IEnumerator StartGachaOnce(CapsuleItem capsules)
+        private IEnumerator StartGachaOnce(CapsuleItem capsule)
         {
             // Waits for the asset load started by the caller; if the load never succeeds this loop
             // never ends.
-            while (!capsules.IsLoaded)
+            while (!capsule.IsLoaded)
             {
                 yield return null;
             }
             
-            var rare = Define.GetRare(capsules);
+            var rare = Define.GetRare(capsule);
             // SetNativeSize is called here but not in the ten-draw path.
-            this._ImageGoods.sprite = this.GetGoodsSprite(capsules);
+            this._ImageGoods.sprite = this.GetGoodsSprite(capsule);
             this._ImageGoods.SetNativeSize();
             // Expects a Resources prefab named Capsule plus the rarity name, with a PrefabSprite
             // component.
@@ -237,7 +237,7 @@ namespace LansaNo.App.Gacha
                 .Take(1)
                 .ToYieldInstruction();
 
-            this._StreamEffect?.OnNext(Define.GetRare(capsules));
+            this._StreamEffect?.OnNext(Define.GetRare(capsule));
 
             // エフェクト表示後、タップされるまで待機
             yield return this
@@ -249,7 +249,7 @@ namespace LansaNo.App.Gacha
             // 獲得物を表示
             bool isNext = false;
             PopupParam param = new PopupParam();
-            param.SetParam(capsules);
+            param.SetParam(capsule);
             param.SetClose(() => isNext = true);
             UIManager.Instance.Show(nameof(GachaResultPopup), param);
             
@@ -268,7 +268,7 @@ namespace LansaNo.App.Gacha
             this._UI.SetActive(true);
 
             // 履歴へ追加
-            GachaUtility.RegisteredGotPresent(capsules);
+            GachaUtility.RegisteredGotPresent(capsule);
 
             _BtnGachaRoot.enabled = true; // ガチャ画面へ戻る
             // Rare.Max appears to clear the rarity effect; the same value is sent at the end of
@@ -329,7 +329,7 @@ namespace LansaNo.App.Gacha
                 // distinct.
                 this._StreamResult10.OnNext(new GachaResult10Item.Data(capsules.IndexOf(x), x));
 
-                if ((int) Define.GetRare(x) > (int) rare)
+                if (Define.GetRare(x) > rare)
                 {
                     rare = Define.GetRare(x);
                 }
