@@ -84,9 +84,9 @@ namespace LansaNo.App.Bonus
 			var isRunning = false;
 
 			// ボーナスシーン取得
-			var b = GameObject.FindWithTag("Bonus").GetComponent<LansaNo.App.Scene.Bonus>();
+			var bonus = GameObject.FindWithTag("Bonus").GetComponent<LansaNo.App.Scene.Bonus>();
 
-			b.OnStreamPrepared().Take(1).Subscribe(_ =>
+			bonus.OnStreamPrepared().Take(1).Subscribe(_ =>
 			{
 				// 初回訪問時
 				if (!SaveManager.Instance.Bonus.IsBonusVisited)
@@ -199,11 +199,8 @@ namespace LansaNo.App.Bonus
 			});
 
 			/// チケット取得
-			streamGetTicket.Subscribe(a =>
+			streamGetTicket.Subscribe(_ =>
 			{
-				// 保存
-				var save = SaveManager.Instance.Bonus;
-
 				// ガチャ
 				var gacha = SaveManager.Instance.Gacha;
 
@@ -222,14 +219,14 @@ namespace LansaNo.App.Bonus
 					ConnectionManager.Instance.BeginConnect();
 
 					// ノーマルチケットの分だけ
-					var s1 = ApiManager.Instance.Ticket(-gacha.TicketNormalRaw, 1, () =>
+					var streamExchange = ApiManager.Instance.Ticket(-gacha.TicketNormalRaw, 1, () =>
 					{
 						gacha.TicketNormalAdd = 0;
 						// 保存
 						SaveManager.Instance.Save();
 					});
 
-					ConnectionManager.Instance.Connect(s1).Take(1).Subscribe(_ =>
+					ConnectionManager.Instance.Connect(streamExchange).Take(1).Subscribe(_ =>
 					{
 
 					}, () =>
@@ -265,7 +262,7 @@ namespace LansaNo.App.Bonus
 						ConnectionManager.Instance.BeginConnect();
 
 						// ノーマルチケットの分だけ
-						var s = ApiManager.Instance.Ticket(gacha.TicketNormalAdd, 0, () =>
+						var streamAdd = ApiManager.Instance.Ticket(gacha.TicketNormalAdd, 0, () =>
 						{
 							gacha.TicketNormalAdd = 0;
 							// 保存
@@ -273,7 +270,7 @@ namespace LansaNo.App.Bonus
 						});
 
 						// 接続
-						ConnectionManager.Instance.Connect(s).Take(1).Subscribe(_ =>
+						ConnectionManager.Instance.Connect(streamAdd).Take(1).Subscribe(_ =>
 						{
 
 						}, () =>
@@ -329,7 +326,7 @@ namespace LansaNo.App.Bonus
 			});
 
 			// フィーバーストリーム（バトルシーン側で連携）
-			b.OnStreamFever().Subscribe(x =>
+			bonus.OnStreamFever().Subscribe(x =>
 			{
 				isFever = x;
 			});

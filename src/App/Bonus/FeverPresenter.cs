@@ -53,7 +53,7 @@ namespace LansaNo.App.Bonus
 		/// </summary>
 		void Start()
 		{
-			var b = GameObject.FindWithTag("Bonus").GetComponent<LansaNo.App.Scene.Bonus>();
+			var bonus = GameObject.FindWithTag("Bonus").GetComponent<LansaNo.App.Scene.Bonus>();
 
 			var timer = new TimerUnit();
 
@@ -127,7 +127,7 @@ namespace LansaNo.App.Bonus
 				}
 			});
 
-			b.OnStreamFever().Subscribe(x =>
+			bonus.OnStreamFever().Subscribe(x =>
 			{
 				isFever = x;
 
