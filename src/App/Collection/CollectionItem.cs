@@ -78,7 +78,7 @@ namespace LansaNo.App.Collection
                     _Empty.SetActive(true);
                 }
             }
-            else if (Item.got_it || "voiceimage_0001".Equals(Item.code))
+            else if (Item.got_it || Gacha.Define.FixedVoiceImageCode.Equals(Item.code))
             {
                 _Unlock.SetActive(true);
                 _Item.enabled = false;

@@ -32,52 +32,52 @@ namespace LansaNo.App.Collection
                         {
                             // The tab is found first among the button's parents, then among its
                             // children.
-                            var name = x.GetComponentInParent<TabName>()
+                            var selected = x.GetComponentInParent<TabName>()
                                 ?? x.GetComponentInChildren<TabName>(true);
 
                             // Activates every ITab under the chosen tab. This includes its
                             // TabInactive, which hides itself when activated.
                             tabs
-                                .Where(xx => xx.name.Equals(name.name))
+                                .Where(tab => tab.name.Equals(selected.name))
                                 .ToList()
-                                .ForEach(xx =>
+                                .ForEach(tab =>
                                 {
-                                    xx.GetComponentsInChildren<ITab>(true)
+                                    tab.GetComponentsInChildren<ITab>(true)
                                     .ToList()
-                                    .ForEach(xxx => xxx.Active());
+                                    .ForEach(part => part.Active());
                                 });
 
                             // Shows the page whose name equals the chosen tab's name.
                             contents
-                                .Where(xx => xx.name.Equals(name.name))
+                                .Where(content => content.name.Equals(selected.name))
                                 .ToList()
-                                .ForEach(xx =>
+                                .ForEach(content =>
                                 {
-                                    xx.GetComponentsInChildren<ITab>(true)
+                                    content.GetComponentsInChildren<ITab>(true)
                                     .ToList()
-                                    .ForEach(xxx => xxx.Active());
+                                    .ForEach(part => part.Active());
                                 });
 
                             // The other tabs get Inactive, which hides their TabActive parts and
                             // shows their TabInactive buttons again.
                             tabs
-                                .Where(xx => !xx.name.Equals(name.name))
+                                .Where(tab => !tab.name.Equals(selected.name))
                                 .ToList()
-                                .ForEach(xx =>
+                                .ForEach(tab =>
                                 {
-                                    xx.GetComponentsInChildren<ITab>(true)
+                                    tab.GetComponentsInChildren<ITab>(true)
                                     .ToList()
-                                    .ForEach(xxx => xxx.Inactive());
+                                    .ForEach(part => part.Inactive());
                                 });
 
                             contents
-                                .Where(xx => !xx.name.Equals(name.name))
+                                .Where(content => !content.name.Equals(selected.name))
                                 .ToList()
-                                .ForEach(xx =>
+                                .ForEach(content =>
                                 {
-                                    xx.GetComponentsInChildren<ITab>(true)
+                                    content.GetComponentsInChildren<ITab>(true)
                                     .ToList()
-                                    .ForEach(xxx => xxx.Inactive());
+                                    .ForEach(part => part.Inactive());
                                 });
                         
                             // The sound is skipped when no SoundManager instance exists.
