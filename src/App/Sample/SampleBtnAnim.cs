@@ -18,7 +18,7 @@ namespace LansaNo.App.Sample
         void Start()
         {
             var btns = GetComponentsInChildren<Button>();
-            btns.ToList().ForEach(d => { d.gameObject.SetActive(false); });
+            btns.ToList().ForEach(button => { button.gameObject.SetActive(false); });
 
             // This runs on every transition to Play, so the buttons slide in again each time.
             Singleton<GameController>.Instance.StreamStatus
@@ -29,17 +29,17 @@ namespace LansaNo.App.Sample
                                // is read.
                                DelayAction(0.3f, () =>
                                                  {
-                                                     float w = gameObject.GetRectTransform().rect.width;
+                                                     float width = gameObject.GetRectTransform().rect.width;
                                                      float sec = 0f;
-                                                     btns.ToList().ForEach(d =>
+                                                     btns.ToList().ForEach(button =>
                                                                            {
-                                                                               d.gameObject.SetActive(true);
-                                                                               var rect = d.gameObject.GetRectTransform();
+                                                                               button.gameObject.SetActive(true);
+                                                                               var rect = button.gameObject.GetRectTransform();
                                                                                // Each button starts one panel-width to the right,
                                                                                // overshoots to x=-30, then settles at 0. Starts are
                                                                                // staggered by 0.1 s, so the third button begins
                                                                                // after 0.2 s.
-                                                                               rect.SetAnchoredPositionX(w);
+                                                                               rect.SetAnchoredPositionX(width);
                                                                                LeanTween.moveX(rect, -30f, 0.3f)
                                                                                    .setDelay(sec)
                                                                                    .setOnComplete(() => LeanTween.moveX(rect, 0f, 0.1f));

@@ -14,13 +14,13 @@ namespace LansaNo.App.Sample
         
         void Start()
         {
-            var score = _UI.FindEx("TextScore").GetText();
+            var scoreText = _UI.FindEx("TextScore").GetText();
             
             _SampleUI.GetComponent<IObservableScore>().GetScore()
                 .Where(_ => _UI.activeSelf)
-                .Subscribe(d =>
+                .Subscribe(score =>
                 {
-                    score.text = $"{d}";
+                    scoreText.text = $"{score}";
                 })
                 .AddTo(this);
         }
