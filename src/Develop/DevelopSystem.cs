@@ -134,14 +134,13 @@ namespace LansaNo.Develop {
 				{
 					foreach (Level level in Enum.GetValues(typeof(Level)))
 					{
-						// Collects the stages of this level, not a count.
-						var levelCount = _DataStage.Order.FindAll(x => x.Level.Equals(level));
+						var stages = _DataStage.Order.FindAll(x => x.Level.Equals(level));
 
 						// Normal levels are reset to their first three stages. DEBUG stages stay
 						// released and lose their progress.
 						if (level != Level.DEBUG)
 						{
-							levelCount.ForEach(x =>
+							stages.ForEach(x =>
 							{
 								var no = x.StageNo;
 								if (x.LevelNo <= 3)
@@ -158,7 +157,7 @@ namespace LansaNo.Develop {
 						}
 						else
 						{
-							levelCount.ForEach(x =>
+							stages.ForEach(x =>
 							{
 								var no = x.StageNo;
 								SaveManager.Instance.Game.Stage[no].IsRelease = true;
@@ -175,9 +174,9 @@ namespace LansaNo.Develop {
 				.Subscribe(x =>
 				{
 					// Searches again each time, because the HUD may be created after the menu.
-					var tag = GameObject.FindWithTag("Canvas/Hud");
-					if (tag != null)
-						hud = tag;
+					var found = GameObject.FindWithTag("Canvas/Hud");
+					if (found != null)
+						hud = found;
 
 					if (hud != null)
 						hud.SetActive((x == 0));
