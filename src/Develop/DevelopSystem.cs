@@ -143,7 +143,7 @@ namespace LansaNo.Develop {
 							stages.ForEach(x =>
 							{
 								var no = x.StageNo;
-								if (x.LevelNo <= 3)
+								if (x.LevelNo <= App.Define.InitialReleaseStageCount)
 								{	//各レベルの3面までは解放
 									SaveManager.Instance.Game.Stage[no].IsRelease = true;
 								}

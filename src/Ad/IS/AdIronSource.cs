@@ -8,7 +8,7 @@ namespace LansaNo.Ad.IS {
 		private void Awake() {
 			// Initializes the SDK for rewarded video, interstitial and banner units in Awake,
 			// ahead of the ad components' Start.
-			IronSource.Agent.init("YOUR_IRONSOURCE_APP_KEY", new[]{ IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL, IronSourceAdUnits.BANNER });
+			IronSource.Agent.init(App.DefineSdk.AdIronSource, new[]{ IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL, IronSourceAdUnits.BANNER });
 		}
 		private void OnApplicationPause( bool isPaused ) {
 			// Forwards application pause and resume to the SDK.
