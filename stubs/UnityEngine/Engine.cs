@@ -495,8 +495,8 @@ namespace UnityEngine
             }
             foreach (var child in source.transform._children.ToList())
             {
-                var cc = CloneTree(child.gameObject, map);
-                cc.transform._parentSet(go.transform);
+                var childClone = CloneTree(child.gameObject, map);
+                childClone.transform.AttachTo(go.transform);
             }
             return go;
         }

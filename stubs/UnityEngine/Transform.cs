@@ -73,7 +73,7 @@ namespace UnityEngine
             Engine.ActiveChanged(gameObject, wasActive);
         }
 
-        internal void _parentSet(Transform p)
+        internal void AttachTo(Transform p)
         {
             _parent = p;
             p._children.Add(this);
