@@ -38,23 +38,23 @@ namespace LansaNo.Core.Effect {
 			if( type < 0 || type >= _Pooler.Count ) {
 				return null;
 			}
-			EffectBase obj = _Pooler[ type ].Rent();
-			if( obj == null ) {
+			EffectBase effect = _Pooler[ type ].Rent();
+			if( effect == null ) {
 				return null;
 			}
-			obj.transform.position = wpos;
-			obj.transform.rotation = rot;
+			effect.transform.position = wpos;
+			effect.transform.rotation = rot;
 			// worldPositionStays keeps the position and rotation just set.
 			if( parent != null ) {
-				obj.transform.SetParent( parent, true );
+				effect.transform.SetParent( parent, true );
 			}
 			// When finished, the effect goes back under this system before returning to its own
 			// pool, undoing any parent given above.
-			obj.GetComponent<EffectBase>().OnFinished = () => {
-				obj.transform.SetParent( transform );
-				_Pooler[ type ].Return( obj );
+			effect.GetComponent<EffectBase>().OnFinished = () => {
+				effect.transform.SetParent( transform );
+				_Pooler[ type ].Return( effect );
 			};
-			return obj.gameObject;
+			return effect.gameObject;
 		}
 	}
 }
