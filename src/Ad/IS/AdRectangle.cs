@@ -67,9 +67,9 @@ namespace LansaNo.Ad.IS {
 			// Offset is in density-independent units. Times density it becomes pixels: -52 at
 			// density 3 moves the container up 156.
 			float density = ScreenUtility.GetDensity();
-			AndroidJavaObject ins = null;
-			using( AndroidJavaClass ajc = new AndroidJavaClass( AndroidBridge )) {
-				ins = ajc.CallStatic<AndroidJavaObject>( "getInstance" );
+			AndroidJavaObject bridge = null;
+			using( AndroidJavaClass bridgeClass = new AndroidJavaClass( AndroidBridge )) {
+				bridge = bridgeClass.CallStatic<AndroidJavaObject>( "getInstance" );
 			}
 			AndroidJavaClass UnityPlayer = new AndroidJavaClass( "com.unity3d.player.UnityPlayer" );
 			AndroidJavaObject oCurrentActivity = UnityPlayer.GetStatic<AndroidJavaObject>( "currentActivity" );
@@ -78,7 +78,7 @@ namespace LansaNo.Ad.IS {
 			IronSourceEvents.onBannerAdLoadedEvent += _OnLoadedPlace = () => {
 				// Changes to the Android view must run on the UI thread.
 				oCurrentActivity.Call( "runOnUiThread", new AndroidJavaRunnable( () => {
-					ins?.Get<AndroidJavaObject>( "mBannerContainer" )?.Call( "setTranslationY", Offset * density );
+					bridge?.Get<AndroidJavaObject>( "mBannerContainer" )?.Call( "setTranslationY", Offset * density );
 				} ));
 			};
 		}
