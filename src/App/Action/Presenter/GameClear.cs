@@ -64,7 +64,7 @@ namespace LansaNo.App.Action.Presenter
 			{
 				// Releases the next three level numbers of this type, skipping any that do not
 				// exist, e.g. clearing level 4 releases 5, 6 and 7.
-				for (int i = 1; i <= 3; i++)
+				for (int i = 1; i <= Define.ClearReleaseStageCount; i++)
 				{
 					if (dataStage.Order.FindAll(x => x.Level.Equals(levelType)).Exists(x => x.LevelNo.Equals(levelNo + i)))
 					{
@@ -159,13 +159,13 @@ namespace LansaNo.App.Action.Presenter
 				if (Define.DisableAdInterstitial(levelNo))
 				{
 					_ShowCount++;
-					if (_ShowCount % 2 == 0)
+					if (_ShowCount % Define.Ad.InterstitialGameClearCount == 0)
 					{
 						AdInterstitial.Show();
 					}
 				}
 				// The review prompt appears at most once, after five counted clears.
-				if (_ShowCount >= 5 && !SaveManager.Instance.Config.IsReview)
+				if (_ShowCount >= Define.ReviewClearCount && !SaveManager.Instance.Config.IsReview)
 				{
 					UIManager.Instance?.ShowReview(this);
 					SaveManager.Instance.Config.IsReview = true;

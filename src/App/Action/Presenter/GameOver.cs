@@ -52,7 +52,7 @@ namespace LansaNo.App.Action.Presenter
 
 
 				_ShowCount++;
-				if (_ShowCount % 4 == 0)
+				if (_ShowCount % Define.Ad.InterstitialGameOverCount == 0)
 				{
 					AdInterstitial.Show();
 				}

@@ -54,15 +54,15 @@ namespace LansaNo.App.Action.Presenter
 
         private void Start()
         {
-            _TextReleaseCoin.text = $"-{100}";
+            _TextReleaseCoin.text = $"-{Define.HintSetCoin}";
 
             int page = 1;
 			int pageMax = 1;
 			
 			Stage stage = GameObject.FindWithTag("Stage").GetComponent<Stage>();
-            int levelNo = stage.StageNo;
+            int stageNo = stage.StageNo;
 			// With no hint prefab the page count stays 1 and the release button is hidden.
-			HintPrefab prefab = Resources.Load<GameObject>($"Hint/Stage{levelNo}")?.GetComponent<HintPrefab>();
+			HintPrefab prefab = Resources.Load<GameObject>($"Hint/Stage{stageNo}")?.GetComponent<HintPrefab>();
 
 			if (prefab != null)
 			{
@@ -113,14 +113,14 @@ namespace LansaNo.App.Action.Presenter
 				// 非表示かどうか 解放ボタン
 				if (!isUnlocks[page - 1])
 				{
-					_BtnRelease.image.sprite = Coin >= 100 ? _ReleaseImage[0] : _ReleaseImage[1];
-                    _TextReleaseCoin.gameObject.SetActive(Coin >= 100);
+					_BtnRelease.image.sprite = Coin >= Define.HintSetCoin ? _ReleaseImage[0] : _ReleaseImage[1];
+                    _TextReleaseCoin.gameObject.SetActive(Coin >= Define.HintSetCoin);
 					_Anim.enabled = true;
 				}
 				_BtnRelease.gameObject.SetActive(!isUnlocks[page - 1] && prefab != null);
 				// Locked pages can be opened with enough coins, otherwise only once a video is
 				// loaded.
-				_BtnRelease.interactable = isUnlocks[page - 1] ? false : Coin >= 100 ? true : isLoadedVideo;
+				_BtnRelease.interactable = isUnlocks[page - 1] ? false : Coin >= Define.HintSetCoin ? true : isLoadedVideo;
 			});
 			streamPage.OnNext(Unit.Default);
             // HelpOnly or GameOver
@@ -155,10 +155,10 @@ namespace LansaNo.App.Action.Presenter
 						streamPage.OnNext(Unit.Default);
 					}
 					// Coins are used before a video whenever the balance allows.
-					if (Coin >= 100)
+					if (Coin >= Define.HintSetCoin)
 					{
 						Act();
-						Coin -= 100;
+						Coin -= Define.HintSetCoin;
 						SaveManager.Instance.Save();
 					}
 					else
