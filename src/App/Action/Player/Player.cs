@@ -534,16 +534,16 @@ namespace LansaNo.App.Action.Player
             _SpriteRenderer.sprite = _DeadSprite;
 
             //死亡時アニメーション.
-            const float Dist1 = 0.2f;
-            const float Dist2 = 0.5f;
+            const float RiseSec = 0.2f;
+            const float FallSec = 0.5f;
 
             // The death wobble loops forever until Revive or a machine/ghost action kills it; each
             // cycle scales up and rises 0.08 over 0.2s, then falls back over 0.5s.
             _DeadTween = DOTween.Sequence()
-                .Append(_SpriteRenderer.transform.DOScale(new Vector2(1.03f, 1.1f), Dist1))
-                .Join(_SpriteRenderer.transform.DOLocalMoveY(0.08f, Dist1).SetRelative())
-                .Append(_SpriteRenderer.transform.DOScale(new Vector2(1.0f, 1.0f), Dist2))
-                .Join(_SpriteRenderer.transform.DOLocalMoveY(-0.08f, Dist2).SetRelative())
+                .Append(_SpriteRenderer.transform.DOScale(new Vector2(1.03f, 1.1f), RiseSec))
+                .Join(_SpriteRenderer.transform.DOLocalMoveY(0.08f, RiseSec).SetRelative())
+                .Append(_SpriteRenderer.transform.DOScale(new Vector2(1.0f, 1.0f), FallSec))
+                .Join(_SpriteRenderer.transform.DOLocalMoveY(-0.08f, FallSec).SetRelative())
                 .SetLoops(-1)
                 .SetEase(Ease.OutCubic);
 
@@ -552,8 +552,8 @@ namespace LansaNo.App.Action.Player
             _UpdateFixed = UpdateDeadJump;
 
             // 死亡エフェクト.
-            var eft = Instantiate(_PrefabEffectDead, transform);
-            eft.transform.localPosition = Vector3.zero;
+            var effect = Instantiate(_PrefabEffectDead, transform);
+            effect.transform.localPosition = Vector3.zero;
 
             // The original constraints are captured for the revive closure; X is frozen so the
             // death hop is purely vertical.
@@ -600,7 +600,7 @@ namespace LansaNo.App.Action.Player
                 _IsClear = false;
                 _Rigid.gravityScale = 3f;
 
-                Destroy(eft);
+                Destroy(effect);
             };
         }
 
