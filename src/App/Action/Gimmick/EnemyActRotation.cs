@@ -17,7 +17,7 @@ namespace LansaNo.App.Action.Gimmick
 
         private void Start()
         {
-            var obj = GetComponentsInChildren<SpriteRenderer>().Select(x => x.gameObject).ToList();
+            var children = GetComponentsInChildren<SpriteRenderer>().Select(x => x.gameObject).ToList();
             var coll = GetComponent<CircleCollider2D>();
 
             float dist = 0;
@@ -30,8 +30,8 @@ namespace LansaNo.App.Action.Gimmick
                 float rot = angle;
                 // With 4 children this is 90 degrees apart, and with no children it divides by
                 // zero but the loop that follows does nothing.
-                float addRot = 360.0f / obj.Count;
-                obj.ForEach(x =>
+                float addRot = 360.0f / children.Count;
+                children.ForEach(x =>
                 {
                     var q = Quaternion.Euler(0, 0, rot);
                     x.transform.localPosition = q * Vector3.up * dist;

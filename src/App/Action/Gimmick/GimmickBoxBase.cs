@@ -14,10 +14,10 @@ namespace LansaNo.App.Action.Gimmick
         {
             for (var i = 0; i < transform.childCount; i++)
             {
-                var trans = transform.GetChild(i).gameObject;
-                if (trans.name.Equals("Box"))
+                var child = transform.GetChild(i).gameObject;
+                if (child.name.Equals("Box"))
                 {
-                    _Anims.Add(trans.GetComponent<Animator>());
+                    _Anims.Add(child.GetComponent<Animator>());
                 }
             }
         }

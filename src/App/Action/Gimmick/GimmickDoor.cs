@@ -43,7 +43,7 @@ namespace LansaNo.App.Action.Gimmick
 		{
 			_Player = GameObject.FindWithTag("Player").GetComponent<LansaNo.App.Action.Player.Player>();
 			_MovePos = _Target.transform.position;
-			int _LoopCount = 0;
+			int enterCount = 0;
 			// Player当たり判定
 			this.OnTriggerEnter2DAsObservable()
 					.Where(_ => this.enabled)
@@ -56,8 +56,8 @@ namespace LansaNo.App.Action.Gimmick
 					.Subscribe(_ => {
 						// Enter doors work only once per scene load, because the count lives in
 						// Start and is never reset.
-						if (_Type == Type.Enter && _LoopCount >= 1) return;
-						_LoopCount++;
+						if (_Type == Type.Enter && enterCount >= 1) return;
+						enterCount++;
 						// 次のステージに移動
 						_Sprite.sprite = _Image[1];
 						_ExitDoor.Move();

@@ -22,8 +22,8 @@ namespace LansaNo.App.Action.Gimmick {
             // _Time is the starting offset in seconds fed to PingPong, so with _Sec = 2 a value of
             // 0.5 starts a quarter of the way along.
             var time = this._Time;
-            var s = this._StartPos.position;
-            var e = this._EndPos.position;
+            var start = this._StartPos.position;
+            var end = this._EndPos.position;
             this
                 .UpdateAsObservable()
                 .Where(_ => this.enabled)
@@ -32,7 +32,7 @@ namespace LansaNo.App.Action.Gimmick {
                     // Normalised to 0..1 over _Sec; for example time 2.5 with _Sec 2 gives
                     // PingPong 1.5, so the position is 0.75 of the way along.
                     var depTime = Mathf.PingPong(time, this._Sec)/this._Sec;
-                    this.transform.position = Vector2.Lerp(s, e, depTime);
+                    this.transform.position = Vector2.Lerp(start, end, depTime);
                 });
         }
     }

@@ -42,7 +42,7 @@ namespace LansaNo.App.Action.Gimmick
 		private Vector2 _InitPos = Vector2.zero;
 		private Vector2 _StartPos = Vector2.zero;
 		private Vector2 _CompletePos = Vector2.zero;
-		private Vector2 _Verocity = Vector2.zero;
+		private Vector2 _Velocity = Vector2.zero;
 
 		private bool _Stop = false;
 
@@ -99,7 +99,7 @@ namespace LansaNo.App.Action.Gimmick
 			int maxIndex = _Target.Count - 1;
 
 			_CompletePos = _Target[index]._Transform.position;	// 最終位置記憶
-			_Verocity = DirVelocity(_StartPos, _CompletePos, _Target[index]._Velocity);
+			_Velocity = DirVelocity(_StartPos, _CompletePos, _Target[index]._Velocity);
 			DelayMethod(_Delay, () => isMove = true);
 			this.FixedUpdateAsObservable()
 					.Where(_ => enabled)
@@ -119,7 +119,7 @@ namespace LansaNo.App.Action.Gimmick
 								// Dynamic while moving so it pushes the player; it is set back to
 								// Kinematic while stopped and between legs so nothing shoves it.
 								_Rigid.bodyType = RigidbodyType2D.Dynamic;
-								_Rigid.velocity = _Verocity;
+								_Rigid.velocity = _Velocity;
 							}
 						}
 						// 移動完了
@@ -185,7 +185,7 @@ namespace LansaNo.App.Action.Gimmick
 									break;
 							}
 							// 往復方向ベクトル修正
-							_Verocity = DirVelocity(_StartPos, _CompletePos, _Target[index]._Velocity);
+							_Velocity = DirVelocity(_StartPos, _CompletePos, _Target[index]._Velocity);
 							DelayMethod(_Target[index]._Delay, () => {
 								// After the per-target delay the body is put on the leg's start
 								// point, which causes the jump back on Restart.
@@ -199,10 +199,10 @@ namespace LansaNo.App.Action.Gimmick
 		/// <summary>
 		/// 動作停止
 		/// </summary>
-		/// <param name="flg"></param>
-		public void MoveStop(bool flg)
+		/// <param name="isStop"></param>
+		public void MoveStop(bool isStop)
 		{
-			_Stop = flg;
+			_Stop = isStop;
 		}
 
 		/// <summary>

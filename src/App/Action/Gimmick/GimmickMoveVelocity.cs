@@ -51,9 +51,9 @@ namespace LansaNo.App.Action.Gimmick {
                 this.sprite.flipX = flipX;
                 this._InChildlen?.ForEach(y => {
                     if (y != null) {
-                        var poss = y.transform.localPosition;
-                        poss.x = -poss.x;
-                        y.transform.localPosition = poss;
+                        var pos = y.transform.localPosition;
+                        pos.x = -pos.x;
+                        y.transform.localPosition = pos;
                     }
                 });
             });
@@ -73,21 +73,21 @@ namespace LansaNo.App.Action.Gimmick {
                         x.gameObject.layer = LayerMask.NameToLayer("Default");
                     }
                 });
-                // coll remembers the last Turn zone entered; stay limits reflection to once per
+                // turnZone remembers the last Turn zone entered; stay limits reflection to once per
                 // visit until that zone is exited.
-                GameObject coll = null;
+                GameObject turnZone = null;
                 var stay = true;
                 rigid
                     .OnTriggerEnter2DAsObservable()
                     .Where(_ => this.enabled)
                     .Where(x => x.CompareTag("Turn"))
-                    .Subscribe(x => coll = x.gameObject);
+                    .Subscribe(x => turnZone = x.gameObject);
                 rigid
                     .OnTriggerStay2DAsObservable()
                     .Where(_ => this.enabled)
                     .Where(_ => stay)
                     .Where(x => x.CompareTag("Turn")
-                                && x.gameObject.Equals(coll))
+                                && x.gameObject.Equals(turnZone))
                     .Subscribe(_ => {
                         reflectionAct(-this._Velocity.x, !this.sprite.flipX);
                         stay = false;
@@ -96,7 +96,7 @@ namespace LansaNo.App.Action.Gimmick {
                     .OnTriggerExit2DAsObservable()
                     .Where(_ => this.enabled)
                     .Where(x => x.CompareTag("Turn")
-                                && x.gameObject.Equals(coll))
+                                && x.gameObject.Equals(turnZone))
                     .Subscribe(_ => stay = true);
             }
             if (this._StopMoveTrigger != null && this._StopMoveTrigger.Count > 0) {
@@ -124,14 +124,14 @@ namespace LansaNo.App.Action.Gimmick {
         /// zero velocity always returns false.
         /// </summary>
         private bool CheckDir(Collision2D collision) {
-            var b = false;
+            var result = false;
             for (var i = 0; i < collision.contacts.Length; i++) {
                 if (this._Velocity.x < 0f && collision.contacts[i].normal.x > 0.5f || this._Velocity.x > 0f && collision.contacts[i].normal.x < -0.5f) {
-                    b = true;
+                    result = true;
                     break;
                 }
             }
-            return b;
+            return result;
         }
     }
 }

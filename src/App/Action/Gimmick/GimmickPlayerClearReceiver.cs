@@ -17,9 +17,9 @@ namespace LansaNo.App.Action.Gimmick {
             // With no tagged player or no clear stream, nothing is subscribed and events never
             // fire.
             if (player == null) return;
-            var pro = player.GetComponent<Player.Player>().OnClear();
-            if (pro == null) return;
-            pro
+            var onClear = player.GetComponent<Player.Player>().OnClear();
+            if (onClear == null) return;
+            onClear
                 .Take(1)
                 .Subscribe(_ => this._Gameobjests.ForEach(x =>x?.SendEvent()));
         }

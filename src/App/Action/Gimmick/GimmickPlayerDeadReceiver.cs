@@ -16,9 +16,9 @@ namespace LansaNo.App.Action.Gimmick {
         private void Start() {
             var player = GameObject.FindWithTag("Player");
             if (player == null) return;
-            var pro = player.GetComponent<Player.Player>().OnDead();
-            if (pro == null) return;
-            pro
+            var onDead = player.GetComponent<Player.Player>().OnDead();
+            if (onDead == null) return;
+            onDead
                 .Take(1)
                 .Subscribe(this.SendEvents);
         }

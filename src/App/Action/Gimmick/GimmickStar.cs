@@ -24,24 +24,24 @@ namespace LansaNo.App.Action.Gimmick
 
 		private void Start()
 		{
-			var sr = this.transform.Find("Sprite");
+			var sprite = this.transform.Find("Sprite");
 
 			// 切り替え判定
-			sr.OnTriggerEnter2DAsObservable()
+			sprite.OnTriggerEnter2DAsObservable()
 				.Where(x => x.CompareTag(_Tag))
 				.Subscribe(x =>
 				{
 					SoundManager.Instance?.PlaySe(SoundManager.Se.GetStar);
 					// Reuses an existing component, so a second star restarts the effect with the
 					// new settings instead of stacking another.
-					var com = x.HasComponent<EventChangeRandomColor>() ? x.GetComponent<EventChangeRandomColor>() : x.AddComponent<EventChangeRandomColor>();
-					com.enabled = true;
-					com.SetUp(_IsLoop, _MaxTimer, _StartAct, _CompleteAct);
+					var colorChange = x.HasComponent<EventChangeRandomColor>() ? x.GetComponent<EventChangeRandomColor>() : x.AddComponent<EventChangeRandomColor>();
+					colorChange.enabled = true;
+					colorChange.SetUp(_IsLoop, _MaxTimer, _StartAct, _CompleteAct);
 
 					// Sends the event to the collider's own object too, besides the colour
 					// component.
 					x.gameObject?.SendEvent();
-					sr.SetActive(false);
+					sprite.SetActive(false);
 				});
 		}
 	}

@@ -24,20 +24,20 @@ namespace LansaNo.App.Action.Gimmick
             var text = GetComponent<TextMesh>();
             var scalable = GetComponent<TextMeshScalable>();
 
-            var v = _Variable.GetComponent<IVariable<int>>();
-            var f = _Variable.GetComponent<IVariable<float>>();
+            var intVariable = _Variable.GetComponent<IVariable<int>>();
+            var floatVariable = _Variable.GetComponent<IVariable<float>>();
 
             var old = 0;
             var stream = default(IObservable<int>);
-            if (v != null)
+            if (intVariable != null)
             {
-                old = v.Get();
-                stream = v.OnStream();
+                old = intVariable.Get();
+                stream = intVariable.OnStream();
             }
-            else if (f != null)
+            else if (floatVariable != null)
             {
-                old = Mathf.CeilToInt(f.Get());
-                stream = f.OnStream()
+                old = Mathf.CeilToInt(floatVariable.Get());
+                stream = floatVariable.OnStream()
                             .Select(x => Mathf.CeilToInt(x));
             }
 

@@ -20,7 +20,7 @@ namespace LansaNo.App.Action.Gimmick
         {
             // Includes inactive children, since the game-clear panel is normally hidden at this
             // point.
-            var gc = GameObject.FindWithTag("Canvas/Root")
+            var gameClear = GameObject.FindWithTag("Canvas/Root")
                 .GetComponentInChildren<LansaNo.App.Action.Presenter.GameClear>(true);
 
             // Any scene except Top destroys this object; only in Top can the logo tap complete the
@@ -50,15 +50,15 @@ namespace LansaNo.App.Action.Gimmick
                         _CheckMark.transform.localScale = Vector3.one * 2f;
                         LeanTween.scale(_CheckMark, Vector3.one, 0.3f).setOnComplete(() =>
                         {
-                            var g = Instantiate(_PrefabEffectClear, this.transform);
-                            g.transform.position = pos;
+                            var effect = Instantiate(_PrefabEffectClear, this.transform);
+                            effect.transform.position = pos;
                             // Moved to the UI sorting layer so the particles draw over the canvas.
-                            g.GetComponentInChildren<ParticleSystemRenderer>().sortingLayerName = "UI";
+                            effect.GetComponentInChildren<ParticleSystemRenderer>().sortingLayerName = "UI";
                             
                             UIManager.Instance?.ShowGameClear(this);
                         });
 
-                        gc.transform.GetChild(0).gameObject.ObserveEveryValueChanged(y => y.activeSelf)
+                        gameClear.transform.GetChild(0).gameObject.ObserveEveryValueChanged(y => y.activeSelf)
                             .Where(y => y)
                             .Take(1)
                             .Subscribe(__ =>                         
@@ -89,7 +89,7 @@ namespace LansaNo.App.Action.Gimmick
             
             // The shared game-clear presenter is moved under this object's canvas;
             // worldPositionStays false keeps its local layout.
-            gc.transform.SetParent(GetComponentInChildren<Canvas>(true).transform, false);
+            gameClear.transform.SetParent(GetComponentInChildren<Canvas>(true).transform, false);
         }
     }
 }

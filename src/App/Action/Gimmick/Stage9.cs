@@ -56,12 +56,12 @@ namespace LansaNo.App.Action.Gimmick
 		            {
 		                x.enabled = true;
 		            });
-		            var obj = this._DragObject.GetComponent<Rigidbody2D>();
+		            var rigid = this._DragObject.GetComponent<Rigidbody2D>();
 		            // Switching to Dynamic hands the object to physics. The velocity is cleared
 		            // first so the 200 unit upward push always starts from rest.
-		            obj.bodyType = RigidbodyType2D.Dynamic;
-		            obj.velocity = Vector2.zero;
-		            obj.AddForce(new Vector2(0, 200f));
+		            rigid.bodyType = RigidbodyType2D.Dynamic;
+		            rigid.velocity = Vector2.zero;
+		            rigid.AddForce(new Vector2(0, 200f));
 		        } else {
 		            // A drop short of the threshold restores sorting and hides the buttons again.
 		            // Nothing here moves the object back to posStart.
