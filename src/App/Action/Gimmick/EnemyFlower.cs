@@ -47,12 +47,12 @@ namespace LansaNo.App.Action.Gimmick
 			this._Rigid.bodyType = RigidbodyType2D.Static;
 		}
 
-		public void OnReceiveCustom(bool flg)
+		public void OnReceiveCustom(bool isStar)
 		{
-			// While flg is true the root kill collider is off and the star is shown. False
+			// While isStar is true the root kill collider is off and the star is shown. False
 			// restores danger and hides the star.
-			this._Dead.enabled = !flg ? true : false;
-			this._Star.gameObject.SetActive(flg);
+			this._Dead.enabled = !isStar;
+			this._Star.gameObject.SetActive(isStar);
 		}
 	}
 }

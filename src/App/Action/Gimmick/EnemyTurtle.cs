@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 namespace LansaNo.App.Action.Gimmick
 {
 	/// <summary>
-	/// Turtle enemy. While flg is true it shows its star and hides the kill object.
+	/// Turtle enemy. While isStar is true it shows its star and hides the kill object.
 	/// </summary>
 	public class EnemyTurtle : MonoBehaviour, IRecieverCustomMessage
 	{
@@ -20,14 +20,14 @@ namespace LansaNo.App.Action.Gimmick
 
 		private void Start()
 		{
-			// The star is hidden at start, so it only appears after a message with flg true.
+			// The star is hidden at start, so it only appears after a message with isStar true.
 			this._Star.gameObject.SetActive(false);
 		}
 
-		public void OnReceiveCustom(bool flg)
+		public void OnReceiveCustom(bool isStar)
 		{
-  			this._Star.gameObject.SetActive(flg);
-  			this._Dead.gameObject.SetActive(!flg ? true : false);
+  			this._Star.gameObject.SetActive(isStar);
+  			this._Dead.gameObject.SetActive(!isStar);
   		}
 	}
 }
