@@ -16,9 +16,9 @@ namespace LansaNo.App.Action
          
         void Start()
         {
-            MeshRenderer lineObj = GetComponent<MeshRenderer>();
-            lineObj.sortingLayerName = _SortingLayer;
-            lineObj.sortingOrder = _OrderInLayer;
+            MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
+            meshRenderer.sortingLayerName = _SortingLayer;
+            meshRenderer.sortingOrder = _OrderInLayer;
         }
     }
 }
