@@ -322,9 +322,9 @@ namespace LansaNo.App.Action
    
         public void SetDefaultPos()
         {
-            var vec3 = transform.position;
-            vec3.x = _DefaultPosX;
-            transform.position = vec3;
+            var pos = transform.position;
+            pos.x = _DefaultPosX;
+            transform.position = pos;
         }
         
         /// <summary>　指定位置へ移動する </summary> 

@@ -26,9 +26,9 @@ namespace LansaNo.App.Action.Gimmick
                 .Subscribe(_ =>
                 {
                     // Disabling every own collider makes the trigger fire only once.
-                    foreach (var e in GetComponents<Collider2D>())
+                    foreach (var coll in GetComponents<Collider2D>())
                     {
-                        e.enabled = false;
+                        coll.enabled = false;
                     }
                     gameObject.SetActiveChild(true);
                 });

@@ -713,17 +713,17 @@ namespace LansaNo.App.Action.Player
             _Update = UpdateMove;
             _MoveStreams.Clear();
 
-            // cnt alternates between 0 and 1 every 0.1s of unscaled time, flipping between the two
+            // frame alternates between 0 and 1 every 0.1s of unscaled time, flipping between the two
             // run frames.
-            var cnt = 0;
+            var frame = 0;
             System.Action run = () =>
             {
-                cnt = 0;
-                _SpriteRenderer.sprite = _RunSprite[cnt];
+                frame = 0;
+                _SpriteRenderer.sprite = _RunSprite[frame];
                 _RunTween = DOVirtual.DelayedCall(0.1f, () =>
                 {
-                    cnt = cnt < 1 ? ++cnt : 0;
-                    _SpriteRenderer.sprite = _RunSprite[cnt];
+                    frame = frame < 1 ? ++frame : 0;
+                    _SpriteRenderer.sprite = _RunSprite[frame];
                 }, true).SetLoops(-1);
             };
 
