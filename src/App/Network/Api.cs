@@ -557,9 +557,9 @@ namespace LansaNo.App.Network
 			// runs whenever the reply or the timeout arrives.
 			var www = ObservableWWW.PostWWW(UrlApi, form);
 			www.Timeout(TimeSpan.FromSeconds(TimeoutSec))
-				.Subscribe(www2 => {
-					Log(www2.text);
-					Parse(www2, cb);
+				.Subscribe(reply => {
+					Log(reply.text);
+					Parse(reply, cb);
 				}, ex => {
 					Error(ex, cb);
 				});
@@ -574,9 +574,9 @@ namespace LansaNo.App.Network
 			// already be safe for a URL.
 			var www = ObservableWWW.GetWWW(UrlApi + query);
 			www.Timeout(TimeSpan.FromSeconds(TimeoutSec))
-				.Subscribe(www2 => {
-					Log(www2.text);
-					Parse(www2, cb);
+				.Subscribe(reply => {
+					Log(reply.text);
+					Parse(reply, cb);
 				}, ex => {
 					Error(ex, cb);
 				});

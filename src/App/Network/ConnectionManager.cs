@@ -74,7 +74,7 @@ namespace LansaNo.App.Network
 										// The reply is read again; a null maintenance_info throws
 										// here.
 										var message = data.maintenance_info.message ?? "";
-										UIManager.Instance.Show(nameof(MessagePopup), new PopupParam().SetParam(MessagePopup.GetParamOne(title, ((message))))).SetClose(() => {
+										UIManager.Instance.Show(nameof(MessagePopup), new PopupParam().SetParam(MessagePopup.GetParamOne(title, message))).SetClose(() => {
 											EndConnect();
 											SceneManager.Instance.Change(nameof(LansaNo.App.Scene.Menu), true);
 										});
