@@ -89,20 +89,20 @@ public class Gacha : NetworkBase
 			//
 			// 非徴収のメダルプレゼントのポップアップは１つずつ表示する
 			//
-			foreach (var napresent in notAccepedAble)
+			foreach (var present in notAccepedAble)
 			{
 				var capsule = new CapsuleItem()
 				{
-					code = napresent.Code,
-					name = napresent.Name,
-					id = napresent.Id,
+					code = present.Code,
+					name = present.Name,
+					id = present.Id,
 				};
 
 				// Each popup waits for the one before it to close, so loads and popups never
 				// overlap.
 				var isNext = false;
 				Addressables.LoadAsset<GameObject>(
-					key: napresent.Code)
+					key: present.Code)
 					.Completed += op =>
 					{
 						// A failed or missing asset still shows the popup, only without a prefab

@@ -57,7 +57,7 @@ public class Init : MonoBehaviour
 		IgaworksUnityPluginAOS.InitPlugin();
 		IgaworksUnityPluginAOS.Common.startApplication();
 		IgaworksUnityPluginAOS.Common.startSession();
-		Tenjin instance = Tenjin.getInstance("YOUR_TENJIN_API_KEY");
+		Tenjin instance = Tenjin.getInstance(DefineSdk.TenjinApiKey);
 		instance.Connect();
     }
 

@@ -63,7 +63,7 @@ public class NetworkBase : Base
 			.AddTo(this);
 
 		// コインの追加と消費
-		var temp = Singleton<ApiManager>.Instance.Ticket(
+		var ticket = Singleton<ApiManager>.Instance.Ticket(
 				normal: 0,
 				gold: Mathf.Max(a: SaveManager.Instance.Gacha.TicketGoldAdd, b: 0),
 				cb: () =>
@@ -74,7 +74,7 @@ public class NetworkBase : Base
 						SaveManager.Instance.Save();
                     }
                 });
-		yield return Singleton<ConnectionManager>.Instance.Connect(temp)
+		yield return Singleton<ConnectionManager>.Instance.Connect(ticket)
 			.Take(count: 1)
 			.ToYieldInstruction()
 			.AddTo(this);

@@ -120,8 +120,8 @@ namespace LansaNo.App.Scene
                   }
 
                   // Starts the wheel at a random slice boundary so each visit looks different.
-                  int roulet = UnityEngine.Random.Range(0, RangeAngle.Count);
-                  _Circle.transform.SetEulerAngleZ(RangeAngle[roulet]);
+                  int startIndex = UnityEngine.Random.Range(0, RangeAngle.Count);
+                  _Circle.transform.SetEulerAngleZ(RangeAngle[startIndex]);
 
                   // One spin. It hides the buttons, speeds the wheel up, coasts, slows it to a
                   // stop, then pays out the slice under the stop angle.
@@ -269,10 +269,10 @@ namespace LansaNo.App.Scene
                   _BtnCancel?.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f)).Subscribe(_ =>
                   {
                         _Action?.Invoke();
-                        var scene = SceneManager.Instance._SceneList;
-                        if (!scene.IsNullOrEmpty() && scene.Last() == $"{typeof(Roulette).Name}" && scene.Count > 1)
+                        var sceneList = SceneManager.Instance._SceneList;
+                        if (!sceneList.IsNullOrEmpty() && sceneList.Last() == $"{typeof(Roulette).Name}" && sceneList.Count > 1)
                         {
-                              SceneManager.Instance?.Change(scene[scene.Count - 2], true);
+                              SceneManager.Instance?.Change(sceneList[sceneList.Count - 2], true);
                         }
                         SoundManager.Instance?.PlaySe(SoundManager.Se.Decide);
                   });

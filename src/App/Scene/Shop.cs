@@ -39,14 +39,14 @@ namespace LansaNo.App.Scene
 
                   _TextCoin.text = $"{SaveManager.Instance.Game.Coin}";
 
-                  List<DataShop.Data> data = DataManager.Instance._DataShop.Order;
+                  List<DataShop.Data> dataList = DataManager.Instance._DataShop.Order;
                   List<SaveManager.ShopData> saveShop = SaveManager.Instance.Game.Shop;
 
                   var itemSize = _PrefabItem.GetComponent<RectTransform>().sizeDelta;
 
                   // i is the position in the data, not in the list of entries shown. An entry with
                   // no save record leaves an empty cell in the grid.
-                  data.ForEach((data, i) =>
+                  dataList.ForEach((data, i) =>
                   {
                         if (saveShop.Exists(x => x.Index == data.Index))
                         {
@@ -65,7 +65,7 @@ namespace LansaNo.App.Scene
                         }
                   });
 
-                  int maxLine = Mathf.CeilToInt(data.Count / 3f);
+                  int maxLine = Mathf.CeilToInt(dataList.Count / 3f);
                   // Height counts rows for every data entry, including ones that were skipped, so
                   // it matches the gaps left by the i-based placement.
                   _Content.sizeDelta = new Vector2(0, (itemSize.y * maxLine) + (GridSpace.y * (maxLine > 0 ? maxLine - 1 : 0)) + TopOffsetY);

@@ -138,12 +138,12 @@ namespace LansaNo.App.Scene
             }
 
             // ステージ難易度・レベル登録
-            var ds = Core.Singleton<DataManager>.Instance._DataStage;
+            var dataStage = Core.Singleton<DataManager>.Instance._DataStage;
             // FindIndex returns -1 when StageNo is not in Order, and indexing with -1 throws, so
             // every stage scene needs a matching Order entry.
-            var sv = ds.Order.FindIndex(x=>x.StageNo.Equals(StageNo));
-            LevelType = ds.Order[sv].Level;
-            LevelNo = ds.Order[sv].LevelNo;
+            var index = dataStage.Order.FindIndex(x=>x.StageNo.Equals(StageNo));
+            LevelType = dataStage.Order[index].Level;
+            LevelNo = dataStage.Order[index].LevelNo;
 
             // dataにも入れておく
             save.StartPlayStageNo = StageNo;

@@ -85,10 +85,9 @@ namespace LansaNo.App.Scene
             var save = SaveManager.Instance.Game;
 
             // ショップ
-            var btnShop = _BtnShop;
             // ThrottleFirst of 0.1 s drops double taps; the lock then blocks taps during the scene
             // change.
-            btnShop?.OnClickAsObservable().ThrottleFirst(System.TimeSpan.FromSeconds(0.1f)).Where(_ => !isTransition).Subscribe(_ =>
+            _BtnShop?.OnClickAsObservable().ThrottleFirst(System.TimeSpan.FromSeconds(0.1f)).Where(_ => !isTransition).Subscribe(_ =>
             {
                 transition(typeof(Shop));
             });
@@ -106,7 +105,7 @@ namespace LansaNo.App.Scene
                 // HARD, NIGHTMARE; an extra fifth button would give level 5, which has no enum
                 // name.
                 var level = (Stage.Level)Enum.ToObject(typeof(Stage.Level), i + 1);
-                var tn = _BtnLevel[i].transform.Find("Icon/TextNum").GetComponent<Text>();
+                var textNum = _BtnLevel[i].transform.Find("Icon/TextNum").GetComponent<Text>();
                 _BtnLevel[i].transform.Find("TextLevel").GetComponent<Text>().text = string.Format("{0}",level);
 
                 var list = Core.Singleton<DataManager>.Instance._DataStage.Order.FindAll(x => x.Level.Equals(level));
@@ -122,7 +121,7 @@ namespace LansaNo.App.Scene
                 }
                 // Shows cleared over total for the level, e.g. "3 / 20"; a level with no stages
                 // shows "0 / 0".
-                tn.text = string.Format("{0} / {1}", clear, list.Count);
+                textNum.text = string.Format("{0} / {1}", clear, list.Count);
                 _BtnLevel[i].OnClickAsObservable().ThrottleFirst(System.TimeSpan.FromSeconds(0.1f)).Where(_ => !isTransition).Subscribe(_ =>
                 {
                     Select.ChangeLevel(level);
@@ -131,15 +130,13 @@ namespace LansaNo.App.Scene
             }
 
             // デバッグ用
-            var btnDeleteData = _BtnDeleteData;
-            btnDeleteData?.OnClickAsObservable().Subscribe(_ =>
+            _BtnDeleteData?.OnClickAsObservable().Subscribe(_ =>
             {
                 SaveManager.Instance.DeleteData();
                 PlayerPrefs.DeleteAll();
                 Application.Quit();
             });
-            var btnReleaseStage = _BtnReleaseStage;
-            btnReleaseStage?.OnClickAsObservable().Subscribe(_ =>
+            _BtnReleaseStage?.OnClickAsObservable().Subscribe(_ =>
             {
                 Core.Singleton<DataManager>.Instance._DataStage.Order.ForEach(x =>
                 {
@@ -293,23 +290,23 @@ namespace LansaNo.App.Scene
                         // 1: 広告ブロック解除等のステルス対策用の変更通知
                         case 1:
                             var param = new PopupParam();
-                            var pp = MessagePopup.GetParamOne("", result.messages);
-                            pp.ShowType = MessagePopup.ShowType.None;
-                            param.SetParam(pp);
+                            var messageParam = MessagePopup.GetParamOne("", result.messages);
+                            messageParam.ShowType = MessagePopup.ShowType.None;
+                            param.SetParam(messageParam);
                             UIManager.Instance.Show(nameof(MessagePopup), param);
                             break;
                         // 2: 更新を促す変更通知
                         case 2:
                             var urls = JsonUtility.FromJson<Urls>(result.urls);
                             param = new PopupParam();
-                            pp = MessagePopup.GetParamOne("", result.messages);
-                            pp.IsContinue = true;
-                            pp.Callback0 = () =>
+                            messageParam = MessagePopup.GetParamOne("", result.messages);
+                            messageParam.IsContinue = true;
+                            messageParam.Callback0 = () =>
                             {
                                 // Opens the store link of the platform the game runs on.
                                 Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? urls.ios : urls.android);
                             };
-                            param.SetParam(pp);
+                            param.SetParam(messageParam);
                             UIManager.Instance.Show(nameof(MessagePopup), param);
                             break;
                     }
