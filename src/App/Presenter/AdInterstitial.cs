@@ -33,16 +33,16 @@ namespace LansaNo.App.Presenter
 			// ゲームオーバーの場合
 			GameController.Instance.StreamStatus.Where(x => x == GameStatus.GameOver).Subscribe(_ =>
 			{
-				var s = SaveManager.Instance;
+				var save = SaveManager.Instance;
 
-				s.Ad.InterstitialCount++;
+				save.Ad.InterstitialCount++;
 
-				if (s.Ad.InterstitialCount >= _DataSystem.AdInterstitialInterval)
+				if (save.Ad.InterstitialCount >= _DataSystem.AdInterstitialInterval)
 				{
-					s.Ad.InterstitialCount = 0;
+					save.Ad.InterstitialCount = 0;
 
 					// 保存
-					s.Save();
+					save.Save();
 
 					// インタースティシャル広告
 					Ad.AdInterstitial.Show();

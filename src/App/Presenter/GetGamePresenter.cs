@@ -28,11 +28,11 @@ namespace LansaNo.App.Presenter
 		{
 			// Starts at 0 and is overwritten by the campaign stream, so the count shown on open
 			// depends on whether the stream has already delivered.
-			int _CampaignExchangeNum = 0;
+			int campaignExchangeNum = 0;
 
 			OnOpen().Subscribe(_ => {
 				// Shows owned platinum tickets against the exchange count, e.g. "3/5".
-				_TextNum.text = string.Format("{0}/{1}", SaveManager.Instance.Gacha.TicketPlatinum, _CampaignExchangeNum);
+				_TextNum.text = string.Format("{0}/{1}", SaveManager.Instance.Gacha.TicketPlatinum, campaignExchangeNum);
 			});
 
             // Single entry point for opening the form, shared by the positive button and the
@@ -92,7 +92,7 @@ namespace LansaNo.App.Presenter
             GameObject.FindWithTag("Campaign").GetComponent<Campaign>().OnStream()
                 .Where( x => x != null && x.Campaign != null)
                 .Subscribe( x => {
-                    _CampaignExchangeNum = x.Campaign.exchange_console.count;
+                    campaignExchangeNum = x.Campaign.exchange_console.count;
                 }).AddTo(this);
 		}
 	}

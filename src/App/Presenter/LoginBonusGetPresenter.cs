@@ -42,9 +42,9 @@ namespace LansaNo.App.Presenter
 		private Sprite _SpriteTicketGame;
 		private void Start()
 		{
-			IDisposable dispose = null;
+			IDisposable tapWait = null;
 
-            int _CampaignExchangeNum = 0;
+            int campaignExchangeNum = 0;
 			OnOpen().Subscribe(_ => {
 				var item = _PopupParam.GetParam<Api.LoginBonusItem>();
 				_TextName.text = item.name;
@@ -73,16 +73,16 @@ namespace LansaNo.App.Presenter
 
                 // Disposes the tap wait from an earlier open so that only one tap handler is
                 // active at a time.
-                dispose?.Dispose();
+                tapWait?.Dispose();
                 // Taps are ignored for 2 s after opening, then the first mouse-up or touch release
                 // continues.
-                dispose = this.UpdateAsObservable()
+                tapWait = this.UpdateAsObservable()
                     .Delay(TimeSpan.FromSeconds(2f))
                     .Where(__ => Input.GetMouseButtonUp(0))
                     .Take(1).Subscribe(__ => {
                         // The exchange is offered only when the campaign has a positive count and
                         // tickets cover it, e.g. 5 tickets against a count of 5.
-                        if (_CampaignExchangeNum > 0 && SaveManager.Instance.Gacha.TicketPlatinum >= _CampaignExchangeNum) {
+                        if (campaignExchangeNum > 0 && SaveManager.Instance.Gacha.TicketPlatinum >= campaignExchangeNum) {
                             // 申請できるのであれば次へ
                             SaveManager.Instance.Campaign.IsNotAccepted = true;
                             // Saves the not-accepted flag before showing the form so it remains
@@ -117,7 +117,7 @@ namespace LansaNo.App.Presenter
                     .Subscribe( x => {
                         // Written asynchronously; a tap before the stream delivers sees 0, and the
                         // popup simply closes.
-                        _CampaignExchangeNum = x.Campaign.exchange_console.count;
+                        campaignExchangeNum = x.Campaign.exchange_console.count;
                     }).AddTo(this);
 			});
 		}

@@ -45,7 +45,7 @@ namespace LansaNo.App.Presenter
 
 				// Sorted by day number so the first four fill the top row and the next three fill
 				// the bottom row.
-				data.ItemList.Sort((h, b) => h.number - b.number);
+				data.ItemList.Sort((a, b) => a.number - b.number);
 
 				// GetRange throws unless ItemList holds at least 7 items.
 				data.ItemList.GetRange(0, 4).ForEach(x => Instantiate(_PrefabItem, _Layout1).GetComponent<LoginBonusItem>().Set(x, data.Count));

@@ -26,12 +26,12 @@ namespace LansaNo.App.Presenter
 
 			var image = button.transform.Find("Image").GetComponent<Image>();
 
-			System.Action mute = () =>
+			System.Action updateImage = () =>
 			 {
 				 image.sprite = !SoundManager.Instance.Mute ? _Sprite[0] : _Sprite[1];
 			 };
 
-			mute();
+			updateImage();
 
 			button.OnClickAsObservable().Subscribe((_) =>
 			{
@@ -39,7 +39,7 @@ namespace LansaNo.App.Presenter
 				SoundManager.Instance.SoundMute();
 
 				// 更新
-				mute();
+				updateImage();
 			});
 		}
 	}

@@ -6,7 +6,6 @@ using UniRx;
 using UniRx.Triggers;
 
 using LansaNo.App.Manager;
-using Network = LansaNo.App.Network.Webview;
 
 namespace LansaNo.App.Presenter {
     /// <summary>

@@ -56,16 +56,16 @@ namespace LansaNo.App.Presenter {
 				_Clear.SetActive(save.IsClear);
 
 				// Levelのアセット指定
-				int type = 0;
+				int spriteIndex = 0;
 				if (Level != Stage.Level.DEBUG) {
 					// Two alternating backgrounds per level starting from level 1; e.g. level 2,
 					// index 3 gives 1 + 2 = 3.
-					type = (_Index % 2) + (((int)Level - 1) * 2);
+					spriteIndex = (_Index % 2) + (((int)Level - 1) * 2);
 				}
 				else {
-					type = (_Index % 2);
+					spriteIndex = (_Index % 2);
 				}
-				_Bg.sprite = SpritePattern[type];
+				_Bg.sprite = SpritePattern[spriteIndex];
 
 			}
 

@@ -162,49 +162,49 @@ namespace LansaNo.App.Presenter {
 			string dot_end = Tag.Info.Dot.End.Insert (1, "/");
 			int start_index = org.IndexOf (Tag.Info.Dot.Start);
 			if (start_index >= 0) {
-				StringBuilder str = new StringBuilder ();
-				int cnt = 0;
-				int start_bang = 0;
+				StringBuilder dots = new StringBuilder ();
+				int pos = 0;
+				int end_index = 0;
 				// Characters taking two bytes in Shift_JIS get a full-width space, so the dot line
 				// stays under the same columns as the text.
 				Encoding enc = Encoding.GetEncoding ("Shift_JIS");
 				string mes = "";
 				do {
-					mes = org.Substring (cnt, start_index - cnt);
-					foreach (var id in mes) {
-						if (id == '\n') {
+					mes = org.Substring (pos, start_index - pos);
+					foreach (var ch in mes) {
+						if (ch == '\n') {
 							// 改行無改善
-							str.Append ('\n');
+							dots.Append ('\n');
 						}
 						else {
 							// 先頭個数分、全角空白スペース
-							str.Append ((enc.GetByteCount (id.ToString ()) == 2) ? '　' : ' ');
+							dots.Append ((enc.GetByteCount (ch.ToString ()) == 2) ? '　' : ' ');
 						}
 					}
 					// タグ
-					cnt = start_index + Tag.Info.Dot.Start.Length;
-					start_bang = org.IndexOf (dot_end, cnt);
+					pos = start_index + Tag.Info.Dot.Start.Length;
+					end_index = org.IndexOf (dot_end, pos);
 					// A start tag without a closing tag stops the scan; the rest of the text is
 					// padded after the loop.
-					if (start_bang < 0) break;                  // 終了処理
-					mes = org.Substring (cnt, start_bang - cnt);
+					if (end_index < 0) break;                  // 終了処理
+					mes = org.Substring (pos, end_index - pos);
 					// One dot per character inside the tag, placed under those characters.
-					foreach (var id in Enumerable.Range (0, mes.Length)) {
-						str.Append ("・");
+					foreach (var i in Enumerable.Range (0, mes.Length)) {
+						dots.Append ("・");
 					}
 
-					cnt = start_bang + dot_end.Length;
-					start_index = org.IndexOf (Tag.Info.Dot.Start, cnt);
+					pos = end_index + dot_end.Length;
+					start_index = org.IndexOf (Tag.Info.Dot.Start, pos);
 				} while (start_index >= 0);
-				mes = org.Substring (cnt, org.Length - cnt);
-				foreach (var id in mes) {
-					if (id == '\n') {
+				mes = org.Substring (pos, org.Length - pos);
+				foreach (var ch in mes) {
+					if (ch == '\n') {
 						// 改行無改善
-						str.Append ('\n');
+						dots.Append ('\n');
 					}
 					else {
 						// 先頭個数分、全角空白スペース
-						str.Append ((enc.GetByteCount (id.ToString ()) == 2) ? '　' : ' ');
+						dots.Append ((enc.GetByteCount (ch.ToString ()) == 2) ? '　' : ' ');
 					}
 				}
 
@@ -214,7 +214,7 @@ namespace LansaNo.App.Presenter {
 				obj.transform.localScale = Vector3.one;
 				obj.transform.localPosition = new Vector3 (0f, 6.5f, 0f);
 				Destroy (obj.GetComponent<TextSetter> ());
-				obj.GetComponent<TextMesh> ().text = str.ToString ();
+				obj.GetComponent<TextMesh> ().text = dots.ToString ();
 
 				// Tags are stripped only after the dot line is measured from the tagged text.
 				org = org.Replace (Tag.Info.Dot.Start, string.Empty);
