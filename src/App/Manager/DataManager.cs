@@ -39,13 +39,13 @@ namespace LansaNo.App.Manager {
                 var levelOrder = _DataStage.Order.FindAll(x => x.Level.Equals(level));
 
                 //各プライズステージの解放
-                for (int i = 1; i <= 3; ++i) {
+                for (int i = 1; i <= Define.InitialReleaseStageCount; ++i) {
 
                     //指定面が在るとき
                     if (levelOrder.Exists(x => x.LevelNo.Equals(i))) {
-                        var index = levelOrder.Find(x => x.LevelNo.Equals(i)).StageNo;
-                        if (!save.Stage[index].IsRelease) {
-                            save.Stage[index].IsRelease = true;
+                        var stageNo = levelOrder.Find(x => x.LevelNo.Equals(i)).StageNo;
+                        if (!save.Stage[stageNo].IsRelease) {
+                            save.Stage[stageNo].IsRelease = true;
                         }
                     }
                 }

@@ -277,8 +277,8 @@ namespace LansaNo.App.Manager {
             }
 
             //ステージが足りなければ補填
-            if (Game.Stage.Count < 500) {
-                System.Linq.Enumerable.Range(0, 500 - Game.Stage.Count).ToList().ForEach(_ => {
+            if (Game.Stage.Count < Stage.MaxStage) {
+                System.Linq.Enumerable.Range(0, Stage.MaxStage - Game.Stage.Count).ToList().ForEach(_ => {
                     Game.Stage.Add(new StageData());
                 });
             }

@@ -75,9 +75,9 @@ namespace LansaNo.App.Manager
 							Priority = _SceneList.Count,
 							Param = param,
 							CallbackAnim = () => {
-								var eventName = new SceneParam { Event = SceneEvent.Showed, Name = name };
-								_StreamScene?.OnNext(eventName);
-								_StreamChangeScene?.OnNext(eventName);
+								var sceneParam = new SceneParam { Event = SceneEvent.Showed, Name = name };
+								_StreamScene?.OnNext(sceneParam);
+								_StreamChangeScene?.OnNext(sceneParam);
 
 								// Single mode unloads the other listed scenes once the show
 								// animation has finished.
@@ -109,9 +109,9 @@ namespace LansaNo.App.Manager
 						.ForEach(x => {
 							UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(x);
 						});
-					var eventName = new SceneParam { Event = SceneEvent.Hidden, Name = name };
-					_StreamScene?.OnNext(eventName);
-					_StreamChangeScene?.OnNext(eventName);
+					var sceneParam = new SceneParam { Event = SceneEvent.Hidden, Name = name };
+					_StreamScene?.OnNext(sceneParam);
+					_StreamChangeScene?.OnNext(sceneParam);
 				}
 			});
 		}
@@ -122,9 +122,9 @@ namespace LansaNo.App.Manager
 		public void Reload() {
 			UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(_ActiveName, LoadSceneMode.Single).AsObservable()
 				.Subscribe(_ => {
-					var eventName = new SceneParam { Event = SceneEvent.Showed, Name = _ActiveName };
-					_StreamScene?.OnNext(eventName);
-					_StreamChangeScene?.OnNext(eventName);
+					var sceneParam = new SceneParam { Event = SceneEvent.Showed, Name = _ActiveName };
+					_StreamScene?.OnNext(sceneParam);
+					_StreamChangeScene?.OnNext(sceneParam);
 				});
 		}
 
