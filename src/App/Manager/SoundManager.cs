@@ -90,8 +90,7 @@ namespace LansaNo.App.Manager
             // separately in PlayerPrefs.
             SetSoundSetting(SaveManager.Instance.Config.IsSe, SaveManager.Instance.Config.IsBgm);
             // A missing key reads as 0, so the first launch starts unmuted.
-            var mute = PlayerPrefs.GetInt(KeyMute, 0);
-            Mute = mute != 0;
+            Mute = PlayerPrefs.GetInt(KeyMute, 0) != 0;
             SoundMute(this.Mute);
         }
 
@@ -102,8 +101,7 @@ namespace LansaNo.App.Manager
         {
             // Toggles rather than sets, so each call flips the state and saves it at once.
             Mute = !Mute;
-            var mute = Mute ? 1 : 0;
-            PlayerPrefs.SetInt(KeyMute, mute);
+            PlayerPrefs.SetInt(KeyMute, Mute ? 1 : 0);
             PlayerPrefs.Save();
             SoundMute(this.Mute);
         }

@@ -23,8 +23,7 @@ namespace LansaNo.App.Network
 		{
 			// Only the singleton instance is kept; any copy is destroyed so only one manager holds
 			// the Api reference.
-			var instance = ApiManager.Instance;
-			if (instance != this)
+			if (ApiManager.Instance != this)
 			{
 				Destroy(gameObject);
 				return;

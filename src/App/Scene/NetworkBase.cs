@@ -56,7 +56,7 @@ public class NetworkBase : Base
 			.AddTo(this);
 
 		// ログインボーナス
-		var count = SaveManager.Instance.LoginBonus.Count;
+		var loginBonusCount = SaveManager.Instance.LoginBonus.Count;
 		yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.LoginBonus())
 			.Take(count: 1)
 			.ToYieldInstruction()
@@ -175,11 +175,11 @@ public class NetworkBase : Base
 		// ログインボーナスのポップアップ
 		//
 
-		var dataNow = TimeManager.Instance.NowDateTime;
-		Debug.Log($"login {dataNow}");
+		var now = TimeManager.Instance.NowDateTime;
+		Debug.Log($"login {now}");
 		// The popup is shown on a new day, or when the server changed the bonus count during this
 		// run.
-		if (SaveManager.Instance.LoginBonus.Check(dataNow) || count != SaveManager.Instance.LoginBonus.Count)
+		if (SaveManager.Instance.LoginBonus.Check(now) || loginBonusCount != SaveManager.Instance.LoginBonus.Count)
 		{
 			SaveManager.Instance.Save();
 
